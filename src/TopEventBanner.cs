@@ -1,0 +1,20 @@
+using UnityEngine;
+using Zeus.MasterDatas;
+using MsgPack;
+using Zenrilin.Support;
+using Zenrilin.Model;
+
+/// <summary>
+/// Empty component, with no per-frame or startup work.
+/// </summary>
+public class TopEventBanner : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	}
+	
+	// Update is called once per frame
+	void Update () {	
+
+	}
+}

@@ -1,0 +1,11 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// Productivity for one yard type.
+	/// </summary>
+	public class YardProductivity
+	{
+		public YardType yardType;
+		public float productivity;
+	}
+}

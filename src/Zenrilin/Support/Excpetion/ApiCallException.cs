@@ -1,0 +1,9 @@
+using System;
+
+namespace Zenrilin.Support.Excpetion
+{
+	public class ApiCallException : Exception
+	{
+		public ApiCallException() {}
+	}
+}

@@ -1,0 +1,8 @@
+using System;
+namespace Zenrilin.Support.Excpetion
+{
+	public class RequestTimeOutException : Exception
+	{
+		public RequestTimeOutException() {}
+	}
+}
