@@ -1,10 +1,7 @@
-using Zeus;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using Zeus.Core;
-using Zeus.Exceptions;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using Zenrilin.Util;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zeus.Framework;
 using Zenrilin.Model;
 
 public class AutoCombatFinger : MonoBehaviour {

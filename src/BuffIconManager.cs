@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using Zenrilin.Ingame;
-using Zenrilin.GameData;
 
 /// <summary>
 /// A fixed pool of buff icons. Inactive icons are reused, and the grid sorts active ones by

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Zeus.GameTable;
 using ICSharpCode.SharpZipLib.Zip;
 
 /// <summary>

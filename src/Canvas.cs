@@ -1,4 +1,3 @@
-using Zeus.Core;
 using System;
 
 using UnityEngine;

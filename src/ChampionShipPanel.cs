@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using UnityEngine;
 
-using Zeus.Gameplay;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using Zenrilin.Util;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenrilin.Model;
-using Zeus.Framework;
 
 public class ChampionShipRecord : MonoBehaviour {
 

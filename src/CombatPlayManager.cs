@@ -1,41 +1,19 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Zeus.Core;
 
-using Zeus.Core.UI;
-using Zeus.Core.Exceptions;
-using Zeus.Managers.GameMonitoring;
 
-using Zeus.Web;
 
-using Zeus.Interface;
-using Zeus.Device;
-using Zeus.Resource;
-using Zeus.Extension;
-using Zeus.Enumeration;
 
-using Zeus.Debug;
-using Zeus.Debug.Extension;
 
-using Zeus.Web.AkaHarmony;
 using Zenrilin.Model;
-using Zeus.Managers;
 using Zenrilin.Ingame;
 using System.Collections;
-using com.ansca.corona;
 using System;
-using Zeus.Core.Resource;
-using Zeus.Core.Resource.Tables;
-using Zeus.Core.Resource.Models;
-using Zeus.Web.Content.Item;
 using LitJson;
 
-using Zeus.Server.Tool.Extension;
 
 using ICSharpCode.SharpZipLib.Zip;
 using System.Security.AccessControl;
-using UMGameAnalyticsLib;
-using Zeus.Web.PremiumContents;
 
 /// <summary>
 /// Shared base for the battle screens. Subclasses drive the stage state machine through the

@@ -1,11 +1,8 @@
-using Coroutine;
-using Zeus;
 using Zenrilin.Support;
 using Zenrilin.Model;
 using Zenrilin.Util;
 using System.Collections;
 using System.Collections.Generic;
-using Zeus.GameTable;
 using ICSharpCode.SharpZipLib.Zip;
 using LitJson;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Zenrilin.Model;
 using System.Collections.Generic;
-using Zenrilin.GameData;
 using Zenrilin.Support;
 using Zenrilin.Util;
 using Zenrilin.Ingame;

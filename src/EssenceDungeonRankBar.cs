@@ -1,5 +1,3 @@
-using Zeus;
-using Zeus.GameTable;
 using Zenrilin.Support;
 using Zenrilin.Model;
 using Zenrilin.Util;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Zenrilin.Model;
-using ZeusUtil;
 
 /// <summary>
 /// Tutorial overlay whose Step1/2/3 click handlers swap between the GameObjects in Steps, so Steps

@@ -1,8 +1,6 @@
-using Zeus.Core;
 using Zenrilin.Model;
 using Zenrilin.Model.SmartAdvice;
 using Zenrilin.Support;
-using Zeus.PopupDataModel;
 using Zenrilin.Util;
 
 using System;

@@ -1,21 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using ZeusCommon;
 using Zenrilin.Ingame;
 using Zenrilin.Model;
-using Midnight.Net;
-using Zeus.Context;
 using Zenrilin.Support;
 using Zenrilin.Util;
-using ZeusResource;
-using ZeusSDK;
-using Zeus.ColliderEvent;
-using Facebook;
-using Zeus.ArenaService;
-using Zeus.Web;
-using com.igaworks.adbrix;
-using Zeus.APIService;
 
 public partial class IngameManager : CombatPlayManager
 {

@@ -2,15 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Zeus.Core.Network;
-using Zeus.Gs2;
 using Zenrilin.Ingame;
-using Zeus.ListUiElem;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zeus.Unity;
 using Zenrilin.Util;
-using Logger = Zeus.Logger.Logger;
 
 
 public partial class IngameManager : CombatPlayManager

@@ -2,18 +2,9 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Zeus;
-using Zeus.Net;
-using Zeus.UI;
-using Zeus.Net.Api;
 using Zenrilin.Model;
-using Zenrilin.Model.ControlResource;
-using Zeus.Gsm;
-using Zeus.Logic;
 using Zenrilin.Util;
-using Ingame;
 using Zenrilin.Ingame;
-using Zeus.LocalRepository;
 
 public partial class IngameManager : CombatPlayManager
 {

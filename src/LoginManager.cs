@@ -2,7 +2,6 @@ using System.Collections;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using Zeus;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using Zenrilin.Util;

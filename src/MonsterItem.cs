@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Zeus;
 using Zenrilin.Model;
 
 [AddComponentMenu("Zeus/Other/MonsterItem")]

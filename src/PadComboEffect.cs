@@ -1,7 +1,5 @@
 using UnityEngine;
-using Zenrilin.GameData;
 using Zenrilin.Model;
-using Zenrilin.WebService;
 
 /// <summary>
 /// Sets the combo colour tween on main and sub by combo count and combat phase. The tween is

@@ -1,4 +1,3 @@
-using Zeus;
 using Zenrilin.Model;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using UnityEngine;
-using Zeus;
 
 //랭킹 팝업tv
 public class PlayerScorePopup : PanelBase

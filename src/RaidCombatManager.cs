@@ -5,7 +5,6 @@ using System.Security.Cryptography;
 
 using UnityEngine;
 
-using Zeus;
 using Zenrilin.Support;
 using Zenrilin.Model;
 using Zenrilin.Ingame;

@@ -4,8 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenrilin.Support;
-using Zeus.GameContents;
-using Zeus;
 
 /// <summary>
 /// Raid lobby panel: loads raid data from the server, then picks one of the PEACE, COMBAT or

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using UnityEngine;
-using Zeus.WebAPI;
 using Zenrilin.Util;
 
 public class ServerStatusPanel : PanelBase

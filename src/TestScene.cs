@@ -1,5 +1,3 @@
-using Coroutine;
-using Zeus;
 using Zenrilin.Support;
 using Zenrilin.Model;
 using Zenrilin.Util;

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Zeus.MasterDatas;
-using MsgPack;
 using Zenrilin.Support;
 using Zenrilin.Model;
 

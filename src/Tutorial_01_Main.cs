@@ -3,7 +3,6 @@ using System.Collections;
 using Zenrilin.Support;
 using Zenrilin.Util;
 using Zenrilin.Model;
-using MsgPack;
 
 /// <summary>
 /// Picks a tutorial stage from the player's saved status, and each stage ends by loading another

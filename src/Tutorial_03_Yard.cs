@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Zenrilin.Support;
 using Zenrilin.Model;
-using MsgPack;
 
 /// <summary>
 /// Drives the yard steps in a fixed order, each shown button blocking until it is clicked.

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Zenrilin.Support;
 using Zenrilin.Model;
-using MsgPack;
 
 /// <summary>
 /// Final tutorial, covering card equip, deck save and a long press, then marking the tutorial

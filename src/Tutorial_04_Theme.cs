@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using Zenrilin.Support;
 using Zenrilin.Model;
-using MsgPack;
 
 public class Tutorial_04_Theme : Tutorial
 {

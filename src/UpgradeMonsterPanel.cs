@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Zeus;
 using Zenrilin.Support;
 using Zenrilin.Model;
 using Zenrilin.Util;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Zeus.MasterDatas;
 using System.Collections.Generic;
 using System;
 using Zenrilin.Model;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zeus.MasterDatas;
 using Zenrilin.Model;
 using Zenrilin.Support;
 

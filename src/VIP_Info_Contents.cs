@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zeus.UI.ServerInformation;
 
 /// <summary>
 /// Fills one panel with a tier's gift bars; every Set method clears the grid first, so calling it

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenrilin.Support;
-using Zeus.UI.ServerInformation;
 
 
 // Step.1  [VIP] 버튼을 누르면 -> 현재 VIP 정보 표시 (only)

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Zeus;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zeus.UI.ServerInformation;
 using Zenrilin.Util;
 
 public class VIP_Progressbar : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zeus.UI.ServerInformation;
 
 public class VipBenefitCounter : MonoBehaviour {
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using Zenrilin;
 using Zenrilin.Support;
 using Zenrilin.Model;
-using Zenrilin.Support.UI;
 
 namespace Zenrilin.Ingame{
     /// <summary>

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Zeus;
 using Zenrilin.Model;
-using Zeus.Data.Store;
 
 namespace Zenrilin.Model
 {

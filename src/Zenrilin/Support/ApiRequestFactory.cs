@@ -1,4 +1,3 @@
-using Zeus;
 using Zenrilin.Model;
 using LitJson;
 using System.Collections.Generic;

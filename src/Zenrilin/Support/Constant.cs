@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using ApiRequestFactory;
 
 namespace Zenrilin.Support
 {
@@ -53,7 +52,7 @@ namespace Zenrilin.Support
         public static NaverPlayer naverPlayer;
 
         // QQ 유저 관련 정보
-        public static QQAuthTokenData qqAuthData;
+        public static ApiRequestFactory.QQAuthTokenData qqAuthData;
 
         public static string packageName;
 
