@@ -64,7 +64,7 @@ public class CRollingNums : MonoBehaviour {
 			_tc.enabled = false;
 			// Band index is value / 20, so 0-19 uses the first colour and 80-99 the fifth; 100
 			// never reaches here.
-			label.color = this._colors[value / 20].to_color();
+			label.color = ColorExtensions.to_color(this._colors[value / 20]);
 			label.text = label.text;//update
 		}
 		else{
