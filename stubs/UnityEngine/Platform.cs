@@ -66,7 +66,6 @@ namespace UnityEngine
 			string line = (type == LogType.Log ? "" : type + ": ") + (message ?? "Null");
 			lock (PlayerLoop.log) PlayerLoop.log.Add(line);
 			if (PlayerLoop.echoLog) Console.WriteLine(line);
-			Application.Logged(line, type);
 		}
 	}
 
@@ -92,12 +91,8 @@ namespace UnityEngine
 		}
 	}
 
-	public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
 	public static class Application
 	{
-		static LogCallback logCallback;
-
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
@@ -142,18 +137,6 @@ namespace UnityEngine
 
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 
-		public static void RegisterLogCallback(LogCallback handler) { logCallback = handler; }
-
-		internal static void Logged(string line, LogType type)
-		{
-			LogCallback cb = logCallback;
-			if (cb != null)
-			{
-				logCallback = null;
-				try { cb(line, "", type); }
-				finally { logCallback = cb; }
-			}
-		}
 	}
 
 	/// <summary>A scene load in progress; it holds at 0.9 while allowSceneActivation is false.</summary>

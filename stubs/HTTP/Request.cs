@@ -1,0 +1,92 @@
+// Stand-in for the rest of the outside HTTP library whose Headers is src/HTTP/Headers.cs.cs:
+// HTTP.Request and HTTP.Response, written from their callers (src/Zenrilin/Support/ApiRequest.cs).
+// Real HTTP/1.1 over System.Net; Send runs on a worker so that a coroutine can poll isDone.
+using System;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace HTTP
+{
+	public class Request
+	{
+		public static readonly byte[] EOL = { (byte)'\r', (byte)'\n' };
+
+		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+
+		public string method;
+		public Uri uri;
+		public Headers headers = new Headers();
+		public byte[] bytes;
+		public float timeout = 20f;
+		public Response response;
+		public Exception exception;
+
+		volatile bool done;
+		float progress;
+
+		public Request(string method, string uri)
+		{
+			this.method = method;
+			this.uri = new Uri(uri);
+		}
+
+		public bool isDone { get { return done; } }
+
+		public float Progress { get { return progress; } }
+
+		public void Send()
+		{
+			done = false;
+			exception = null;
+			response = null;
+			Task.Run(() =>
+			{
+				try { response = Fetch(); }
+				catch (Exception e) { exception = e is TaskCanceledException ? new TimeoutException("Request timed out", e) : e; }
+				progress = 1f;
+				done = true;
+			});
+		}
+
+		Response Fetch()
+		{
+			var message = new HttpRequestMessage(new HttpMethod(method.ToUpperInvariant()), uri);
+			if (bytes != null) message.Content = new ByteArrayContent(bytes);
+			foreach (string name in headers.Keys)
+				foreach (string value in headers.GetAll(name))
+					if (!message.Headers.TryAddWithoutValidation(name, value))
+					{
+						if (message.Content == null) message.Content = new ByteArrayContent(new byte[0]);
+						message.Content.Headers.TryAddWithoutValidation(name, value);
+					}
+			using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeout)))
+			{
+				HttpResponseMessage answer = client.SendAsync(message, cancel.Token).GetAwaiter().GetResult();
+				progress = 0.5f;
+				var result = new Response
+				{
+					status = (int)answer.StatusCode,
+					message = answer.ReasonPhrase,
+					Bytes = answer.Content.ReadAsByteArrayAsync(cancel.Token).GetAwaiter().GetResult(),
+				};
+				foreach (var h in answer.Headers)
+					foreach (string v in h.Value) result.headers.Add(h.Key, v);
+				foreach (var h in answer.Content.Headers)
+					foreach (string v in h.Value) result.headers.Add(h.Key, v);
+				return result;
+			}
+		}
+	}
+
+	public class Response
+	{
+		public int status = 200;
+		public string message = "OK";
+		public Headers headers = new Headers();
+		public byte[] Bytes = new byte[0];
+
+		public string Text { get { return Encoding.UTF8.GetString(Bytes); } }
+	}
+}
