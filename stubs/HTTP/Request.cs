@@ -2,6 +2,7 @@
 // HTTP.Request and HTTP.Response, written from their callers (src/Zenrilin/Support/ApiRequest.cs).
 // Real HTTP/1.1 over System.Net; Send runs on a worker so that a coroutine can poll isDone.
 using System;
+using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
@@ -68,7 +69,6 @@ namespace HTTP
 				var result = new Response
 				{
 					status = (int)answer.StatusCode,
-					message = answer.ReasonPhrase,
 					Bytes = answer.Content.ReadAsByteArrayAsync(cancel.Token).GetAwaiter().GetResult(),
 				};
 				foreach (var h in answer.Headers)
@@ -83,10 +83,9 @@ namespace HTTP
 	public class Response
 	{
 		public int status = 200;
-		public string message = "OK";
 		public Headers headers = new Headers();
 		public byte[] Bytes = new byte[0];
 
-		public string Text { get { return Encoding.UTF8.GetString(Bytes); } }
+		public Stream Stream { get { return new MemoryStream(Bytes); } }
 	}
 }

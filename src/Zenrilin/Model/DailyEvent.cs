@@ -7,6 +7,21 @@ namespace Zenrilin.Model
 	public class DailyEvent
 	{
 		/// <summary>
+		/// A daily event kind, also named DailyEventType and EventType; the grow event is also
+		/// named MONSTER_GROW_XP_BONUS.
+		/// </summary>
+		public enum EventType
+		{
+			COMBAT_XP,
+			GROW,
+			EVENT_STAGE,
+			TUNE_YARD,
+			ESSENCE_YARD,
+			GATCHAR_POINT_YARD,
+			MONSTER_GROW_XP_BONUS = GROW
+		}
+
+		/// <summary>
 		/// 게임일 1~30
 		/// </summary>
 		public short day;

@@ -1,0 +1,11 @@
+/// <summary>
+/// A swipe direction.
+/// </summary>
+public enum Direction
+{
+	NONE,
+	UP,
+	DOWN,
+	LEFT,
+	RIGHT
+}

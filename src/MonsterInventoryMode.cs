@@ -1,0 +1,15 @@
+/// <summary>
+/// What the monster picker (MonsterInventoryPanel) is opened for.
+/// </summary>
+public enum MonsterInventoryMode
+{
+	BROWSE,
+	GROW_TARGET_SELECT,
+	GROW_SOURCE_SINGLE_SELECT,
+	GROW_SOURCE_MULTI_SELECT,
+	UPGRADE_TARGET_NORMAL,
+	UPGRADE_TARGET_PREMIUM,
+	UPGRADE_SOURCE_SINGLE_SELECT,
+	UPGRADE_SOURCE_MULTI_SELECT,
+	MIX_SINGLE_SELECT
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Whether a pad takes a touch now.
+/// </summary>
+public enum PadStatus
+{
+	NONE,
+	POSSIBLE_TOUCH_DELAY,
+	IMPOSSIBLE_TOUCH_DELAY
+}

@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A yard bait production state.
+	/// </summary>
+	public enum BaitProductState
+	{
+		PRODUCT
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A friend state.
+	/// </summary>
+	public enum FriendStatus
+	{
+		NONE
+	}
+}

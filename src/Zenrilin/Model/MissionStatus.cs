@@ -1,0 +1,12 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A daily mission state: offered, taken, done.
+	/// </summary>
+	public enum MissionStatus
+	{
+		RECEIVE,
+		PERFORM,
+		COMPLETE
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A notice kind.
+	/// </summary>
+	public enum NoticeType
+	{
+		NONE
+	}
+}

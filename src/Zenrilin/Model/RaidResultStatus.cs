@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A raid result state.
+	/// </summary>
+	public enum RaidResultStatus
+	{
+		NONE
+	}
+}

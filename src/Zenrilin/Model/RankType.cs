@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// How a rank is given.
+	/// </summary>
+	public enum RankType
+	{
+		PERCENT
+	}
+}

@@ -1,0 +1,12 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A skill grade.
+	/// </summary>
+	public enum SkillGrade
+	{
+		B,
+		A,
+		S
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// An account kind.
+	/// </summary>
+	public enum UserType
+	{
+		NONE
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A yard buff kind.
+	/// </summary>
+	public enum YardBuffType
+	{
+		NONE
+	}
+}

@@ -1,0 +1,10 @@
+namespace Zenrilin.Model
+{
+	/// <summary>
+	/// A yard kind.
+	/// </summary>
+	public enum YardType
+	{
+		NONE
+	}
+}
