@@ -32,6 +32,8 @@ public class MonsterCardCache
     {
         NORMAL,
         AWAKEN,
+        LARGE_MONSTER = NORMAL,
+        LARGE_MONSTER_AWAKEN = AWAKEN,
     } //타입
 }
 

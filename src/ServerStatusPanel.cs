@@ -104,7 +104,7 @@ public class ServerStatusPanel : PanelBase
     IEnumerator ConnectServer()
     {
         yield return StartCoroutine(SceneManager.LoginManager.UpdateMN());
-        yield return StartCoroutine(SceneManager.LoginManager.Login(Constant.naverPlayer, (global::SceneManager.Instance != null && global::SceneManager.Instance.iapObject != null) ? SceneManager.iapObject.GetGardetroChannelID().ToString() : "0", onLoginSuccess, onLoginFail));
+        yield return StartCoroutine(SceneManager.LoginManager.Login(Constant.naverPlayer, (global::SceneManager.Instance != null && global::SceneManager.Instance.iapObject != null) ? SceneManager.iapObject.GetIfengChannelID().ToString() : "0", onLoginSuccess, onLoginFail));
     }
 
     void onLoginSuccess(Zenrilin.Model.UserStatus status)

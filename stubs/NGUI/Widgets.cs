@@ -39,11 +39,14 @@ public class UILabel : UIWidget
 	public bool password;
 	public Effect effectStyle;
 	public Color effectColor = Color.black;
+	public Vector2 effectDistance = Vector2.one;
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
 
 	/// <summary>The text as shown: colour tags such as [ff0000] and [-] taken out.</summary>
 	public string processedText { get { return NGUITools.StripSymbols(mText); } }
+
+	public void MarkAsChangedLite() { }
 }
 
 public class UISprite : UIWidget
@@ -266,6 +269,7 @@ public class UIPopupList : MonoBehaviour
 
 	public List<string> items = new List<string>();
 	public UILabel textLabel;
+	public bool isLocalized;
 	public GameObject eventReceiver;
 	public string functionName = "OnSelectionChange";
 	public OnSelectionChange onSelectionChange;
@@ -277,7 +281,7 @@ public class UIPopupList : MonoBehaviour
 		{
 			if (mSelectedItem == value) return;
 			mSelectedItem = value;
-			if (textLabel != null) textLabel.text = value;
+			if (textLabel != null) textLabel.text = isLocalized ? Localization.Localize(value) : value;
 			if (onSelectionChange != null) onSelectionChange(value);
 			if (eventReceiver != null && !string.IsNullOrEmpty(functionName)) eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
 		}
@@ -304,12 +308,14 @@ public class UIGrid : MonoBehaviour
 		if (repositionNow) { repositionNow = false; Reposition(); }
 	}
 
+	protected virtual void Sort(List<Transform> list) { list.Sort((a, b) => string.CompareOrdinal(a.name, b.name)); }
+
 	public void Reposition()
 	{
 		var list = new List<Transform>();
 		foreach (Transform child in transform)
 			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
-		if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
+		if (sorted) Sort(list);
 		for (int i = 0; i < list.Count; i++)
 		{
 			int line = maxPerLine > 0 ? i / maxPerLine : 0;
@@ -363,13 +369,17 @@ public class UIDraggablePanel : MonoBehaviour
 	public delegate void OnDragFinished();
 
 	public Vector3 scale = new Vector3(1f, 0f, 0f);
+	public Vector2 relativePositionOnReset = Vector2.zero;
 	public bool repositionClipping;
 	public bool disableDragIfFits;
 	public OnDragFinished onDragFinished;
 
 	public Vector2 dragAmount { get; private set; }
 
-	public void ResetPosition() { dragAmount = Vector2.zero; }
+	public void ResetPosition() { dragAmount = relativePositionOnReset; }
+
+	/// <summary>Stops the spring that eases the panel back (none runs here: nothing is drawn).</summary>
+	public void DisableSpring() { }
 	public void SetDragAmount(float x, float y, bool updateScrollbars) { dragAmount = new Vector2(x, y); }
 	public void MoveRelative(Vector3 relative) { transform.localPosition += relative; }
 	public void UpdateScrollbars(bool recalculateBounds) { }
@@ -383,7 +393,8 @@ public class UIDragPanelContents : MonoBehaviour
 
 public class UIMultiDragPanelContents : MonoBehaviour
 {
-	public List<UIDraggablePanel> draggablePanels = new List<UIDraggablePanel>();
+	public UIDraggablePanel draggablePanel;
+	public UIDraggablePanel secondDraggablePanel;
 }
 
 /// <summary>Shows the localized text of its key on its label.</summary>

@@ -174,6 +174,9 @@ namespace UnityEngine
 
 		public bool CompareTag(string t) { return tag == t; }
 
+		// The old engine's shortcut to the renderer component.
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		public Component AddComponent(Type type) { return PlayerLoop.AddComponent(this, type); }

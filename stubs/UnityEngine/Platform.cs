@@ -390,6 +390,17 @@ namespace UnityEngine
 		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask) { hit = default(RaycastHit); return false; }
 	}
 
+	public class UnityException : Exception
+	{
+		public UnityException(string message) : base(message) { }
+	}
+
+	public static class AudioSettings
+	{
+		/// <summary>The audio clock in seconds; it runs with the real time of the loop.</summary>
+		public static double dspTime { get { return Time.realtimeSinceStartup; } }
+	}
+
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }

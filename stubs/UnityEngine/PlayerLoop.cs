@@ -360,12 +360,12 @@ namespace UnityEngine
 				return d < placeholderDepth ? MakeChild(owner, fieldName) : null;
 			if (typeof(Component).IsAssignableFrom(type))
 			{
-				if (!CanAdd(type) && type != typeof(Transform)) return null;
 				if (typeof(MonoBehaviour).IsAssignableFrom(type))
 					foreach (GameObject other in objects)
 						if (other.explicitlyBuilt && !other.destroyed)
 							foreach (Component existing in other.components)
 								if (type.IsInstanceOfType(existing)) return existing;
+				if (!CanAdd(type) && type != typeof(Transform)) return null;
 				if (d >= placeholderDepth) return null;
 				GameObject child = MakeChild(owner, fieldName);
 				if (type == typeof(Transform)) return child.transform;

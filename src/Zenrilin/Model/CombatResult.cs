@@ -562,7 +562,7 @@ namespace Zenrilin.Model
 							if (dailyMission[i].clearCount <= offencePadClearCount + dailyMission[i].performCount)
 							{
 									completeMission.Add((int)dailyMission[i].missionId);
-									Zenrilin.Ingame.SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
+									SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
 									dailyMission.Remove(dailyMission[i]);
 									// Stepping back after Remove keeps the loop from skipping the
 									// element that shifted into index i.
@@ -573,7 +573,7 @@ namespace Zenrilin.Model
 							if (dailyMission[i].clearCount <= defencePadClearCount + dailyMission[i].performCount)
 							{
 								    completeMission.Add((int)dailyMission[i].missionId);
-									Zenrilin.Ingame.SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
+									SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
 									dailyMission.Remove(dailyMission[i]);
 									i--;
 							}
@@ -582,7 +582,7 @@ namespace Zenrilin.Model
 							if (dailyMission[i].clearCount <= maxComboCount)
 							{
 								    completeMission.Add((int)dailyMission[i].missionId);
-									Zenrilin.Ingame.SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
+									SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
 									dailyMission.Remove(dailyMission[i]);
 									i--;
 							}
@@ -591,7 +591,7 @@ namespace Zenrilin.Model
 							if (dailyMission[i].clearCount <= multiTouchPadClearCount + dailyMission[i].performCount)
 							{
 									completeMission.Add((int)dailyMission[i].missionId);
-									Zenrilin.Ingame.SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
+									SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
 									dailyMission.Remove(dailyMission[i]);
 									i--;
 							}
@@ -600,7 +600,7 @@ namespace Zenrilin.Model
 							if (dailyMission[i].clearCount <= slicePadClearCount + dailyMission[i].performCount)
 							{
 									completeMission.Add((int)dailyMission[i].missionId);
-									Zenrilin.Ingame.SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
+									SceneManager.Instance.AchievementPopup.ShowDailyMissionPopup(dailyMission[i]);
 									dailyMission.Remove(dailyMission[i]);
 									i--;
 							}
