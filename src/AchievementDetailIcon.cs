@@ -1,6 +1,6 @@
 using Zenrilin.Model;
 using UnityEngine;
-using Entity = Zenrilin.Model.Entity;
+using Entity = Zenrilin.Model;
 
 /// <summary>
 /// One tier row under an achievement: reward amount, clear count and which reward icon applies.

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using Zenrilin.Model;
-using Entity = Zenrilin.Model.Entity;
+using Entity = Zenrilin.Model;
 
 /// <summary>
 /// One achievement row that can fold open to show its tier icons; opening and closing are applied

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using UnityEngine;
-using Entity = Zenrilin.Model.Entity;
+using Entity = Zenrilin.Model;
 
 /// <summary>
 /// Achievement list screen; loads the list from the server, builds one row per achievement and

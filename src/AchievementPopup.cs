@@ -120,7 +120,7 @@ public class AchievementPopup : MonoBehaviour
         {
             yield return StartCoroutine(ApiRequestFactory.GetUnconfirmedAchievementList()
             .Send<List<UnConfirmAchievement>>(
-                success: r =>
+                okAction: r =>
                 {
                     list = r;
                 }
@@ -140,7 +140,7 @@ public class AchievementPopup : MonoBehaviour
         else
         {
             yield return StartCoroutine(ApiRequestFactory.DailyMissionPopupList().Send<PlayerDailyMission>(
-                success: r =>
+                okAction: r =>
                 {
                     dailyMission = r;
                 }
@@ -185,14 +185,14 @@ public class AchievementPopup : MonoBehaviour
             if (p.dailyMission.combatDailyMissionType != null)
             {
                 yield return StartCoroutine(ApiRequestFactory.DailyMissionNotifyComplete(p.dailyMission.missionId, p.dailyMission.clearCount)
-                    .Send());             
+                    .Send(null));             
             }
 
-            yield return StartCoroutine(ApiRequestFactory.DailyMissionPopupConfirm().Send<bool>());
+            yield return StartCoroutine(ApiRequestFactory.DailyMissionPopupConfirm().Send<bool>(null));
         }
         if (p.UnConfirmAchievement != null)
         {
-            yield return StartCoroutine(ApiRequestFactory.ClearUnconfirmedAchievementList().Send<bool>());
+            yield return StartCoroutine(ApiRequestFactory.ClearUnconfirmedAchievementList().Send<bool>(null));
         }
     }
 

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Entity = Zenrilin.Model.Entity;
+using Entity = Zenrilin.Model;
 
 /// <summary>
 /// Two-tab switch between not completed (label 0) and completed (label 1) achievements.

@@ -35,6 +35,14 @@ public class CommonHeader : MonoBehaviour
 			if (label != null)
 				label.text = value.ToString("N0");
 		}
+
+		/// <summary>A money with a cap shows "value/max".</summary>
+		public void SetValue(int value, int max)
+		{
+			SetValue(value);
+			if (label != null)
+				label.text = value.ToString("N0") + "/" + max.ToString("N0");
+		}
 	}
 
 	public GameObject BackPanel;
@@ -93,9 +101,9 @@ public class CommonHeader : MonoBehaviour
 		if (player == null)
 			return;
 		NepPanel.SetValue(player.nep);
-		TunePanel.SetValue(player.tune);
-		EssencePanel.SetValue(player.essence);
-		GachaPanel.SetValue(player.gatcharPoint);
+		TunePanel.SetValue(player.tune, player.maxTune);
+		EssencePanel.SetValue(player.essence, player.maxEssence);
+		GachaPanel.SetValue(player.gatcharPoint, player.maxGatcharPoint);
 	}
 
 	/// <summary>

@@ -14,6 +14,7 @@ public class CommonPopup : MonoBehaviour
 
 	public UILabel messageLabel;
 	public GameObject okButton;
+	public UILabel okButtonLabel;
 	public GameObject cancelButton;
 	public UISlider progressBar;
 	public GameObject DimBG;
@@ -37,9 +38,11 @@ public class CommonPopup : MonoBehaviour
 		Show();
 	}
 
-	public void Show(ButtonType type, string message, Action okAction = null, Action cancelAction = null)
+	public void Show(ButtonType type, string message, Action okAction = null, Action cancelAction = null, string okText = null)
 	{
 		Buttons = type;
+		if (okButtonLabel != null && okText != null)
+			okButtonLabel.text = okText;
 		if (messageLabel != null)
 			messageLabel.text = Localization.Localize(message);
 		if (okButton != null)
@@ -52,6 +55,13 @@ public class CommonPopup : MonoBehaviour
 	public virtual void Hide()
 	{
 		gameObject.SetActive(false);
+	}
+
+	/// <summary>Closes the popup at once, dropping its actions.</summary>
+	public void ForceHide()
+	{
+		okAction = cancelAction = null;
+		Hide();
 	}
 
 	/// <summary>The OK button: closes the popup, then runs the OK action.</summary>

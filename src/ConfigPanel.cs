@@ -186,7 +186,7 @@ public class ConfigPanel : PanelBase
     {
 		if(Application.platform == RuntimePlatform.Android)
 		{		
-			yield return StartCoroutine(Zenrilin.Support.ApiRequestFactory.UnregistGCMKey().Send());
+			yield return StartCoroutine(Zenrilin.Support.ApiRequestFactory.UnregistGCMKey().Send(null));
         }
         SceneManager.iapObject.Logout(onCompleteLogout, onErrorLogout);
     }
@@ -325,7 +325,7 @@ public class ConfigPanel : PanelBase
 
     IEnumerator UnregistKey()
     {
-        yield return StartCoroutine(Zenrilin.Support.ApiRequestFactory.UnregistGCMKey().Send());
+        yield return StartCoroutine(Zenrilin.Support.ApiRequestFactory.UnregistGCMKey().Send(null));
     }
 
     void onCompleteWithdraw()
@@ -375,7 +375,7 @@ public class ConfigPanel : PanelBase
     IEnumerator RequestSavePushStatus(Zenrilin.Model.PushSettingUpdateData data)
     {
         yield return StartCoroutine(Zenrilin.Support.ApiRequestFactory.SetPushStatus(data)
-            .Send<object>());
+            .Send<object>(null));
     }
 
     void onClickTune1()
@@ -576,7 +576,7 @@ public class ConfigPanel : PanelBase
         {
             // Codes are uppercased and trimmed, so " abc1 " is sent as "ABC1".
             SceneManager.Popup<LoadingPopup>("LoadingPopup")
-                .ShowProgress(Zenrilin.Support.ApiRequestFactory.UseCoupon(coupon.ToUpper().Trim()), onCompleteCoupon, onApiError);
+                .ShowProgress<string>(Zenrilin.Support.ApiRequestFactory.UseCoupon(coupon.ToUpper().Trim()), onCompleteCoupon, onApiError);
         }
     }
 
@@ -629,7 +629,7 @@ public class ConfigPanel : PanelBase
         if (Zenrilin.Support.Constant.naverPlayer != null)
         {
             StartCoroutine(
-                Zenrilin.Support.ApiRequestFactory.IfengChangeUser(newMemberID, Zenrilin.Support.Constant.naverPlayer.memberNo)
+                Zenrilin.Support.ApiRequestFactory.GardetroChangeUser(newMemberID, Zenrilin.Support.Constant.naverPlayer.memberNo)
                     .Send<object>(onChangeIDComplete, (x, y) =>
                     {
                         global::SceneManager.Instance.EnableClick(true);
@@ -722,7 +722,7 @@ public class ConfigPanel : PanelBase
         {
             // The nickname is uppercased and trimmed the same way as coupon codes.
             SceneManager.Popup<LoadingPopup>("LoadingPopup")
-                .ShowProgress(Zenrilin.Support.ApiRequestFactory.Recommend(nick.ToUpper().Trim()), onCompleteRecommend, onApiError);
+                .ShowProgress<object>(Zenrilin.Support.ApiRequestFactory.Recommend(nick.ToUpper().Trim()), onCompleteRecommend, onApiError);
         }
     }
 

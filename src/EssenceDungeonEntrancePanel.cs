@@ -83,7 +83,7 @@ public class EssenceDungeonEntrancePanel : PanelBase
 
 		// Initialize and the ranking request run side by side; every ranking path ends in
 		// ClickTimer, which re-enables clicks.
-		SceneManager.Popup("LoadingPopup").ShowProgress(
+		SceneManager.Popup("LoadingPopup").ShowProgress<RankingContainer>(
 			ApiRequestFactory.GetEssenceDungeonRanking(mPage),
 			(result) => {
 				onLoadCompleteRanking(result);
@@ -146,7 +146,7 @@ public class EssenceDungeonEntrancePanel : PanelBase
 		SceneManager.EnableClick (false);
 		switch(displayMode) {
 		case DisplayMode.OVEVRALL:
-			SceneManager.Popup("LoadingPopup").ShowProgress(ApiRequestFactory.GetEssenceDungeonFriendRanking(),
+			SceneManager.Popup("LoadingPopup").ShowProgress<List<Ranking>>(ApiRequestFactory.GetEssenceDungeonFriendRanking(),
 				(result) => { 
 				onLoadCompleteFriendRanking(result); 
 			},
@@ -154,7 +154,7 @@ public class EssenceDungeonEntrancePanel : PanelBase
 			);
 			break;
 		case DisplayMode.FRIEND_ONLY:
-			SceneManager.Popup("LoadingPopup").ShowProgress(ApiRequestFactory.GetEssenceDungeonRanking(mPage),
+			SceneManager.Popup("LoadingPopup").ShowProgress<RankingContainer>(ApiRequestFactory.GetEssenceDungeonRanking(mPage),
 				(result) => { 
 				onLoadCompleteRanking(result);
 				}, 

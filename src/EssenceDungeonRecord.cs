@@ -142,7 +142,7 @@ public class EssenceDungeonRecord : MonoBehaviour
 			if (rankBar != null && rankBar.RankInfo != null && rankBar.RankInfo.playerNo > 0 && 
 			    rankBar.RankInfo.playerNo != player.playerNum) {
 				SceneManager.Instance.EnableClick(false);
-				SceneManager.Instance.Popup("LoadingPopup").ShowProgress(
+				SceneManager.Instance.Popup("LoadingPopup").ShowProgress<FriendSearch>(
 					ApiRequestFactory.FriendInfo(rankBar.RankInfo.playerNo),
 					(result) => {
 					onInformationFriend(result);

@@ -13,7 +13,7 @@ public class GemObject : MonoBehaviour
 
 	public Gem Gem { get; private set; }
 
-	public void SetGem(Gem gem, bool showAmount)
+	public void SetGem(Gem gem, bool showAmount = true)
 	{
 		Gem = gem;
 		gemSprite.spriteName = SpriteName.GetGemIconSpriteName(gem);

@@ -353,7 +353,7 @@ public class GrowMonsterPanel : PanelBase
     private IEnumerator InitPanel()
     {
         // The fee table is fetched before the first Refresh, so the first cost shown is real.
-        yield return SceneManager.Popup("LoadingPopup").ShowProgress(ApiRequestFactory.GetInventoryFee(), SetInventoryFee);
+        yield return SceneManager.Popup("LoadingPopup").ShowProgress<InventoryFee>(ApiRequestFactory.GetInventoryFee(), SetInventoryFee);
         Refresh();
         if (TargetCardSlot.Monster == null)
             ShowTargetInventory();

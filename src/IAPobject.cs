@@ -781,7 +781,7 @@ public class IAPobject : MonoBehaviour
 			var json = JsonMapper.ToJson(iapInfo);
 			PlayerPrefs.SetString("LastPayment", json);
 
-			SceneManager.Instance.Popup("LoadingPopup").ShowProgress(ApiRequestFactory.ChargeNepNew(iapInfo), 
+			SceneManager.Instance.Popup("LoadingPopup").ShowProgress<object>(ApiRequestFactory.ChargeNepNew(iapInfo), 
 				onSuccessPurchaseNew, OnErrorCharge);
 		}
 		else

@@ -385,13 +385,13 @@ public partial class IngameManager : CombatPlayManager {
 		if(captureMonsterInfoCard.GetComponent<MonsterCard>().Monster.lockSell == 0){
 			monsterNums[0] = captureMonsterInfoCard.GetComponent<MonsterCard>().Monster.playerMonsterNum;
 			captureMonsterInfoPanel.GetComponent<MonsterInfoPanel>().LockCheckBox.isChecked = true;
-			StartCoroutine(ApiRequestFactory.CardLock(monsterNums).Send<object>());
+			StartCoroutine(ApiRequestFactory.CardLock(monsterNums).Send<object>(null));
 			captureMonsterInfoCard.GetComponent<MonsterCard>().Monster.lockSell = 1;
 			captureMonsterInfoCard.GetComponent<MonsterCard>().cardLock.SetActive(true);
 		}else if(captureMonsterInfoCard.GetComponent<MonsterCard>().Monster.lockSell == 1){
 			monsterNums[0] = captureMonsterInfoCard.GetComponent<MonsterCard>().Monster.playerMonsterNum;
 			captureMonsterInfoPanel.GetComponent<MonsterInfoPanel>().LockCheckBox.isChecked = false;
-			StartCoroutine(ApiRequestFactory.CardUnlock(monsterNums).Send<object>());
+			StartCoroutine(ApiRequestFactory.CardUnlock(monsterNums).Send<object>(null));
 			captureMonsterInfoCard.GetComponent<MonsterCard>().Monster.lockSell = 0;
 			captureMonsterInfoCard.GetComponent<MonsterCard>().cardLock.SetActive(false);
 		}
@@ -433,6 +433,7 @@ public class StageStartParam {
 		RAID,
 		TOWER,
 		ESSENCE_PRACTICE,
+		AMETHYST = ESSENCE_PRACTICE,
 	}
 	
 	/// <summary>

@@ -441,7 +441,7 @@ public partial class IngameManager : CombatPlayManager
 					CombatSkill elixir = new CombatSkill ();
 					// The time elixir is the only one with a non-zero stat argument, 0.20f in the
 					// fifth numeric slot.
-					SetItemStat (elixir, itemList.Count - 1 , 1004, "ITEM", "ALL", 0, 0, 0, 0, 0.20f, 0, 0, 0, "ElixirTime");
+					SetItemStat (elixir, itemList.Count - 1 , 1004, "ITEM", "ALL", 0, 0, 0, 0, 0, 0.20f, 0, 0, "ElixirTime");
 					itemList[itemList.Count-1].Init (this, elixir, 999);
 				}
 

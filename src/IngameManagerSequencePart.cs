@@ -827,7 +827,7 @@ public partial class IngameManager
 
         // The history is recorded before smart advice is evaluated, so the advice sees this
         // combat.
-        SmartAdvice.DailyCombatHistory.Load().AddHistory(combatResult);
+        Zenrilin.Model.SmartAdvice.DailyCombatHistory.Load().AddHistory(combatResult);
 
         if (ingamePanel.stageParam.dungeonType != StageStartParam.DungeonType.TOWER)
             smartAdvicePop = ingamePanel.SceneManager.SmartAdviceOnCombatResult(combatResult);

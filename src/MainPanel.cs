@@ -622,7 +622,7 @@ public class MainPanel : PanelBase
 			dt = key
 		};
 
-		yield return StartCoroutine(ApiRequestFactory.RegistGCMKey(data).Send());
+		yield return StartCoroutine(ApiRequestFactory.RegistGCMKey(data).Send(null));
 	}
 
 	void OnCloseSmartAdviceGameObject(SmartAdvice a)

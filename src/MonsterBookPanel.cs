@@ -28,7 +28,7 @@ public class MonsterBookPanel : PanelBase
     IEnumerator Start()
     {     
 
-        yield return SceneManager.Popup("LoadingPopup").ShowProgress(ApiRequestFactory.GetCollectionList(0, 0), 
+        yield return SceneManager.Popup("LoadingPopup").ShowProgress<CollectionInfo>(ApiRequestFactory.GetCollectionList(0, 0), 
             r =>
             {
                 collectionInfo = r;

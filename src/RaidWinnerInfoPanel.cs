@@ -356,7 +356,7 @@ public class RaidWinnerInfoPanel : MonoBehaviour
             if (bar != null && bar.rankData != null && bar.rankData.playerNum > 0)
             {
                 SceneManager.Instance.EnableClick(false);
-                SceneManager.Instance.Popup("LoadingPopup").ShowProgress(Zenrilin.Support.ApiRequestFactory.FriendInfo(bar.rankData.playerNum), onInformationFriend, null);
+                SceneManager.Instance.Popup("LoadingPopup").ShowProgress<FriendSearch>(Zenrilin.Support.ApiRequestFactory.FriendInfo(bar.rankData.playerNum), onInformationFriend, null);
             }
         }
     }

@@ -59,6 +59,8 @@ public class SceneManager : MonoBehaviour
 		{ "mix", new Screen(typeof(MixMonsterPanel), Main) },
 		{ "monsterBook", new Screen(typeof(MonsterBookPanel), Main) },
 		{ "BookMonsterInfoPanel", new Screen(typeof(BookMonsterInfoPanel), Main) },
+		{ "MonsterInfoPanel", new Screen(typeof(MonsterInfoPanel), Main) },
+		{ "gem", new Screen(typeof(GemPanel), Main) },
 		{ "dailyMission", new Screen(typeof(DailyMissionPanel), Main) },
 		{ "achievement", new Screen(typeof(AchievementPanel), Main) },
 		{ "championShip", new Screen(typeof(ChampionShipPanel), Main) },
@@ -89,6 +91,7 @@ public class SceneManager : MonoBehaviour
 		{ "BannerText", typeof(BannerText) },
 		{ "MoneyPopup_TUNE", typeof(MoneyPopup) },
 		{ "MoneyPopup_ESSENCE", typeof(MoneyPopup) },
+		{ "NepPopup", typeof(NepPopup) },
 	};
 
 	static readonly List<Entry> history = new List<Entry>();
@@ -418,9 +421,9 @@ public class SceneManager : MonoBehaviour
 		Popup("CommonPopup").Show(CommonPopup.ButtonType.OK, message);
 	}
 
-	public void ShowAlert(string message)
+	public static void ShowAlert(string message)
 	{
-		Popup("AlertPopup").Show(CommonPopup.ButtonType.OK, message);
+		Instance.Popup("AlertPopup").Show(CommonPopup.ButtonType.OK, message);
 	}
 
 	/// <summary>

@@ -128,7 +128,7 @@ public class SelectLoginMethodPanel : PanelBase
                 checkSum = string.Empty,
             };
 
-            SceneManager.Popup("LoadingPopup").ShowProgress(ApiRequestFactory.CancelWithdraw(LoginManager.ProcessChecksum(form)), onSuccessCancelWithdraw, onApiError);
+            SceneManager.Popup("LoadingPopup").ShowProgress<Zenrilin.Model.LoginResult>(ApiRequestFactory.CancelWithdraw(LoginManager.ProcessChecksum(form)), onSuccessCancelWithdraw, onApiError);
         }
     }
 

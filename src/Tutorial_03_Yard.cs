@@ -108,7 +108,7 @@ public class Tutorial_03_Yard : Tutorial
 
         // The server saves DECK before the scene change, so the next main-scene load resumes at
         // the deck stage.
-        yield return StartCoroutine(ApiRequestFactory.TutorialStatus(TutorialStatus.DECK).Send<object>());
+        yield return StartCoroutine(ApiRequestFactory.TutorialStatus(TutorialStatus.DECK).Send<object>(null));
 
         SceneManager.Instance.GoToScene("main", "tutorial");
     }

@@ -67,17 +67,17 @@ namespace Zenrilin.Ingame
                 {
                     if (skill.combatSkill.skillNum == 64 || skill.combatSkill.skillNum == 65 || skill.combatSkill.skillNum == 70)
                     {
-                        maxTime = skill.combatSkill.coolTime + skill.combatSkill.dotDamageMultiply;
+                        maxTime = (float)(skill.combatSkill.coolTime + skill.combatSkill.dotDamageMultiply);
                     }
                     else
                     {
-                        maxTime = skill.combatSkill.coolTime;
+                        maxTime = (float)skill.combatSkill.coolTime;
                     }
                     
                 }
                 else
                 {
-                    maxTime = skill.combatSkill.coolTime;
+                    maxTime = (float)skill.combatSkill.coolTime;
                 }
             }
             else

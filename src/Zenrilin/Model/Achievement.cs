@@ -62,7 +62,9 @@ namespace Zenrilin.Model
         CHAMPIONSHIP,
         COMBAT,
         GEM,
-        ETCETERA
+        ETCETERA,
+        SINGLE_ONCE,
+        MULTIPLE
     }
 
     public class AchievementDetail

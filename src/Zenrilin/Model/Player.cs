@@ -8,7 +8,7 @@ namespace Zenrilin.Model
 	/// </summary>
 	public class Player
 	{
-		public long playerNum;
+		public int playerNum;
 		public string nickname;
 		public int level;
 		public int levelXp;
