@@ -2,9 +2,13 @@ using UnityEngine;
 
 /// <summary>
 /// Counts the number on its label from one value to another over a time, after a delay.
+/// The scene's eventReceiver is told callWhenFinished when the count ends.
 /// </summary>
 public class CommonLabelCountEffect : MonoBehaviour
 {
+	public GameObject eventReceiver;
+	public string callWhenFinished;
+
 	UILabel label;
 	bool comma;
 	float from, to, duration, startAt;
@@ -29,7 +33,11 @@ public class CommonLabelCountEffect : MonoBehaviour
 		float t = duration <= 0f ? 1f : Mathf.Clamp01((Time.time - startAt) / duration);
 		Show(from + (to - from) * t);
 		if (t >= 1f)
+		{
 			counting = false;
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+				eventReceiver.SendMessage(callWhenFinished, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	void Show(float value)

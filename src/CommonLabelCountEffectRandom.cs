@@ -3,9 +3,13 @@ using UnityEngine;
 /// <summary>
 /// Shows random numbers on its label, with a prefix and a suffix, for a time after a delay, then
 /// the value itself with the given decimals.
+/// The scene's eventReceiver is told callWhenFinished when the count ends.
 /// </summary>
 public class CommonLabelCountEffectRandom : MonoBehaviour
 {
+	public GameObject eventReceiver;
+	public string callWhenFinished;
+
 	UILabel label;
 	int decimals;
 	string prefix, suffix;
@@ -33,6 +37,10 @@ public class CommonLabelCountEffectRandom : MonoBehaviour
 		if (label != null)
 			label.text = prefix + shown.ToString("F" + decimals) + suffix;
 		if (done)
+		{
 			counting = false;
+			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+				eventReceiver.SendMessage(callWhenFinished, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 }

@@ -439,8 +439,8 @@ public partial class IngameManager : CombatPlayManager
 					itemList.Add ( new TimeBoostItem () );
 	
 					CombatSkill elixir = new CombatSkill ();
-					// The time elixir is the only one with a non-zero stat argument, 0.20f in the
-					// fifth numeric slot.
+					// The time elixir is the only one with a non-zero stat argument, 0.20f as its
+					// buff stat, which the time boost reads.
 					SetItemStat (elixir, itemList.Count - 1 , 1004, "ITEM", "ALL", 0, 0, 0, 0, 0, 0.20f, 0, 0, "ElixirTime");
 					itemList[itemList.Count-1].Init (this, elixir, 999);
 				}

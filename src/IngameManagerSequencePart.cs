@@ -862,7 +862,7 @@ public partial class IngameManager
 
         yield return new WaitForSeconds(1f);
 
-        StartCoroutine("ResultPaperActive");
+        ResultPaperActive();
     }
 
     private System.Collections.IEnumerator FailExpShowEnd(bool noLoading)

@@ -512,18 +512,24 @@ namespace UnityEngine
 			Debug.LogException(e);
 		}
 
-		/// <summary>SendMessage's call: a method of that name with no argument or one the value fits.</summary>
+		/// <summary>
+		/// SendMessage's call: a method of that name with no argument or one the value fits; one
+		/// that returns an IEnumerator runs as a coroutine.
+		/// </summary>
 		internal static bool CallByName(MonoBehaviour mb, string name, object value, bool any)
 		{
 			MethodInfo one = FindMethod(mb.GetType(), name, 1);
 			MethodInfo none = FindMethod(mb.GetType(), name, 0);
+			object result;
 			if (one != null && (value == null || one.GetParameters()[0].ParameterType.IsInstanceOfType(value) || none == null))
-			{
-				Invoke(mb, one, new[] { Convert(value, one.GetParameters()[0].ParameterType) });
-				return true;
-			}
-			if (none != null) { Invoke(mb, none, null); return true; }
-			return false;
+				result = Invoke(mb, one, new[] { Convert(value, one.GetParameters()[0].ParameterType) });
+			else if (none != null)
+				result = Invoke(mb, none, null);
+			else
+				return false;
+			if (result is IEnumerator)
+				mb.StartCoroutine((IEnumerator)result);
+			return true;
 		}
 
 		static object Convert(object value, Type type)
