@@ -984,7 +984,7 @@ public class IAPobject : MonoBehaviour
             activity.Call("qqLevelUp",
                 svr.num.ToString(),
                 svr.name,
-                string.Format("{0}", Constant.naverPlayer.memberNo),
+                string.Format("{0}", Constant.naverPlayer != null ? Constant.naverPlayer.memberNo : string.Empty),
                 level);
         }
     }

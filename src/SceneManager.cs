@@ -45,6 +45,7 @@ public class SceneManager : MonoBehaviour
 		{ "Panel7_InputCharacter", new Screen(typeof(InputNicknamePanel), Login) },
 		{ "Panel10_story", new Screen(typeof(StoryPanel), Login) },
 		{ "Panel11_SelectServer", new Screen(typeof(ServerStatusPanel), Login) },
+		{ "Panel9_PopupNotice", new Screen(typeof(PopupNoticePanel), Login) },
 		{ "FindPasswordPanel", new Screen(typeof(FindPasswordPanel), Login) },
 
 		{ "main", new Screen(typeof(RewardPanel), Main) },
@@ -332,11 +333,16 @@ public class SceneManager : MonoBehaviour
 		PanelBase panel;
 		if (panels.TryGetValue(type, out panel) && panel != null)
 			return panel;
-		GameObject prefab = (GameObject)Resources.Load("Panels/" + name);
-		prefab.SetActive(false);
-		GameObject go = NGUITools.AddChild(gameObject, prefab);
-		go.name = name;
-		panel = (PanelBase)go.GetComponent(type);
+		// A panel the scene holds is used as it is; any other comes from its prefab.
+		panel = Array.Find(GetComponentsInChildren<PanelBase>(true), p => p.GetType() == type);
+		if (panel == null)
+		{
+			GameObject prefab = (GameObject)Resources.Load("Panels/" + name);
+			prefab.SetActive(false);
+			GameObject go = NGUITools.AddChild(gameObject, prefab);
+			go.name = name;
+			panel = (PanelBase)go.GetComponent(type);
+		}
 		panel.SceneManager = this;
 		panels[type] = panel;
 		return panel;

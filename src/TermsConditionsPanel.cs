@@ -70,7 +70,7 @@ public class TermsConditionsPanel : PanelBase
         // The player is kept so that onLoadTerm can put it back if the session has lost it by the
         // time the terms arrive.
         this.backupPlayer = SessionUtil.FindPlayer();
-        this.SceneManager.Popup("LoadingPopup").ShowProgress<object>(ApiRequestFactory.AgreeTerm(), new System.Action<object>(this.onAgreeComplete), new System.Func<int, string, bool>(this.onApiError));
+        this.SceneManager.Popup("LoadingPopup").ShowProgress<TermAndCondition>(ApiRequestFactory.GetTerm(), new System.Action<TermAndCondition>(this.onLoadTerm), new System.Func<int, string, bool>(this.onApiError));
     }
 
     /// <summary>

@@ -42,13 +42,13 @@ namespace HTTP
 			done = false;
 			exception = null;
 			response = null;
-			Task.Run(() =>
+			UnityEngine.PlayerLoop.AwaitIO(Task.Run(() =>
 			{
 				try { response = Fetch(); }
 				catch (Exception e) { exception = e is TaskCanceledException ? new TimeoutException("Request timed out", e) : e; }
 				progress = 1f;
 				done = true;
-			});
+			}));
 		}
 
 		Response Fetch()

@@ -130,8 +130,50 @@ namespace UnityEngine
 			while (Time.realtimeSinceStartup < end - 1e-4f) Step();
 		}
 
+		static readonly List<System.Threading.Tasks.Task> io = new List<System.Threading.Tasks.Task>();
+
+		/// <summary>
+		/// Network work in flight (the HTTP and WWW stand-ins): the next frame waits for it, so
+		/// that game time does not run on while a request travels and runs repeat frame by frame.
+		/// </summary>
+		public static void AwaitIO(System.Threading.Tasks.Task task)
+		{
+			lock (io) io.Add(task);
+		}
+
+		static int idleWorkers = int.MaxValue;
+
+		/// <summary>Worker threads of the pool in use (the game parses answers on them).</summary>
+		static int BusyWorkers()
+		{
+			int max, available, io2;
+			System.Threading.ThreadPool.GetMaxThreads(out max, out io2);
+			System.Threading.ThreadPool.GetAvailableThreads(out available, out io2);
+			return max - available;
+		}
+
+		/// <summary>
+		/// Waits for the network and for work the game handed to the thread pool, so that a frame
+		/// sees the same state however fast this machine is.
+		/// </summary>
+		static void AwaitBackground()
+		{
+			System.Threading.Tasks.Task[] waiting;
+			lock (io) { waiting = io.ToArray(); io.Clear(); }
+			if (waiting.Length > 0) System.Threading.Tasks.Task.WaitAll(waiting, TimeSpan.FromSeconds(60));
+			var watch = System.Diagnostics.Stopwatch.StartNew();
+			int busy = BusyWorkers();
+			while (busy > idleWorkers && watch.ElapsedMilliseconds < 5000)
+			{
+				System.Threading.Thread.Sleep(1);
+				busy = BusyWorkers();
+			}
+			idleWorkers = Math.Min(idleWorkers, busy);
+		}
+
 		public static void Step()
 		{
+			AwaitBackground();
 			Time.Advance(frameTime);
 			inFrame = true;
 			try
@@ -150,6 +192,8 @@ namespace UnityEngine
 					if (!c.done && !c.endOfFrame && c.Ready()) c.Advance();
 				foreach (MonoBehaviour mb in Behaviours())
 					if (Running(mb) && mb.started) Call(mb, "LateUpdate");
+				foreach (MonoBehaviour mb in Behaviours())
+					if (Running(mb) && mb.started) Call(mb, "OnGUI");
 				foreach (Coroutine c in running.ToArray())
 					if (!c.done && c.endOfFrame) { c.endOfFrame = false; c.Advance(); }
 				running.RemoveAll(c => c.done);
@@ -317,6 +361,16 @@ namespace UnityEngine
 			return child;
 		}
 
+		/// <summary>
+		/// A blank child as a scene or prefab holds one (for builders that set what the code
+		/// indexes); unlike what a builder makes itself, it never stands in for a field of its type
+		/// elsewhere.
+		/// </summary>
+		public static GameObject MakePlaceholder(GameObject parent, string name)
+		{
+			return MakeChild(parent, name);
+		}
+
 		internal static GameObject SceneFallback(string name, string tag)
 		{
 			if (loadedLevelName.Length == 0) return null;
@@ -345,9 +399,31 @@ namespace UnityEngine
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!Serialized(f) || f.GetValue(c) != null) continue;
+					if (!Serialized(f)) continue;
+					object current = f.GetValue(c);
+					if (current != null)
+					{
+						// A [Serializable] value the scene set already still gets its empty parts.
+						if (SerializableClass(f.FieldType)) FillFields(current, go, d, 1);
+						continue;
+					}
 					object value = Blank(f.FieldType, f.Name, go, d, 0);
 					if (value != null) f.SetValue(c, value);
+				}
+		}
+
+		static bool SerializableClass(Type type)
+		{
+			return type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
+		}
+
+		static void FillFields(object o, GameObject owner, int d, int nesting)
+		{
+			foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (Serialized(f) && f.GetValue(o) == null)
+				{
+					object v = Blank(f.FieldType, f.Name, owner, d, nesting + 1);
+					if (v != null) f.SetValue(o, v);
 				}
 		}
 
@@ -373,15 +449,10 @@ namespace UnityEngine
 			}
 			if (typeof(Object).IsAssignableFrom(type))
 				return type.IsAbstract ? null : Activator.CreateInstance(type, true);
-			if (nesting < 2 && type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(Type.EmptyTypes) != null)
+			if (nesting < 2 && SerializableClass(type) && type.GetConstructor(Type.EmptyTypes) != null)
 			{
 				object o = Activator.CreateInstance(type);
-				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					if (Serialized(f) && f.GetValue(o) == null)
-					{
-						object v = Blank(f.FieldType, f.Name, owner, d, nesting + 1);
-						if (v != null) f.SetValue(o, v);
-					}
+				FillFields(o, owner, d, nesting);
 				return o;
 			}
 			return null;

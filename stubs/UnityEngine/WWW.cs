@@ -35,6 +35,7 @@ namespace UnityEngine
 			this.url = url;
 			wantsBundle = bundle;
 			task = Task.Run(() => Fetch(postData, headers));
+			PlayerLoop.AwaitIO(task);
 		}
 
 		void Fetch(byte[] postData, Dictionary<string, string> headers)

@@ -1,0 +1,218 @@
+// Stand-in for the game's server: the state it answers from. Accounts by member number, their
+// sessions, and each account's player and inventory, started from data.json (a new character's
+// money, monsters, baits and gems, and the fixed tables the screens list). What a request says
+// is taken into that state and given back; no odds, rewards or combat are worked out.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using Zenrilin.Model;
+using Zenrilin.Support;
+
+namespace GameServer
+{
+	public class Account
+	{
+		public string memberNum;
+		public string sid;
+		public bool agreed;
+		public Player player;
+		public Inventory inventory;
+		public string pushKey;
+		public int rewardDay;				// days of the daily reward taken
+		public string rewardDate;			// the date it was last taken (yyyy-MM-dd)
+	}
+
+	/// <summary>data.json: a new character and the tables the screens list.</summary>
+	public class Data
+	{
+		public TermAndCondition terms;
+		public Player player;
+		public List<Monster> monsters;
+		public List<Bait> baits;
+		public List<Gem> gems;
+		public List<PlayerDailyRewardInfo> dailyRewards;
+		public VIPInfo vipInfo;
+		public VIPDaily vipDaily;
+		public VIPFree vipFree;
+		public List<VIPRetention> vipRetention;
+		public List<ImagePopupNotice> popupNotices;
+	}
+
+	public partial class World
+	{
+		/// <summary>The salt of the login checksum, as the client's LoginManager adds it.</summary>
+		const string ChecksumPrefix = "LOGIN_CHECKSUM_SALT_PLACEHOLDER";
+
+		readonly Server server;
+		readonly string dataText;
+		public readonly Data data;
+		readonly Dictionary<string, Func<Call, object>> routes = new Dictionary<string, Func<Call, object>>();
+		readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
+		readonly string mn = Guid.NewGuid().ToString("N").Substring(0, 8);
+		int nextNum = 1;
+		bool termAgreed;
+
+		public World(Server server, string dataFile)
+		{
+			this.server = server;
+			dataText = File.ReadAllText(dataFile);
+			data = JsonParser.Parse<Data>(dataText);
+			AddLoginRoutes();
+			AddHomeRoutes();
+		}
+
+		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
+		T Copy<T>(T value)
+		{
+			return JsonParser.Parse<T>(Server.Json(value));
+		}
+
+		public Account Session(string sid)
+		{
+			if (string.IsNullOrEmpty(sid))
+				return null;
+			foreach (Account a in accounts.Values)
+				if (a.sid == sid) return a;
+			return null;
+		}
+
+		public object Answer(Call call)
+		{
+			Func<Call, object> route;
+			if (!routes.TryGetValue(call.path.TrimEnd('/'), out route))
+			{
+				Console.Error.WriteLine("GameServer: no answer for " + call.path);
+				throw new ApiError(9999, "UNKNOWN_API");
+			}
+			return route(call);
+		}
+
+		/// <summary>The Player header: the nickname goes Base64 of its UTF-8, as the client decodes it.</summary>
+		public Player PlayerHeader(Account account)
+		{
+			Player p = Copy(account.player);
+			p.nickname = Convert.ToBase64String(Encoding.UTF8.GetBytes(account.player.nickname ?? ""));
+			p.ownedMonsterCount = account.inventory.monsters.Count;
+			return p;
+		}
+
+		public void WriteFiles(string dir)
+		{
+			Directory.CreateDirectory(dir);
+		}
+
+		static string Sha1(string text)
+		{
+			using (SHA1 sha = SHA1.Create())
+				return BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+		}
+
+		// ---- signing in ----
+
+		void AddLoginRoutes()
+		{
+			routes["/api/req/mn"] = c => mn;
+			routes["/api/req/qqaccount"] = c =>
+			{
+				var token = c.Body<ApiRequestFactory.QQAuthTokenData>();
+				return token != null && !string.IsNullOrEmpty(token.userId) && !string.IsNullOrEmpty(token.sign);
+			};
+			routes["/api/term"] = c => data.terms;
+			routes["/api/term/agree"] = c =>
+			{
+				if (c.account != null) c.account.agreed = true;
+				else termAgreed = true;
+				return true;
+			};
+			routes["/api/user/login"] = Login;
+			routes["/api/user/check/sid"] = c => c.account != null;
+			routes["/api/player/check/nickname"] = c => NicknameFree(c.Arg("nickname"), c.account);
+			routes["/api/player/create"] = CreatePlayer;
+			routes["/api/push/register"] = c => { if (c.account != null) c.account.pushKey = c.body; return true; };
+			routes["/api/push/unregister"] = c => { if (c.account != null) c.account.pushKey = null; return true; };
+			routes["/api/user/logout"] = c => { if (c.account != null) c.account.sid = null; return true; };
+		}
+
+		/// <summary>
+		/// A platform or guest sign-in makes the account the first time; a saved session (AUTO_*)
+		/// signs in the account it belongs to. The checksum must be the one LoginManager makes
+		/// with the MN this server handed out.
+		/// </summary>
+		object Login(Call c)
+		{
+			LoginForm form = c.Body<LoginForm>();
+			if (form.checkSum != Sha1(string.Format("{0}|{1}|{2}{3}", ChecksumPrefix, form.memberNum, form.loginType, mn)))
+				throw new ApiError(2001, "INVALID_LOGIN_CHECK_SUM");
+
+			Account account;
+			accounts.TryGetValue(form.memberNum ?? "", out account);
+			if (form.loginType.StartsWith("AUTO_"))
+			{
+				// The saved session names the account; a member number, when sent, must match it.
+				account = Session(form.otp);
+				if (account == null || !string.IsNullOrEmpty(form.memberNum) && form.memberNum != account.memberNum)
+					throw new ApiError(2007, "NO_SESSION");
+			}
+			else if (account == null)
+			{
+				string num = string.IsNullOrEmpty(form.memberNum) ? "guest" + nextNum++ : form.memberNum;
+				account = new Account { memberNum = num, agreed = termAgreed };
+				termAgreed = false;
+				accounts[num] = account;
+			}
+
+			account.sid = Guid.NewGuid().ToString("N");
+			c.account = account;
+			return new LoginResult
+			{
+				memberNum = account.memberNum,
+				sid = account.sid,
+				status = !account.agreed ? UserStatus.NEED_TERM_AGREEMENT : account.player == null ? UserStatus.NOT_CREATE_PLAYER : UserStatus.NORMAL,
+				serverList = new List<ServerInformation>
+				{
+					new ServerInformation { num = 1, host = server.Host, name = "127.0.0.1", createDtm = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() },
+				},
+			};
+		}
+
+		bool NicknameFree(string nick, Account self)
+		{
+			if (string.IsNullOrWhiteSpace(nick))
+				throw new ApiError(2500, "BAD_NAME");
+			foreach (Account a in accounts.Values)
+				if (a != self && a.player != null && string.Equals(a.player.nickname, nick.Trim(), StringComparison.OrdinalIgnoreCase))
+					return false;
+			return true;
+		}
+
+		/// <summary>The new character: data.json's player, monsters, baits and gems under the chosen name.</summary>
+		object CreatePlayer(Call c)
+		{
+			Account account = c.account;
+			if (account == null)
+				throw new ApiError(2007, "NO_SESSION");
+			string nick = c.Arg("nickname").Trim();
+			if (!NicknameFree(nick, account))
+				throw new ApiError(2502, "DUPLICATE_NAME");
+			string recommender = c.Arg("recommender");
+			if (!string.IsNullOrEmpty(recommender) && NicknameFree(recommender, null))
+				throw new ApiError(2503, "NO_RECOMMENDER");
+
+			Player player = Copy(data.player);
+			player.playerNum = nextNum++;
+			player.nickname = nick;
+			account.player = player;
+			account.inventory = new Inventory
+			{
+				playerNum = player.playerNum,
+				monsters = Copy(data.monsters),
+				baits = Copy(data.baits),
+				playerGems = Copy(data.gems),
+			};
+			account.inventory.gemUsedSlot = account.inventory.playerGems.Count;
+			return true;
+		}
+	}
+}
