@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Zenrilin.Support;
+
+/// <summary>The server stand-in, started once for a test class on a free port of 127.0.0.1.</summary>
+public sealed class ServerFixture : IDisposable
+{
+	public readonly GameServer.Server server;
+
+	public ServerFixture()
+	{
+		var probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		server = new GameServer.Server(port);
+		server.Start();
+	}
+
+	public void Dispose() { server.Stop(); }
+}
+
+/// <summary>
+/// A game started as the host starts it (its scene builders, the server stand-in, a phone signed
+/// in as the test's account), with the game's static session cleared between tests.
+/// </summary>
+public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
+{
+	protected readonly GameServer.Server server;
+
+	protected GameTest(ServerFixture fixture, string account)
+	{
+		server = fixture.server;
+		Constant.CurrentPlayer = null;
+		Constant.naverPlayer = null;
+		Constant.qqAuthData = null;
+		Constant.serverList = null;
+		Constant.selectedServerHost = null;
+		Constant.clientVIPInformation = null;
+		Constant.dailyEvent = null;
+		Zenrilin.Util.SessionUtil.SessionID = null;
+		com.unity3d.player.PhoneActivity.AnswerPaid(false);
+		typeof(InventoryData).GetProperty("Inventory").SetValue(null, null);
+		var history = typeof(SceneManager).GetField("history", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		history.GetType().GetMethod("Clear").Invoke(history, null);
+		typeof(SceneManager).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		Host.Scenes.Setup(server.Host, account, dataDir);
+	}
+
+	protected static void Do(params string[] commands)
+	{
+		foreach (string c in commands) Host.Program.Run(c);
+	}
+
+	/// <summary>Runs frames until the condition holds (at most a minute of game time).</summary>
+	protected static void Until(Func<bool> condition, string what)
+	{
+		if (!PlayerLoop.RunUntil(condition, 1800))
+			Assert.Fail("timed out waiting for " + what + "\n" + Host.Program.Show());
+	}
+
+	/// <summary>The active component of that type, or null.</summary>
+	protected static T Active<T>() where T : Component
+	{
+		foreach (T c in UnityEngine.Object.FindObjectsOfType<T>())
+			if (c.gameObject.activeInHierarchy) return c;
+		return null;
+	}
+
+	protected static string Label(string path)
+	{
+		GameObject go = Host.Program.Find(path);
+		return go == null ? null : go.GetComponent<UILabel>().text;
+	}
+}
