@@ -36,6 +36,13 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 	protected GameTest(ServerFixture fixture, string account)
 	{
 		server = fixture.server;
+		ResetSession();
+		Host.Scenes.Setup(server.Host, account, dataDir);
+	}
+
+	/// <summary>Clears the game's static session: the player, the server choice, the inventory, the panel history.</summary>
+	public static void ResetSession()
+	{
 		Constant.CurrentPlayer = null;
 		Constant.naverPlayer = null;
 		Constant.qqAuthData = null;
@@ -49,7 +56,6 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		var history = typeof(SceneManager).GetField("history", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 		history.GetType().GetMethod("Clear").Invoke(history, null);
 		typeof(SceneManager).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-		Host.Scenes.Setup(server.Host, account, dataDir);
 	}
 
 	protected static void Do(params string[] commands)
