@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using com.unity3d.player;
 using UnityEngine;
+using Zenrilin.Ingame;
 using Zenrilin.Support;
 
 namespace Host
@@ -22,8 +23,27 @@ namespace Host
 			if (dataDir != null)
 				PlayerLoop.dataPath = dataDir;
 			Constant.ApiHost = serverHost;
+			// The image, card, resource and report hosts the code names are answered here too.
+			foreach (string named in new[] { "203.0.113.18", "cards.example", "resources.example", "reports.example" })
+			{
+				PlayerLoop.redirects[named] = serverHost;
+#pragma warning disable SYSLIB0014
+				System.Net.WebRequest.RegisterPrefix("http://" + named + "/", new Redirected());
+#pragma warning restore SYSLIB0014
+			}
 			PhoneActivity.account = account;
 			Register();
+		}
+
+		/// <summary>A WebRequest to a named host goes where PlayerLoop.redirects says.</summary>
+		class Redirected : System.Net.IWebRequestCreate
+		{
+			public System.Net.WebRequest Create(Uri uri)
+			{
+#pragma warning disable SYSLIB0014
+				return System.Net.WebRequest.CreateHttp(PlayerLoop.Redirect(uri.ToString()));
+#pragma warning restore SYSLIB0014
+			}
 		}
 
 		public static void Register()
@@ -31,6 +51,7 @@ namespace Host
 			PlayerLoop.RegisterScene("login", () => Shell());
 			PlayerLoop.RegisterScene("main", () => Main(Shell()));
 			PlayerLoop.RegisterScene("loading", () => Shell());
+			PlayerLoop.RegisterScene("ingame", () => Fight<IngameManager>(Shell(), "ingame"));
 		}
 
 		/// <summary>The home screen's panel, with the rows of labels its buttons index.</summary>
@@ -45,6 +66,106 @@ namespace Host
 			main.monsterDeckInfo.monsters = DeckSlots(main.gameObject, "deckSlot", 3).ToArray();
 		}
 
+		/// <summary>
+		/// A fight's scene: its panel under the SceneManager, the fight's manager (tagged as the code
+		/// looks it up) with its monster and launcher, the 6 x 3 pad grid, the card, skill and
+		/// buff rows it indexes, and the sounds it picks from.
+		/// </summary>
+		static T Fight<T>(GameObject manager, string panelName) where T : CombatPlayManager
+		{
+			GameObject panel = NGUITools.AddChild(manager);
+			panel.name = panelName;
+			panel.AddComponent<IngamePanel>();
+
+			var root = new GameObject(typeof(T).Name) { tag = "IngameManager" };
+			root.AddComponent<AudioSource>();
+			T fight = root.AddComponent<T>();
+			fight.stageStatus = StageStatus.LOADING;
+			new GameObject("MonsterMoveManager") { tag = "monster" }.AddComponent<MonsterMoveManager>();
+			new GameObject("MonsterLauncher").AddComponent<MonsterLauncher>();
+
+			fight.padDisplayPanel = PlayerLoop.MakePlaceholder(root, "padDisplayPanel");
+			fight.padsList = Children<Pad>(fight.padDisplayPanel, "pad", 18);
+			for (int i = 0; i < fight.padsList.Count; i++)
+				fight.padsList[i].transform.localPosition = CombatPlayManager.GetPadPositionByIndex(i);
+
+			fight.playerMonster = new List<MonsterCard>();
+			fight.playerCardTween = new List<TweenPosition>();
+			for (int i = 0; i < 3; i++)
+			{
+				TweenPosition slot = Child<TweenPosition>(root, "playerSlot" + i);
+				slot.enabled = false;
+				fight.playerCardTween.Add(slot);
+				fight.playerMonster.Add(Child<MonsterCard>(slot.gameObject, "card"));
+			}
+			// The cards' entry tween ends by letting the player's HP bar fill.
+			fight.playerCardTween[2].eventReceiver = root;
+			fight.playerCardTween[2].callWhenFinished = "PlayerHpSliding";
+
+			fight.skillButtons = new List<GameObject>();
+			foreach (SkillButtonScript button in Children<SkillButtonScript>(root, "skillButton", 3))
+			{
+				button.target = root;
+				fight.skillButtons.Add(button.gameObject);
+			}
+			fight.pauseSkillIcon = Children<Transform>(root, "pauseSkillIcon", 3).ConvertAll(t => t.gameObject).ToArray();
+			fight.playerBuffIconPanel = BuffIcons(root, "playerBuffIconPanel", "PlayerBuffEnd", "PlayerBuffTic");
+			fight.playerDebuffIconPanel = BuffIcons(root, "playerDebuffIconPanel", "PlayerDeBuffEnd", "PlayerDeBuffTic");
+			fight.enemyBuffIconPanel = BuffIcons(root, "enemyBuffIconPanel", "MonsterBuffEnd", "MonsterBuffTic");
+			fight.enemyDebuffIconPanel = BuffIcons(root, "enemyDebuffIconPanel", "MonsterDeBuffEnd", "MonsterDeBuffTic");
+			fight.specialPadHelpPanel = Child<SpecialPadTutorial>(root, "specialPadHelpPanel");
+			fight.specialPadHelpPanel.amoebaTweenObjects = Children<Transform>(fight.specialPadHelpPanel.gameObject, "amoeba", 3).ConvertAll(t => t.gameObject);
+			fight.specialPadHelpPanel.gameObject.SetActive(false);
+			fight.ComboSound = Clips("Sound/CombatSE/se_combo", 2);
+			fight.HitSound = Clips("Sound/CombatSE/se_hit", 4);
+
+			IngameManager stage = fight as IngameManager;
+			if (stage != null)
+			{
+				FirstCombatHelperPanel help = Child<FirstCombatHelperPanel>(root, "firstCombatHelperPanel");
+				help.Steps = Children<Transform>(help.gameObject, "step", 3).ConvertAll(t => t.gameObject);
+				help.gameObject.SetActive(false);
+				stage.firstCombatHelperPanel = help.gameObject;
+				stage.pauseMonsterCard = Children<MonsterCard>(root, "pauseMonsterCard", 3).ToArray();
+				stage.failMonsterCard = Children<MonsterCard>(root, "failMonsterCard", 3).ToArray();
+				stage.failMonsterFocus = Children<Transform>(root, "failMonsterFocus", 3).ConvertAll(t => t.gameObject);
+				stage.captureMonsterCard = Children<MonsterCard>(root, "captureMonsterCard", 3);
+				stage.targetMark = Children<Transform>(root, "targetMark", 3).ConvertAll(t => t.gameObject);
+				stage.newLabel = Children<Transform>(root, "newLabel", 3).ConvertAll(t => t.gameObject);
+				stage.levelUpInfoText = Children<UILabel>(root, "levelUpInfoText", 4);
+				stage.levelUpInfoNum = Children<UILabel>(root, "levelUpInfoNum", 4);
+				stage.baitSound = Clips("Sound/CombatSE/se_bait", 1);
+				stage.largeCardPop = Clips("Sound/Card/se_large_card", 2);
+			}
+			return fight;
+		}
+
+		/// <summary>A pool of buff icons that report their end and tics to the fight.</summary>
+		static GameObject BuffIcons(GameObject root, string name, string end, string tic)
+		{
+			GameObject panel = PlayerLoop.MakePlaceholder(root, name);
+			panel.GetComponent<BuffIconManager>().buffIcon = new List<GameObject>();
+			foreach (BuffIcon icon in Children<BuffIcon>(panel, "buffIcon", 6))
+			{
+				icon.target = root;
+				icon.endFunctionName = end;
+				icon.ticFunctionName = tic;
+				icon.icon = Child<UISprite>(icon.gameObject, "icon");
+				icon.icon.spriteName = "noneSkill";
+				icon.gameObject.SetActive(false);
+				panel.GetComponent<BuffIconManager>().buffIcon.Add(icon.gameObject);
+			}
+			return panel;
+		}
+
+		static List<AudioClip> Clips(string path, int count)
+		{
+			var clips = new List<AudioClip>();
+			for (int i = 1; i <= count; i++)
+				clips.Add(Resources.Load<AudioClip>(path + "_" + i));
+			return clips;
+		}
+
 		/// <summary>A deck's card slots, numbered from 1.</summary>
 		static List<MonsterItem> DeckSlots(GameObject parent, string name, int count)
 		{
@@ -52,6 +173,17 @@ namespace Host
 			for (int i = 0; i < count; i++)
 				slots[i].slotNumber = i + 1;
 			return slots;
+		}
+
+		/// <summary>What the prefabs hold that the code looks for: the banner's letter template.</summary>
+		static void Prefabs()
+		{
+			Transform letter = ((GameObject)Resources.Load("Popups/BannerText")).transform.FindChild("Letter");
+			if (letter.GetComponentsInChildren<UILabel>(true).Length == 0)
+			{
+				Child<UILabel>(letter.gameObject, "label");
+				letter.gameObject.GetComponent<TweenScale>();
+			}
 		}
 
 		/// <summary>A blank child of the scene carrying that component.</summary>
@@ -71,6 +203,7 @@ namespace Host
 		/// <summary>What every scene holds: the SceneManager with its InventoryData and LoginManager, and the IAPobject.</summary>
 		static GameObject Shell()
 		{
+			Prefabs();
 			var iap = new GameObject("IAPobject");
 			iap.AddComponent<IAPobject>();
 			var manager = new GameObject("SceneManager");

@@ -10,7 +10,7 @@ using Zenrilin.Support;
 /// HP bar fills (INIT_ENEMY), its phases run with the combat ticking pads (PHASE, PHASE_END_WAIT,
 /// PHASE_CHANGE) until MonsterDead or the time out ends it. A defeated enemy shows its card
 /// (DEFEAT_MONSTER) and the next one is launched (NEXT_ENEMY, NEXT_ENEMY_WAIT); after the third
-/// the stage is won. ProcessStageResult ends the stage with the server either way: a win shows
+/// the stage is won. The result keeps one slot of times a turn (SetMaxCombatTime, SetResultNext). ProcessStageResult ends the stage with the server either way: a win shows
 /// the captured cards and the result, a loss waits (FAIL_WAIT) and opens the retry countdown.
 /// </summary>
 public partial class IngameManager : CombatPlayManager
@@ -88,6 +88,7 @@ public partial class IngameManager : CombatPlayManager
 			monsterPoped = true;
 			monsterLive = true;
 			combatTime = combatStat.GetCombatTime();
+			combatResult.SetMaxCombatTime(combatTime);
 			combatTimeInt = Mathf.CeilToInt(combatTime);
 			combatTimeLabel.text = combatTimeInt.ToString();
 			stageStatus = StageStatus.NONE;
@@ -190,6 +191,7 @@ public partial class IngameManager : CombatPlayManager
 	protected override void ProcessNextEnemy()
 	{
 		turn++;
+		combatResult.SetResultNext();
 		roundLabel.text = turn.ToString();
 		Enemy enemy = stageStartResult.enemies[turn - 1];
 		beforePhase = combatStat.GetCurrentPhase();
@@ -316,6 +318,9 @@ public partial class IngameManager : CombatPlayManager
 			yield break;
 		}
 
+		// Each enemy's experience weighs its time bonus in the score.
+		for (int i = 0; i < stageEndResult.gainedXp.Length; i++)
+			combatResult.SetExp(i, stageEndResult.gainedXp[i]);
 		while (!monsterMoveManager.lastMonsterEffectPlayed)
 			yield return null;
 		yield return StartCoroutine("ShowGainMonster");

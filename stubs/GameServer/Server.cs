@@ -3,7 +3,7 @@
 // envelope ApiRequest.Send parses (code, msg, result, modifyData) and, on 200, the Player header.
 // The answers are the client's own model classes (Game.csproj) written as JSON; the state they
 // come from is World's: one in-memory player and inventory, started from data.json. Files for
-// the download jobs are served under /files/ from a folder filled at start.
+// the download jobs are served by name from a folder filled at start.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -127,9 +127,10 @@ namespace GameServer
 		{
 			HttpListenerRequest request = context.Request;
 			string path = request.Url.AbsolutePath;
-			if (path.StartsWith("/files/"))
+			// Anything but the API is a file: the packs, card and banner images the code fetches.
+			if (!path.StartsWith("/api/"))
 			{
-				ServeFile(context.Response, path.Substring("/files/".Length));
+				ServeFile(context.Response, path);
 				return;
 			}
 

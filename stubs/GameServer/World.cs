@@ -22,6 +22,7 @@ namespace GameServer
 		public string pushKey;
 		public int rewardDay;				// days of the daily reward taken
 		public string rewardDate;			// the date it was last taken (yyyy-MM-dd)
+		public bool damageTutorialShown;
 	}
 
 	/// <summary>data.json: a new character and the tables the screens list.</summary>
@@ -38,6 +39,9 @@ namespace GameServer
 		public VIPFree vipFree;
 		public List<VIPRetention> vipRetention;
 		public List<ImagePopupNotice> popupNotices;
+		public List<Theme> themes;
+		public List<Stage> stages;
+		public Dictionary<string, List<Enemy>> enemies;		// by "theme-stage"
 	}
 
 	public partial class World
@@ -52,6 +56,7 @@ namespace GameServer
 		readonly Dictionary<string, Account> accounts = new Dictionary<string, Account>();
 		readonly string mn = Guid.NewGuid().ToString("N").Substring(0, 8);
 		int nextNum = 1;
+		long nextMonsterNum = 1000;
 		bool termAgreed;
 
 		public World(Server server, string dataFile)
@@ -61,6 +66,7 @@ namespace GameServer
 			data = JsonParser.Parse<Data>(dataText);
 			AddLoginRoutes();
 			AddHomeRoutes();
+			AddStageRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

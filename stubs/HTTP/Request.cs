@@ -30,7 +30,7 @@ namespace HTTP
 		public Request(string method, string uri)
 		{
 			this.method = method;
-			this.uri = new Uri(uri);
+			this.uri = new Uri(UnityEngine.PlayerLoop.Redirect(uri));
 		}
 
 		public bool isDone { get { return done; } }

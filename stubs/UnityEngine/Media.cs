@@ -300,7 +300,11 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 
-		public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+		/// <summary>
+		/// Untyped, the blank asset is of the kind the project keeps in that folder: sounds under
+		/// Sound/, prefabs elsewhere.
+		/// </summary>
+		public static Object Load(string path) { return Load(path, path.StartsWith("Sound/") ? typeof(AudioClip) : typeof(GameObject)); }
 
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 

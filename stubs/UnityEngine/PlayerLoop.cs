@@ -130,6 +130,19 @@ namespace UnityEngine
 			while (Time.realtimeSinceStartup < end - 1e-4f) Step();
 		}
 
+		/// <summary>
+		/// Hosts named in the game's code (its image, card and resource servers) and the host:port
+		/// that answers for each here; WWW and the HTTP stand-in ask Redirect before they connect.
+		/// </summary>
+		public static readonly Dictionary<string, string> redirects = new Dictionary<string, string>();
+
+		public static string Redirect(string url)
+		{
+			var uri = new Uri(url);
+			string to;
+			return redirects.TryGetValue(uri.Host, out to) ? "http://" + to + uri.PathAndQuery : url;
+		}
+
 		static readonly List<System.Threading.Tasks.Task> io = new List<System.Threading.Tasks.Task>();
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace UnityEngine
 		{
 			try
 			{
-				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
+				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, PlayerLoop.Redirect(url));
 				if (postData != null) request.Content = new ByteArrayContent(postData);
 				if (headers != null)
 					foreach (KeyValuePair<string, string> h in headers)

@@ -58,6 +58,27 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		typeof(SceneManager).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
+	/// <summary>A new account signed in through the game's panels, at the home screen.</summary>
+	protected static void SignIn(string account, string nickname)
+	{
+		com.unity3d.player.PhoneActivity.account = account;
+		PlayerLoop.LoadScene("login");
+		Until(() => Active<TermsConditionsPanel>() != null, "the terms");
+		Do("tap checkbox1", "tap checkbox2", "call TermsConditionsPanel.OnClickAgree");
+		Until(() => Active<SelectLoginMethodPanel>() != null, "the sign-in choice");
+		Do("call SelectLoginMethodPanel.OnClickNeptune");
+		Until(() => Active<ServerStatusPanel>() != null, "the server list");
+		Do("call ServerStatusBar.OnClickBar", "call ServerStatusPanel.OnClickOK");
+		Until(() => Active<InputNicknamePanel>() != null, "the nickname panel");
+		Do("type Panel7_InputCharacter/nickname " + nickname, "call InputNicknamePanel.onChangeNickName");
+		PlayerLoop.RunFrames(5);
+		Do("call InputNicknamePanel.OnClickOK");
+		Until(() => Active<RewardContinue>() != null, "the daily reward");
+		PlayerLoop.RunSeconds(3);
+		Do("call RewardContinue.OnClickReward");
+		Until(() => Active<MainPanel>() != null, "the home screen");
+	}
+
 	protected static void Do(params string[] commands)
 	{
 		foreach (string c in commands) Host.Program.Run(c);

@@ -23,14 +23,7 @@ public class SignInTests : GameTest
 	[Fact]
 	public void NewAccountReachesTheHomeScreenWithItsNickname()
 	{
-		ToNicknamePanel("alice");
-		Do("type Panel7_InputCharacter/nickname Alice", "call InputNicknamePanel.onChangeNickName");
-		PlayerLoop.RunFrames(5);
-		Do("call InputNicknamePanel.OnClickOK");
-		Until(() => Active<RewardContinue>() != null, "the daily reward");
-		PlayerLoop.RunSeconds(3);
-		Do("call RewardContinue.OnClickReward");
-		Until(() => Active<MainPanel>() != null, "the home screen");
+		SignIn("alice", "Alice");
 
 		Assert.Equal("Alice", Label("UIPanel/id"));
 		Assert.Equal("main", Application.loadedLevelName);

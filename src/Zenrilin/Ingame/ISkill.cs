@@ -33,6 +33,11 @@ namespace Zenrilin.Ingame
 
 		public virtual void Init(CombatPlayManager gameManager, CombatSkill skill, int buttonSlot)
 		{
+			Take(gameManager, skill, buttonSlot);
+		}
+
+		void Take(CombatPlayManager gameManager, CombatSkill skill, int buttonSlot)
+		{
 			this.gameManager = gameManager;
 			combatSkill = skill;
 			slotNum = buttonSlot;
@@ -43,7 +48,7 @@ namespace Zenrilin.Ingame
 		/// <summary>The common part of a skill's Init: its icon on the pause panel and its sound.</summary>
 		protected void InitSkill(CombatPlayManager manager, CombatSkill skill, int buttonSlot, string icon, int sortOrder)
 		{
-			Init(manager, skill, buttonSlot);
+			Take(manager, skill, buttonSlot);
 			iconSpriteName = icon;
 			skillSortOrder = sortOrder;
 			skillSound = Resources.Load<AudioClip>("Sound/CombatSE/SkillSE/se_" + icon);

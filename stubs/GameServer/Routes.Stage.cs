@@ -1,0 +1,188 @@
+// Stand-in for the game's server: a stage played. The enemies of a stage come from data.json; the
+// end takes the turns the client says it won, gives their experience from data.json and puts the
+// defeated monsters in the inventory; the score the client reports is kept as the best record.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using System.Text;
+using Zenrilin.Model;
+using Zenrilin.Support;
+
+namespace GameServer
+{
+	public partial class World
+	{
+		long nextPlayNum = 1;
+		readonly Dictionary<long, Play> plays = new Dictionary<long, Play>();
+		readonly Dictionary<string, BestCombatRecord> bestRecords = new Dictionary<string, BestCombatRecord>();
+
+		class Play
+		{
+			public Account account;
+			public string stage;
+			public List<Enemy> enemies;
+			public int score;
+		}
+
+		/// <summary>The best score reported for a stage (0: none yet).</summary>
+		public int BestScore(int theme, int stage)
+		{
+			lock (this)
+			{
+				BestCombatRecord best;
+				return bestRecords.TryGetValue(StageKey(theme, stage), out best) ? best.bestScore : 0;
+			}
+		}
+
+		void AddStageRoutes()
+		{
+			routes["/api/field/stage/play/begin"] = c => BeginStage(c, c.Body<StageStartParameter>());
+			routes["/api/field/stage/play/end"] = c => EndStage(c, c.Body<StageEndParameter>());
+			routes["/api/field/stage/play/calculate"] = c => Calculate(c.Body<CombatCalculateForm>());
+			routes["/api/field/stage/play/retry"] = c => Retry(c);
+			routes["/api/advice/display"] = c => { c.Player.damageTutorialShown = true; return true; };
+		}
+
+		static string StageKey(int theme, int stage) { return theme + "-" + stage; }
+
+		Stage FindStage(int theme, int stage)
+		{
+			Stage found = data.stages.Find(s => s.themeNum == theme && s.stageNum == stage);
+			if (found == null)
+				throw new ApiError(3500, "NO_STAGE");
+			return found;
+		}
+
+		/// <summary>The play fee and a chosen bait are taken; the stage's three enemies are handed out.</summary>
+		object BeginStage(Call c, StageStartParameter param)
+		{
+			Account account = c.Player;
+			Stage stage = FindStage(param.themeNum, param.stageNum);
+			if (account.player.tune < stage.playFee)
+				throw new ApiError(3001, "NOT_ENOUGH_TUNE");
+			AddMoney(account.player, MoneyType.TUNE, -stage.playFee);
+			if (param.baitNum > 0)
+				TakeBait(c, param.baitNum, 1);
+			account.player.recentThemeNum = param.themeNum;
+			account.player.recentStageNum = param.stageNum;
+			account.player.lastUseCombatDeckNum = param.combatDeckNum;
+
+			var play = new Play { account = account, stage = StageKey(param.themeNum, param.stageNum), enemies = Copy(data.enemies[StageKey(param.themeNum, param.stageNum)]) };
+			long num = nextPlayNum++;
+			plays[num] = play;
+			return new StageStartResult
+			{
+				stagePlayNum = num,
+				enemies = play.enemies,
+				newFlags = new bool[play.enemies.Count],
+				showDamageTutorial = account.damageTutorialShown,
+			};
+		}
+
+		/// <summary>
+		/// The turns won (checked against the client's checksum of them) give their enemies'
+		/// experience, and each defeated enemy joins the inventory as a new monster.
+		/// </summary>
+		object EndStage(Call c, StageEndParameter param)
+		{
+			Account account = c.Player;
+			Play play;
+			if (!plays.TryGetValue(param.stagePlayNum, out play) || play.account != account)
+				throw new ApiError(3002, "NO_PLAY");
+			string text = Constant.CHECKSUM + param.stagePlayNum;
+			foreach (bool won in param.turnResults)
+				text += won.ToString().ToLower();
+			if (param.checkSum != Sha1(text))
+				throw new ApiError(3003, "INVALID_CHECKSUM");
+
+			var result = new StageEndResult
+			{
+				gainedXp = new int[play.enemies.Count],
+				bonusXp = new int[play.enemies.Count],
+				newFlags = new bool[play.enemies.Count],
+				monsters = new List<Monster>(),
+				cleared = Array.TrueForAll(param.turnResults, won => won),
+			};
+			for (int i = 0; i < play.enemies.Count && i < param.turnResults.Length; i++)
+			{
+				if (!param.turnResults[i])
+					continue;
+				Enemy enemy = play.enemies[i];
+				result.gainedXp[i] = enemy.xp;
+				account.player.levelXp += enemy.xp;
+				Monster caught = Caught(account, enemy);
+				result.monsters.Add(caught);
+				c.Modify.insertMonsters = c.Modify.insertMonsters ?? new List<Monster>();
+				c.Modify.insertMonsters.Add(caught);
+			}
+			BestCombatRecord best;
+			bestRecords.TryGetValue(play.stage, out best);
+			result.bestCombatRecord = best;
+			return result;
+		}
+
+		/// <summary>A defeated enemy as the player's new monster.</summary>
+		Monster Caught(Account account, Enemy enemy)
+		{
+			var monster = new Monster
+			{
+				playerMonsterNum = nextMonsterNum++,
+				monsterNum = enemy.monsterNum,
+				monsterName = enemy.monsterName,
+				monsterStory = enemy.monsterStory,
+				monsterRarity = enemy.monsterRarity.ToString(),
+				monsterType = enemy.monsterType,
+				monsterGrade = enemy.monsterGrade,
+				level = enemy.level,
+				deckCost = enemy.deckCost,
+				newCollected = true,
+				monsterStat = new MonsterStat { hp = enemy.hp, attackPower = enemy.attackPower, criticalAttackRate = enemy.criticalAttackRate, criticalAttackFactor = enemy.criticalAttackFactor },
+				monsterDecks = new List<MonsterDeck>(),
+			};
+			account.inventory.monsters.Add(monster);
+			return monster;
+		}
+
+		/// <summary>The reported score becomes the stage's best when it beats it.</summary>
+		object Calculate(CombatCalculateForm form)
+		{
+			Play play;
+			if (!plays.TryGetValue(form.stagePlayNum, out play))
+				return false;
+			play.score = form.score;
+			BestCombatRecord best;
+			if (!bestRecords.TryGetValue(play.stage, out best) || best.bestScore < form.score)
+				bestRecords[play.stage] = new BestCombatRecord { stageNum = (short)form.stageNum, playerNum = play.account.player.playerNum, nickname = play.account.player.nickname, bestScore = form.score };
+			return true;
+		}
+
+		/// <summary>A retry costs 10 NEP unless a VIP free retry is named.</summary>
+		object Retry(Call c)
+		{
+			Account account = c.Player;
+			if (c.Int("vip") == 0)
+			{
+				if (account.player.nep < 10)
+					throw new ApiError(3001, "NOT_ENOUGH_NEP");
+				AddMoney(account.player, MoneyType.NEP, -10);
+			}
+			return true;
+		}
+
+		/// <summary>Takes baits of that number from the inventory, telling the client what changed.</summary>
+		void TakeBait(Call c, int baitNum, int amount)
+		{
+			Bait bait = c.Player.inventory.baits.Find(b => b.baitNum == baitNum);
+			if (bait == null || bait.amount < amount)
+				throw new ApiError(3004, "NOT_ENOUGH_BAIT");
+			bait.amount -= amount;
+			if (bait.amount == 0)
+			{
+				c.Player.inventory.baits.Remove(bait);
+				c.Modify.deleteBaitNums = new List<int> { baitNum };
+			}
+			else
+				c.Modify.modifyBaits = new List<Bait> { bait };
+		}
+	}
+}
