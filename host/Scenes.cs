@@ -106,6 +106,7 @@ namespace Host
 			foreach (SkillButtonScript button in Children<SkillButtonScript>(root, "skillButton", 3))
 			{
 				button.target = root;
+				button.functionName = "Skill" + (fight.skillButtons.Count + 1) + "ButtonClick";
 				fight.skillButtons.Add(button.gameObject);
 			}
 			fight.pauseSkillIcon = Children<Transform>(root, "pauseSkillIcon", 3).ConvertAll(t => t.gameObject).ToArray();

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
 using System.Reflection;
+using Zenrilin.Model;
 using UnityEngine;
 using Xunit;
 using Zenrilin.Support;
@@ -77,6 +79,35 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		PlayerLoop.RunSeconds(3);
 		Do("call RewardContinue.OnClickReward");
 		Until(() => Active<MainPanel>() != null, "the home screen");
+	}
+
+	/// <summary>A new account's first stage, started through the loading scene, at its first fight.</summary>
+	protected IngameManager StartStage(string account)
+	{
+		SignIn(account, account);
+		var param = new StageStartParam { stage = server.world.data.stages[0], deckType = DeckType.COMBAT1 };
+		SceneManager.Instance.GoToScene("loading", param);
+		Until(() => Active<IngameManager>() != null && Active<IngameManager>().stageStatus == StageStatus.PHASE, "the first fight");
+		return Active<IngameManager>();
+	}
+
+	/// <summary>The help shown at the first hit the player takes, read through to its end.</summary>
+	protected static void CloseHelp(IngameManager fight)
+	{
+		if (!fight.firstCombatHelperPanel.activeSelf)
+			return;
+		PlayerLoop.RunSeconds(2.1f);
+		Do("call FirstCombatHelperPanel.Step1Click", "call FirstCombatHelperPanel.Step2Click", "call FirstCombatHelperPanel.Step3Click");
+	}
+
+	/// <summary>Taps the pads that can be broken, one a frame, as a player's finger would.</summary>
+	protected static void TapPads(IngameManager fight)
+	{
+		CloseHelp(fight);
+		Pad pad = fight.padsList.FirstOrDefault(p => p.IsLive() && p.status == PadStatus.POSSIBLE_TOUCH_DELAY && p.phaseType == Phase.OFFENCE);
+		if (pad != null)
+			Input.Tap(pad.screenPos.x, pad.screenPos.y);
+		PlayerLoop.Step();
 	}
 
 	protected static void Do(params string[] commands)
