@@ -64,6 +64,12 @@ namespace Host
 			main.buttonGroup.raid.titleLabels = Children<UILabel>(main.buttonGroup.raid.gameObject, "title", 4);
 			main.monsterDeckInfo = new MainPanel.MonsterDeckInfo();
 			main.monsterDeckInfo.monsters = DeckSlots(main.gameObject, "deckSlot", 3).ToArray();
+			Child<SocialFeed>(manager, "SocialFeed");
+			// One background a tier; the manager keeps the player's.
+			BackgroundManager background = Child<BackgroundManager>(manager, "Background");
+			background.backgrounds = new BackgroundManager.Background[4];
+			for (int tier = 0; tier < 4; tier++)
+				background.backgrounds[tier] = new BackgroundManager.Background { tier = tier, bg = PlayerLoop.MakePlaceholder(background.gameObject, "tier" + tier) };
 		}
 
 		/// <summary>

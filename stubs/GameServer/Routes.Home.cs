@@ -10,6 +10,17 @@ namespace GameServer
 	{
 		static string Today { get { return DateTime.Now.ToString("yyyy-MM-dd"); } }
 
+		/// <summary>The feed: every monster a player caught, newest last.</summary>
+		readonly List<Feeds> feeds = new List<Feeds>();
+		readonly Dictionary<int, Monster> feedMonsters = new Dictionary<int, Monster>();
+
+		void AddFeed(Account account, Monster monster, int theme, int stage)
+		{
+			var feed = new Feeds { feedListNum = feeds.Count + 1, playerNum = account.player.playerNum, monsterNum = monster.monsterNum, themeNum = theme, stageNum = stage, feedType = "CAPTURE" };
+			feeds.Add(feed);
+			feedMonsters[feed.feedListNum] = monster;
+		}
+
 		void AddHomeRoutes()
 		{
 			routes["/api/inventory"] = c => c.Player.inventory;
@@ -20,11 +31,67 @@ namespace GameServer
 			routes["/api/player/vipdaily"] = c => data.vipDaily;
 			routes["/api/player/vipfree"] = c => data.vipFree;
 			routes["/api/player/vipretention"] = c => data.vipRetention;
+			routes["/api/home/combat/power"] = c => Powers(c.Player);
+			routes["/api/feed/list"] = c => feeds;
+			routes["/api/feed/monster"] = c =>
+			{
+				Feeds feed = feeds.Find(f => f.feedListNum == c.Int("feedNum"));
+				return feed == null ? null : feedMonsters[feed.feedListNum];
+			};
 		}
 
 		Home Home(Account account)
 		{
-			return new Home { playerDailyReward = DailyReward(account), raidStatus = RaidStatus.END };
+			var home = new Home
+			{
+				playerDailyReward = DailyReward(account),
+				raidStatus = RaidStatus.END,
+				combatPowerList = Powers(account),
+				essenceDungeonPlayMaxCount = 3,
+				remainDailyMissionCount = 5,
+				playableTheme = data.themes.Find(t => t.themeNum == Math.Max(1, account.player.recentThemeNum)),
+				stageNum = (short)Math.Max(1, account.player.recentStageNum),
+			};
+			// The first sign-in of a day also brings two lucky bags, taken at once.
+			if (account.luckyDate != Today)
+			{
+				account.luckyDate = Today;
+				home.luckyChances = new List<GatcharResult>
+				{
+					new GatcharResult { resultMoneyType = MoneyType.TUNE.ToString(), resultMoneyAmount = 50 },
+					new GatcharResult { resultMoneyType = MoneyType.GATCHAR_POINT.ToString(), resultMoneyAmount = 20 },
+				};
+				foreach (GatcharResult bag in home.luckyChances)
+					AddMoney(account.player, (MoneyType)Enum.Parse(typeof(MoneyType), bag.resultMoneyType), bag.resultMoneyAmount);
+			}
+			return home;
+		}
+
+		/// <summary>A player's combat power: the base stats with the combat deck's monsters' hp and attack.</summary>
+		static long Power(Account account)
+		{
+			long power = account.player.baseHp + account.player.baseAttackPower;
+			foreach (Monster m in account.inventory.monsters)
+				if (m.isCombatMonster && m.monsterStat != null)
+					power += m.monsterStat.hp + m.monsterStat.attackPower;
+			return power;
+		}
+
+		/// <summary>The players ranked by combat power, with this account's place.</summary>
+		PlayerScoreContainer Powers(Account account)
+		{
+			var scores = new List<PlayerScore>();
+			foreach (Account a in accounts.Values)
+				if (a.player != null)
+					scores.Add(new PlayerScore { playerNum = a.player.playerNum, nickname = a.player.nickname, power = Power(a) });
+			scores.Sort((x, y) => y.power.CompareTo(x.power));
+			for (int i = 0; i < scores.Count; i++)
+			{
+				scores[i].rank = i + 1;
+				scores[i].percent = 100.0 * (i + 1) / scores.Count;
+			}
+			PlayerScore mine = scores.Find(p => p.playerNum == account.player.playerNum);
+			return new PlayerScoreContainer { combatPowers = scores, myCombatPower = mine.power, rank = (int)mine.rank, percent = mine.percent };
 		}
 
 		/// <summary>

@@ -111,6 +111,7 @@ namespace GameServer
 				result.gainedXp[i] = enemy.xp;
 				account.player.levelXp += enemy.xp;
 				Monster caught = Caught(account, enemy);
+				AddFeed(account, caught, param.themeNum, param.stageNum);
 				result.monsters.Add(caught);
 				c.Modify.insertMonsters = c.Modify.insertMonsters ?? new List<Monster>();
 				c.Modify.insertMonsters.Add(caught);

@@ -23,6 +23,7 @@ namespace GameServer
 		public int rewardDay;				// days of the daily reward taken
 		public string rewardDate;			// the date it was last taken (yyyy-MM-dd)
 		public bool damageTutorialShown;
+		public string luckyDate;			// the date the lucky bags were last handed out
 	}
 
 	/// <summary>data.json: a new character and the tables the screens list.</summary>
@@ -73,6 +74,16 @@ namespace GameServer
 		T Copy<T>(T value)
 		{
 			return JsonParser.Parse<T>(Server.Json(value));
+		}
+
+		/// <summary>The player held for a member (the phone's account name), or null.</summary>
+		public Player PlayerOf(string memberNum)
+		{
+			lock (this)
+			{
+				Account a;
+				return accounts.TryGetValue(memberNum, out a) ? a.player : null;
+			}
 		}
 
 		public Account Session(string sid)

@@ -79,6 +79,7 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		PlayerLoop.RunSeconds(3);
 		Do("call RewardContinue.OnClickReward");
 		Until(() => Active<MainPanel>() != null, "the home screen");
+		PlayerLoop.RunFrames(2);
 	}
 
 	/// <summary>A new account's first stage, started through the loading scene, at its first fight.</summary>
