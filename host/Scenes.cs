@@ -35,17 +35,6 @@ namespace Host
 			Register();
 		}
 
-		/// <summary>A WebRequest to a named host goes where PlayerLoop.redirects says.</summary>
-		class Redirected : System.Net.IWebRequestCreate
-		{
-			public System.Net.WebRequest Create(Uri uri)
-			{
-#pragma warning disable SYSLIB0014
-				return System.Net.WebRequest.CreateHttp(PlayerLoop.Redirect(uri.ToString()));
-#pragma warning restore SYSLIB0014
-			}
-		}
-
 		public static void Register()
 		{
 			PlayerLoop.RegisterScene("login", () => Shell());
@@ -64,6 +53,7 @@ namespace Host
 			main.buttonGroup.raid.titleLabels = Children<UILabel>(main.buttonGroup.raid.gameObject, "title", 4);
 			main.monsterDeckInfo = new MainPanel.MonsterDeckInfo();
 			main.monsterDeckInfo.monsters = DeckSlots(main.gameObject, "deckSlot", 3).ToArray();
+			DeckPanel(manager, "deck");
 			Child<SocialFeed>(manager, "SocialFeed");
 			// One background a tier; the manager keeps the player's.
 			BackgroundManager background = Child<BackgroundManager>(manager, "Background");
@@ -133,6 +123,7 @@ namespace Host
 				help.Steps = Children<Transform>(help.gameObject, "step", 3).ConvertAll(t => t.gameObject);
 				help.gameObject.SetActive(false);
 				stage.firstCombatHelperPanel = help.gameObject;
+				stage.stageReadyDeckSelectPanel = DeckPanel(root, "stageReadyDeckSelectPanel");
 				stage.pauseMonsterCard = Children<MonsterCard>(root, "pauseMonsterCard", 3).ToArray();
 				stage.failMonsterCard = Children<MonsterCard>(root, "failMonsterCard", 3).ToArray();
 				stage.failMonsterFocus = Children<Transform>(root, "failMonsterFocus", 3).ConvertAll(t => t.gameObject);
@@ -171,6 +162,19 @@ namespace Host
 			for (int i = 1; i <= count; i++)
 				clips.Add(Resources.Load<AudioClip>(path + "_" + i));
 			return clips;
+		}
+
+		/// <summary>The deck screen before a fight: its deck's card slots and its four elixirs.</summary>
+		static CombatDeckSelectPanel DeckPanel(GameObject parent, string name)
+		{
+			CombatDeckSelectPanel deck = Child<CombatDeckSelectPanel>(parent, name);
+			deck.gameObject.SetActive(false);
+			deck.DeckList = new CombatDeckSelectPanel.DeckListPanel();
+			deck.DeckList.Monsters = DeckSlots(deck.gameObject, "deckSlot", 3).ToArray();
+			deck.elixirs = new CombatDeckSelectPanel.Elixir[4];
+			for (int i = 0; i < 4; i++)
+				deck.elixirs[i] = new CombatDeckSelectPanel.Elixir();
+			return deck;
 		}
 
 		/// <summary>A deck's card slots, numbered from 1.</summary>

@@ -52,6 +52,8 @@ public class SceneManager : MonoBehaviour
 		{ "RewardPanel", new Screen(typeof(RewardPanel), Main) },
 		{ "UIPanel", new Screen(typeof(MainPanel), Main) },
 		{ "MainManager", new Screen(typeof(MainManager), Main) },
+		{ "theme", new Screen(typeof(ThemeListPanel), Main) },
+		{ "stage", new Screen(typeof(StageListPanel), Main) },
 		{ "deck", new Screen(typeof(CombatDeckSelectPanel), Main) },
 		{ "CombatDeckSelectPanel", new Screen(typeof(CombatDeckSelectPanel), Main) },
 		{ "gacha", new Screen(typeof(GachaPanel), Main) },

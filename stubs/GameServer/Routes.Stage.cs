@@ -36,6 +36,18 @@ namespace GameServer
 
 		void AddStageRoutes()
 		{
+			routes["/api/field/theme/list"] = c => data.themes;
+			routes["/api/field/stage/list"] = c => new StageListContainer
+			{
+				stages = Stages(c.Player, c.Int("themeNum")),
+				theme = data.themes.Find(t => t.themeNum == c.Int("themeNum")),
+				possibleCombat = true,
+			};
+			routes["/api/field/stage"] = c =>
+			{
+				Stage stage = Stages(c.Player, c.Int("themeNum")).Find(s => s.stageNum == c.Int("stageNum"));
+				return new StageContainer { stage = stage, possibleCombat = stage != null };
+			};
 			routes["/api/field/stage/play/begin"] = c => BeginStage(c, c.Body<StageStartParameter>());
 			routes["/api/field/stage/play/end"] = c => EndStage(c, c.Body<StageEndParameter>());
 			routes["/api/field/stage/play/calculate"] = c => Calculate(c.Body<CombatCalculateForm>());
@@ -44,6 +56,19 @@ namespace GameServer
 		}
 
 		static string StageKey(int theme, int stage) { return theme + "-" + stage; }
+
+		/// <summary>A theme's stages as this player sees them: a stage opens once the one before it is cleared.</summary>
+		List<Stage> Stages(Account account, int theme)
+		{
+			List<Stage> stages = Copy(data.stages.FindAll(s => s.themeNum == theme));
+			foreach (Stage s in stages)
+			{
+				s.cleared = account.cleared.Contains(StageKey(theme, s.stageNum));
+				s.completePrecedeStage = s.stageNum == 1 || account.cleared.Contains(StageKey(theme, s.stageNum - 1));
+				s.stageBestScore = BestScore(theme, s.stageNum);
+			}
+			return stages;
+		}
 
 		Stage FindStage(int theme, int stage)
 		{
@@ -103,13 +128,15 @@ namespace GameServer
 				monsters = new List<Monster>(),
 				cleared = Array.TrueForAll(param.turnResults, won => won),
 			};
+			if (result.cleared)
+				account.cleared.Add(play.stage);
 			for (int i = 0; i < play.enemies.Count && i < param.turnResults.Length; i++)
 			{
 				if (!param.turnResults[i])
 					continue;
 				Enemy enemy = play.enemies[i];
 				result.gainedXp[i] = enemy.xp;
-				account.player.levelXp += enemy.xp;
+				result.levelup |= AddXp(account.player, enemy.xp);
 				Monster caught = Caught(account, enemy);
 				AddFeed(account, caught, param.themeNum, param.stageNum);
 				result.monsters.Add(caught);
@@ -120,6 +147,26 @@ namespace GameServer
 			bestRecords.TryGetValue(play.stage, out best);
 			result.bestCombatRecord = best;
 			return result;
+		}
+
+		/// <summary>
+		/// Experience taken into the player's level: each level needs 100 more than the one before
+		/// (level 10 to 11 needs 1,000); true when a level was reached.
+		/// </summary>
+		static bool AddXp(Player p, int xp)
+		{
+			bool up = false;
+			p.levelXp += xp;
+			p.levelupRemainXp -= xp;
+			while (p.levelupRemainXp <= 0)
+			{
+				p.level++;
+				p.levelXp = -p.levelupRemainXp;
+				p.levelupRemainXp = p.level * 100 - p.levelXp;
+				up = true;
+			}
+			p.levelupProgressRate = 100 * p.levelXp / (p.levelXp + p.levelupRemainXp);
+			return up;
 		}
 
 		/// <summary>A defeated enemy as the player's new monster.</summary>

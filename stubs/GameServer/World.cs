@@ -24,6 +24,7 @@ namespace GameServer
 		public string rewardDate;			// the date it was last taken (yyyy-MM-dd)
 		public bool damageTutorialShown;
 		public string luckyDate;			// the date the lucky bags were last handed out
+		public HashSet<string> cleared = new HashSet<string>();	// stages won, by "theme-stage"
 	}
 
 	/// <summary>data.json: a new character and the tables the screens list.</summary>
@@ -115,9 +116,22 @@ namespace GameServer
 			return p;
 		}
 
+		/// <summary>A blank 1 x 1 PNG: the art the download jobs fetch is not the stand-in's to have.</summary>
+		static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+		/// <summary>The files the download jobs fetch: a card image (normal and awakened) for each monster.</summary>
 		public void WriteFiles(string dir)
 		{
 			Directory.CreateDirectory(dir);
+			var nums = new HashSet<int>();
+			foreach (Monster m in data.monsters) nums.Add(m.monsterNum);
+			foreach (List<Enemy> stage in data.enemies.Values)
+				foreach (Enemy e in stage) nums.Add(e.monsterNum);
+			foreach (int num in nums)
+			{
+				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "A.png"), BlankPng);
+				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "B.png"), BlankPng);
+			}
 		}
 
 		static string Sha1(string text)

@@ -416,8 +416,12 @@ namespace UnityEngine
 					object current = f.GetValue(c);
 					if (current != null)
 					{
-						// A [Serializable] value the scene set already still gets its empty parts.
+						// A [Serializable] value the scene set already (or each one of a row of
+						// them) still gets its empty parts.
 						if (SerializableClass(f.FieldType)) FillFields(current, go, d, 1);
+						else if (current is IList row)
+							foreach (object element in row)
+								if (element != null && SerializableClass(element.GetType())) FillFields(element, go, d, 1);
 						continue;
 					}
 					object value = Blank(f.FieldType, f.Name, go, d, 0);

@@ -82,12 +82,18 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		PlayerLoop.RunFrames(2);
 	}
 
-	/// <summary>A new account's first stage, started through the loading scene, at its first fight.</summary>
+	/// <summary>A new account's first stage, picked on the theme and stage lists and started from the deck screen, at its first fight.</summary>
 	protected IngameManager StartStage(string account)
 	{
 		SignIn(account, account);
-		var param = new StageStartParam { stage = server.world.data.stages[0], deckType = DeckType.COMBAT1 };
-		SceneManager.Instance.GoToScene("loading", param);
+		Do("call MainPanel.MoveTheme");
+		Until(() => Host.Program.Find("theme1") != null, "the theme list");
+		Do("tap theme1");
+		Until(() => Host.Program.Find("stage1") != null, "the stage list");
+		Do("tap stage1");
+		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
+		PlayerLoop.RunFrames(2);
+		Do("call CombatDeckSelectPanel.OnClickGo");
 		Until(() => Active<IngameManager>() != null && Active<IngameManager>().stageStatus == StageStatus.PHASE, "the first fight");
 		return Active<IngameManager>();
 	}

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Zenrilin.Model;
 
-/// <summary>A stage through IngameManager's own steps, started as the stage screens start it.</summary>
+/// <summary>A stage from the stage list to its result, through IngameManager's own steps.</summary>
 public class StageTests : GameTest
 {
 	public StageTests(ServerFixture fixture) : base(fixture, "stager") { }
@@ -16,6 +16,9 @@ public class StageTests : GameTest
 			TapPads(fight);
 
 		Assert.Equal(StageStatus.FINISH, fight.stageStatus);
+		PlayerLoop.RunSeconds(3);
+		Assert.Equal("30", Label("expLabel"));
+		Assert.Equal(30, server.world.PlayerOf("winner").levelXp - 20);
 		Assert.True(fight.combatResult.GetScoreSum() > 0);
 		Assert.Equal(fight.combatResult.GetScoreSum(), server.world.BestScore(1, 1));
 		Assert.Equal(7, SceneManager.Instance.Inventory.monsters.Count);
