@@ -19,9 +19,21 @@ namespace Host
 		public static int Main(string[] args)
 		{
 			string server = null, account = null, data = null, commands = null;
+			bool tutorial = false;
 			int port = GameServer.Server.DefaultPort;
-			for (int i = 0; i + 1 < args.Length; i += 2)
+			for (int i = 0; i < args.Length; i += 2)
 			{
+				if (args[i] == "--tutorial")
+				{
+					tutorial = true;
+					i--;
+					continue;
+				}
+				if (i + 1 == args.Length)
+				{
+					Console.WriteLine("option " + args[i] + " needs a value");
+					return 2;
+				}
 				switch (args[i])
 				{
 					case "--server": server = args[i + 1]; break;
@@ -37,6 +49,9 @@ namespace Host
 			if (server == null)
 			{
 				stand = new GameServer.Server(port);
+				// New characters begin the first-run tutorial (the data file's start skips it).
+				if (tutorial)
+					stand.world.data.player.tutorialStatus = Zenrilin.Model.TutorialStatus.NONE;
 				stand.Start();
 				server = stand.Host;
 			}

@@ -41,6 +41,14 @@ namespace Host
 			PlayerLoop.RegisterScene("main", () => Main(Shell()));
 			PlayerLoop.RegisterScene("loading", () => Shell());
 			PlayerLoop.RegisterScene("ingame", () => Fight<IngameManager>(Shell(), "ingame"));
+			PlayerLoop.RegisterScene("cutScene0", () =>
+			{
+				// The cut scene's animation ends (after 18 s) by calling CutSceneEnd.
+				Tutorial_CutScene01 cut = NGUITools.AddChild(Shell()).AddComponent<Tutorial_CutScene01>();
+				cut.gameObject.name = "cutScene0";
+				PlayerLoop.Schedule(18f, () => { if (cut) cut.CutSceneEnd(); });
+			});
+			PlayerLoop.RegisterScene("cutScene1", () => NGUITools.AddChild(Shell()).AddComponent<CutSceneManager>().gameObject.name = "cutScene1");
 		}
 
 		/// <summary>The home screen's panel, with the rows of labels its buttons index.</summary>
@@ -83,7 +91,10 @@ namespace Host
 			fight.padDisplayPanel = PlayerLoop.MakePlaceholder(root, "padDisplayPanel");
 			fight.padsList = Children<Pad>(fight.padDisplayPanel, "pad", 18);
 			for (int i = 0; i < fight.padsList.Count; i++)
+			{
+				fight.padsList[i].mIndex = i;
 				fight.padsList[i].transform.localPosition = CombatPlayManager.GetPadPositionByIndex(i);
+			}
 
 			fight.playerMonster = new List<MonsterCard>();
 			fight.playerCardTween = new List<TweenPosition>();
@@ -186,15 +197,56 @@ namespace Host
 			return slots;
 		}
 
-		/// <summary>What the prefabs hold that the code looks for: the banner's letter template.</summary>
+		/// <summary>
+		/// What the prefabs hold that the code looks for: the banner's letter template, the
+		/// tutorials' scripts, and the tutorial battle's steps, talk boxes, pads (on the grid's
+		/// places) and cards.
+		/// </summary>
 		static void Prefabs()
 		{
+			Resources.Load<GameObject>("Tutorial/Tutorial_01_Main").GetComponent<Tutorial_01_Main>();
+			Resources.Load<GameObject>("Tutorial/Tutorial_04_Theme").GetComponent<Tutorial_04_Theme>();
+			GameObject tutorial = (GameObject)Resources.Load("Ingame/Prefab/IngameTutorial");
+			CombatTutorial battle = tutorial.GetComponent<CombatTutorial>();
+			if (battle.steps.Count == 0)
+			{
+				battle.steps = Children<Transform>(tutorial, "step", 7).ConvertAll(t => t.gameObject);
+				battle.talkLabel = Children<UILabel>(tutorial, "talk", 25);
+				battle.step2Pads = TutorialPads(tutorial, "step2Pad", 4);
+				battle.step4Pads = TutorialPads(tutorial, "step4Pad", 6);
+				battle.step5Pads = TutorialPads(tutorial, "step5Pad", 6);
+				battle.step6Pads = TutorialPads(tutorial, "step6Pad", 18);
+				battle.step2Fingers = Children<Transform>(tutorial, "step2Finger", 4).ConvertAll(t => t.gameObject);
+				battle.step3Highlights = Children<Transform>(tutorial, "step3Highlight", 4).ConvertAll(t => t.gameObject);
+				battle.step5_6Fingers = Children<Transform>(tutorial, "step5Finger", 7).ConvertAll(t => t.gameObject);
+				battle.largeCardMonsters = Children<MonsterCard>(tutorial, "largeCard", 3);
+				battle.largeCards = battle.largeCardMonsters.ConvertAll(c => c.gameObject);
+				battle.largeCards.ForEach(c => c.SetActive(false));
+				// The cards' pop ends by handing the turn back to the tutorial.
+				TweenScale pop = battle.largeCards[2].GetComponent<TweenScale>();
+				pop.eventReceiver = tutorial;
+				pop.callWhenFinished = "CardPopEnd";
+			}
+
 			Transform letter = ((GameObject)Resources.Load("Popups/BannerText")).transform.FindChild("Letter");
 			if (letter.GetComponentsInChildren<UILabel>(true).Length == 0)
 			{
 				Child<UILabel>(letter.gameObject, "label");
 				letter.gameObject.GetComponent<TweenScale>();
 			}
+		}
+
+		static List<TutorialPad> TutorialPads(GameObject parent, string name, int count)
+		{
+			List<TutorialPad> pads = Children<TutorialPad>(parent, name, count);
+			for (int i = 0; i < count; i++)
+			{
+				pads[i].transform.localPosition = CombatPlayManager.GetPadPositionByIndex(i);
+				pads[i].audioClipAttack = Clips("Sound/CombatSE/se_attack", 7);
+				pads[i].audioClipDefence = Clips("Sound/CombatSE/se_defence", 7);
+				pads[i].audioClipSlice = Clips("Sound/CombatSE/se_slice", 7);
+			}
+			return pads;
 		}
 
 		/// <summary>A blank child of the scene carrying that component.</summary>

@@ -7,7 +7,7 @@ using Zenrilin.Support;
 /// <summary>
 /// The themes ("theme"): one row a theme of GetThemeList, named "theme" and its number; a tap
 /// opens its stage list. Opened for the tower ("tower"), it goes on to the tower of the theme
-/// that holds one.
+/// that holds one; opened in the tutorial ("tutorial"), the theme step of the tutorial plays.
 /// </summary>
 public class ThemeListPanel : PanelBase
 {
@@ -20,6 +20,12 @@ public class ThemeListPanel : PanelBase
 	{
 		base.Show(param);
 		StartCoroutine(Load(param.Length > 0 && param[0] as string == "tower"));
+		// In the tutorial the theme step plays over the list.
+		if (param.Length > 0 && param[0] as string == "tutorial")
+		{
+			GameObject tutorial = NGUITools.AddChild(transform.parent.gameObject, Resources.Load<GameObject>("Tutorial/Tutorial_04_Theme"));
+			tutorial.GetComponent<Tutorial>().Play();
+		}
 	}
 
 	IEnumerator Load(bool tower)

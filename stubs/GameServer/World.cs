@@ -164,6 +164,11 @@ namespace GameServer
 			routes["/api/push/register"] = c => { if (c.account != null) c.account.pushKey = c.body; return true; };
 			routes["/api/push/unregister"] = c => { if (c.account != null) c.account.pushKey = null; return true; };
 			routes["/api/user/logout"] = c => { if (c.account != null) c.account.sid = null; return true; };
+			routes["/api/player/update/tutorial"] = c =>
+			{
+				c.Player.player.tutorialStatus = (TutorialStatus)Enum.Parse(typeof(TutorialStatus), c.Arg("tutorial"));
+				return true;
+			};
 		}
 
 		/// <summary>

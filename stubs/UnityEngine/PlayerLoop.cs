@@ -652,7 +652,8 @@ namespace UnityEngine
 
 		internal static void Forget(Coroutine c) { running.Remove(c); }
 
-		internal static void Schedule(float delay, Action action)
+		/// <summary>Runs the action after that much game time (what a scene's animation event would call).</summary>
+		public static void Schedule(float delay, Action action)
 		{
 			timers.Add(new Timer { action = action, due = Time.time + delay, rate = -1f });
 		}

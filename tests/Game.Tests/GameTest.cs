@@ -60,8 +60,8 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		typeof(SceneManager).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 	}
 
-	/// <summary>A new account signed in through the game's panels, at the home screen.</summary>
-	protected static void SignIn(string account, string nickname)
+	/// <summary>A new account through the terms, the phone's sign-in and the server list, to its new character.</summary>
+	protected static void CreateCharacter(string account, string nickname)
 	{
 		com.unity3d.player.PhoneActivity.account = account;
 		PlayerLoop.LoadScene("login");
@@ -75,6 +75,12 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		Do("type Panel7_InputCharacter/nickname " + nickname, "call InputNicknamePanel.onChangeNickName");
 		PlayerLoop.RunFrames(5);
 		Do("call InputNicknamePanel.OnClickOK");
+	}
+
+	/// <summary>A new account signed in through the game's panels, at the home screen.</summary>
+	protected static void SignIn(string account, string nickname)
+	{
+		CreateCharacter(account, nickname);
 		Until(() => Active<RewardContinue>() != null, "the daily reward");
 		PlayerLoop.RunSeconds(3);
 		Do("call RewardContinue.OnClickReward");
