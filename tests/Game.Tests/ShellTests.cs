@@ -19,6 +19,8 @@ public class ShellTests : EngineTest
 	{
 		GameTest.ResetSession();
 		Host.Scenes.Register();
+		// Nothing answers here until a test's own server does.
+		Constant.ApiHost = "127.0.0.1:" + FreePort();
 		// A signed-in player, else the home screen sends the game back to the login.
 		Constant.CurrentPlayer = new Player { nickname = "T", level = 10, tutorialStatus = TutorialStatus.COMPLETE };
 		typeof(InventoryData).GetProperty("Inventory").SetValue(null, new Inventory { monsters = new System.Collections.Generic.List<Monster>(), playerGems = new System.Collections.Generic.List<Gem>() });
