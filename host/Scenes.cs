@@ -41,6 +41,13 @@ namespace Host
 			PlayerLoop.RegisterScene("main", () => Main(Shell()));
 			PlayerLoop.RegisterScene("loading", () => Shell());
 			PlayerLoop.RegisterScene("ingame", () => Fight<IngameManager>(Shell(), "ingame"));
+			PlayerLoop.RegisterScene("essenceDungeonIngame", () =>
+			{
+				EssenceDungeonManager fight = Fight<EssenceDungeonManager>(Shell(), "essenceDungeonIngame");
+				fight.launchPoint = Children<Transform>(fight.gameObject, "launchPoint", 3);
+				fight.resultPanel = Child<ED_ResultPanel>(fight.gameObject, "resultPanel");
+				fight.resultPanel.gameObject.SetActive(false);
+			});
 			PlayerLoop.RegisterScene("cutScene0", () =>
 			{
 				// The cut scene's animation ends (after 18 s) by calling CutSceneEnd.
@@ -62,6 +69,9 @@ namespace Host
 			main.monsterDeckInfo = new MainPanel.MonsterDeckInfo();
 			main.monsterDeckInfo.monsters = DeckSlots(main.gameObject, "deckSlot", 3).ToArray();
 			DeckPanel(manager, "deck");
+			EssenceDungeonEntrancePanel essence = Child<EssenceDungeonEntrancePanel>(manager, "essenceDungeon");
+			essence.deckListPanel = new CombatDeckSelectPanel.DeckListPanel();
+			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();
 			Child<SocialFeed>(manager, "SocialFeed");
 			// One background a tier; the manager keeps the player's.
 			BackgroundManager background = Child<BackgroundManager>(manager, "Background");

@@ -149,6 +149,7 @@ namespace GameServer
 			lock (world)
 			{
 				call.account = world.Session(call.sid);
+				world.lastBodies[path] = call.body;
 				try { result = world.Answer(call); }
 				catch (ApiError e) { code = e.code; msg = e.Message; }
 				// Every 200 carries a Player; before there is a character it is an empty one.

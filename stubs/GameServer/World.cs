@@ -25,6 +25,9 @@ namespace GameServer
 		public bool damageTutorialShown;
 		public string luckyDate;			// the date the lucky bags were last handed out
 		public HashSet<string> cleared = new HashSet<string>();	// stages won, by "theme-stage"
+		public int essencePlays;			// scored essence runs on essenceDate
+		public string essenceDate;
+		public long essencePlayNum;
 	}
 
 	/// <summary>data.json: a new character and the tables the screens list.</summary>
@@ -44,6 +47,7 @@ namespace GameServer
 		public List<Theme> themes;
 		public List<Stage> stages;
 		public Dictionary<string, List<Enemy>> enemies;		// by "theme-stage"
+		public List<Enemy> essenceEnemies;					// the essence dungeon's ten levels
 	}
 
 	public partial class World
@@ -69,6 +73,7 @@ namespace GameServer
 			AddLoginRoutes();
 			AddHomeRoutes();
 			AddStageRoutes();
+			AddEssenceRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
@@ -76,6 +81,9 @@ namespace GameServer
 		{
 			return JsonParser.Parse<T>(Server.Json(value));
 		}
+
+		/// <summary>The body of the last request to each path, as posted.</summary>
+		public readonly Dictionary<string, string> lastBodies = new Dictionary<string, string>();
 
 		/// <summary>The player held for a member (the phone's account name), or null.</summary>
 		public Player PlayerOf(string memberNum)
