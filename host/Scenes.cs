@@ -48,6 +48,21 @@ namespace Host
 				fight.resultPanel = Child<ED_ResultPanel>(fight.gameObject, "resultPanel");
 				fight.resultPanel.gameObject.SetActive(false);
 			});
+			PlayerLoop.RegisterScene("raidIngame", () =>
+			{
+				RaidCombatManager fight = Fight<RaidCombatManager>(Shell(), "raidIngame");
+				fight.monsterObject = Children<Transform>(fight.gameObject, "monster", 4).ConvertAll(t => t.gameObject);
+				fight.monsterObject.ForEach(m => m.SetActive(false));
+				fight.monsterColorTween = Children<TweenColor>(fight.gameObject, "monsterColor", 4);
+				// The camera's places round the boss, as the way points index them.
+				fight.cameraWayPoints = Children<Transform>(fight.gameObject, "cameraWayPoint", 18);
+				fight.targetPoints = Children<Transform>(fight.gameObject, "targetPoint", 18);
+				fight.friendFlights = Children<RaidFriendFlightMove>(fight.gameObject, "friendFlight", 5);
+				fight.friendFlights.ForEach(f => f.gameObject.SetActive(false));
+				fight.raidResultPanel = Child<RaidResultPanel>(fight.gameObject, "raidResultPanel");
+				fight.raidResultPanel.totalDamageLabel = Children<UILabel>(fight.raidResultPanel.gameObject, "digit", 8);
+				fight.raidResultPanel.gameObject.SetActive(false);
+			});
 			PlayerLoop.RegisterScene("cutScene0", () =>
 			{
 				// The cut scene's animation ends (after 18 s) by calling CutSceneEnd.
@@ -72,12 +87,64 @@ namespace Host
 			EssenceDungeonEntrancePanel essence = Child<EssenceDungeonEntrancePanel>(manager, "essenceDungeon");
 			essence.deckListPanel = new CombatDeckSelectPanel.DeckListPanel();
 			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();
+			Raid(manager);
 			Child<SocialFeed>(manager, "SocialFeed");
 			// One background a tier; the manager keeps the player's.
 			BackgroundManager background = Child<BackgroundManager>(manager, "Background");
 			background.backgrounds = new BackgroundManager.Background[4];
 			for (int tier = 0; tier < 4; tier++)
 				background.backgrounds[tier] = new BackgroundManager.Background { tier = tier, bg = PlayerLoop.MakePlaceholder(background.gameObject, "tier" + tier) };
+		}
+
+		/// <summary>
+		/// The raid's lobby with its ready and reward screens: the boss pictures and NEP icons it
+		/// indexes, a line of the damage record, and the reward table's rows (by rank) and columns
+		/// (by the HP left).
+		/// </summary>
+		static void Raid(GameObject manager)
+		{
+			RaidReadyManager raid = Child<RaidReadyManager>(manager, "raid");
+			raid.gameObject.SetActive(false);
+			raid.monsterSprites = Children<UISprite>(raid.gameObject, "monster", 4);
+			raid.monsterSprites.ForEach(m => m.gameObject.SetActive(false));
+			raid.nepIcons = Children<UISprite>(raid.gameObject, "nepIcon", 2);
+			raid.raidDamageSumPanel = Child<RaidDamageSumPanel>(raid.gameObject, "raidDamageSumPanel");
+			raid.raidDamageSumPanel.gameObject.SetActive(false);
+			raid.raidDamageSumPanel.records = new List<RaidDamageRecordLine> { RecordLine(raid.raidDamageSumPanel.gameObject, "record") };
+			raid.raidDamageSumPanel.recordLinePrefab = RecordLine(raid.raidDamageSumPanel.gameObject, "recordLine").gameObject;
+			raid.raidDamageSumPanel.recordLinePrefab.SetActive(false);
+			raid.raidWinnerInfoPanel = Child<RaidWinnerInfoPanel>(raid.gameObject, "raidWinnerInfoPanel");
+			raid.raidWinnerInfoPanel.raidManager = raid;
+			raid.raidWinnerInfoPanel.cards = Children<MonsterCard>(raid.raidWinnerInfoPanel.gameObject, "card", 3);
+			raid.raidWinnerInfoPanel.gameObject.SetActive(false);
+
+			// The ready and reward screens are the SceneManager's, beside the lobby.
+			RaidCombatReadyPanel ready = Child<RaidCombatReadyPanel>(manager, "RaidCombatReadyPanel");
+			raid.raidCombatReadyPanel = ready;
+			ready.gameObject.SetActive(false);
+			ready.DeckList = new RaidCombatReadyPanel.DeckListPanel();
+			ready.DeckList.Monsters = DeckSlots(ready.gameObject, "deckSlot", 3).ToArray();
+			ready.raidReadyManager = raid;
+
+			RaidRewardPanel reward = Child<RaidRewardPanel>(manager, "RaidRewardPanel");
+			raid.raidRewardPanel = reward;
+			reward.gameObject.SetActive(false);
+			reward.rewardLineList = Children<RaidRewardLine>(reward.gameObject, "rewardLine", 16);
+			foreach (RaidRewardLine line in reward.rewardLineList)
+			{
+				line.rewardByRateLabel = Children<UILabel>(line.gameObject, "reward", 3);
+				line.focusHighLight = Children<TweenScale>(line.gameObject, "focus", 3);
+			}
+			reward.verticalHighLight = Children<Transform>(reward.gameObject, "hpColumn", 3).ConvertAll(t => t.gameObject);
+			reward.categoryHighlightlabels = Children<UILabel>(reward.gameObject, "hpLabel", 3);
+		}
+
+		static RaidDamageRecordLine RecordLine(GameObject parent, string name)
+		{
+			RaidDamageRecordLine line = Child<RaidDamageRecordLine>(parent, name);
+			line.orderLabels = Children<UILabel>(line.gameObject, "order", 4);
+			line.damageLabels = Children<UILabel>(line.gameObject, "damage", 4);
+			return line;
 		}
 
 		/// <summary>
@@ -209,13 +276,14 @@ namespace Host
 
 		/// <summary>
 		/// What the prefabs hold that the code looks for: the banner's letter template, the
-		/// tutorials' scripts, and the tutorial battle's steps, talk boxes, pads (on the grid's
-		/// places) and cards.
+		/// tutorials' scripts, the damage label's, and the tutorial battle's steps, talk boxes,
+		/// pads (on the grid's places) and cards.
 		/// </summary>
 		static void Prefabs()
 		{
 			Resources.Load<GameObject>("Tutorial/Tutorial_01_Main").GetComponent<Tutorial_01_Main>();
 			Resources.Load<GameObject>("Tutorial/Tutorial_04_Theme").GetComponent<Tutorial_04_Theme>();
+			Resources.Load<GameObject>("Ingame/Prefab/DamageLabel").GetComponent<UpAndDestroyLabel>();
 			GameObject tutorial = (GameObject)Resources.Load("Ingame/Prefab/IngameTutorial");
 			CombatTutorial battle = tutorial.GetComponent<CombatTutorial>();
 			if (battle.steps.Count == 0)
@@ -243,6 +311,7 @@ namespace Host
 			{
 				Child<UILabel>(letter.gameObject, "label");
 				letter.gameObject.GetComponent<TweenScale>();
+				letter.gameObject.GetComponent<TweenPosition>();
 			}
 		}
 

@@ -2,6 +2,7 @@
 // the VIP tables, the image notices).
 using System;
 using System.Collections.Generic;
+using System.Text;
 using Zenrilin.Model;
 
 namespace GameServer
@@ -38,6 +39,36 @@ namespace GameServer
 				Feeds feed = feeds.Find(f => f.feedListNum == c.Int("feedNum"));
 				return feed == null ? null : feedMonsters[feed.feedListNum];
 			};
+			routes["/api/friends/info"] = c => PlayerInformation(c.Int("friendNum"));
+		}
+
+		/// <summary>Another player's card: level, base stats, first combat deck and raid damage.</summary>
+		FriendSearch PlayerInformation(int playerNum)
+		{
+			foreach (Account a in accounts.Values)
+			{
+				if (a.player == null || a.player.playerNum != playerNum)
+					continue;
+				List<PlayerRaidHistory> raids = RaidHistoriesOf(a);
+				var info = new FriendSearch
+				{
+					friendNum = playerNum,
+					// The client's setter reads the name as Base64 of its UTF-8, and it goes out as it is held.
+					nickname = Convert.ToBase64String(Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(a.player.nickname)))),
+					level = a.player.level,
+					reviveCount = a.player.reviveCount,
+					baseHP = a.player.baseHp,
+					baseAttackPower = a.player.baseAttackPower,
+					maxDeckCost = a.player.maxDeckCost,
+					themeNum = a.player.recentThemeNum,
+					stageNum = a.player.recentStageNum,
+					deckInfo = a.inventory.GetDeck(DeckType.COMBAT1),
+					raidCount = raids.Count,
+				};
+				raids.ForEach(h => info.raidDamage += h.raidDamage);
+				return info;
+			}
+			throw new ApiError(5001, "NO_PLAYER");
 		}
 
 		Home Home(Account account)
@@ -45,7 +76,7 @@ namespace GameServer
 			var home = new Home
 			{
 				playerDailyReward = DailyReward(account),
-				raidStatus = RaidStatus.END,
+				raidStatus = RaidNow().raidStatus,
 				combatPowerList = Powers(account),
 				essenceDungeonPlayMaxCount = 3,
 				remainDailyMissionCount = 5,

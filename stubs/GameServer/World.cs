@@ -12,7 +12,7 @@ using Zenrilin.Support;
 
 namespace GameServer
 {
-	public class Account
+	public partial class Account
 	{
 		public string memberNum;
 		public string sid;
@@ -31,7 +31,7 @@ namespace GameServer
 	}
 
 	/// <summary>data.json: a new character and the tables the screens list.</summary>
-	public class Data
+	public partial class Data
 	{
 		public TermAndCondition terms;
 		public Player player;
@@ -74,6 +74,7 @@ namespace GameServer
 			AddHomeRoutes();
 			AddStageRoutes();
 			AddEssenceRoutes();
+			AddRaidRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
@@ -127,18 +128,20 @@ namespace GameServer
 		/// <summary>A blank 1 x 1 PNG: the art the download jobs fetch is not the stand-in's to have.</summary>
 		static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
 
-		/// <summary>The files the download jobs fetch: a card image (normal and awakened) for each monster.</summary>
+		/// <summary>
+		/// The files the download jobs fetch: a card image (normal and awakened) for each monster
+		/// number up to 150, as the loading screen shows monsters the data doesn't hold. The blank
+		/// image is padded past the 90 KB below which the card cache takes a file as broken.
+		/// </summary>
 		public void WriteFiles(string dir)
 		{
 			Directory.CreateDirectory(dir);
-			var nums = new HashSet<int>();
-			foreach (Monster m in data.monsters) nums.Add(m.monsterNum);
-			foreach (List<Enemy> stage in data.enemies.Values)
-				foreach (Enemy e in stage) nums.Add(e.monsterNum);
-			foreach (int num in nums)
+			byte[] card = new byte[BlankPng.Length + 96 * 1024];
+			BlankPng.CopyTo(card, 0);
+			for (int num = 1; num <= 150; num++)
 			{
-				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "A.png"), BlankPng);
-				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "B.png"), BlankPng);
+				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "A.png"), card);
+				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "B.png"), card);
 			}
 		}
 

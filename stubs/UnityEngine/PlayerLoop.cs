@@ -455,7 +455,7 @@ namespace UnityEngine
 			{
 				if (typeof(MonoBehaviour).IsAssignableFrom(type))
 					foreach (GameObject other in objects)
-						if (other.explicitlyBuilt && !other.destroyed)
+						if (other.explicitlyBuilt && !other.destroyed && !other.isAsset)
 							foreach (Component existing in other.components)
 								if (type.IsInstanceOfType(existing)) return existing;
 				if (!CanAdd(type) && type != typeof(Transform)) return null;
