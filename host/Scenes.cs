@@ -113,7 +113,8 @@ namespace Host
 			raid.raidDamageSumPanel.records = new List<RaidDamageRecordLine> { RecordLine(raid.raidDamageSumPanel.gameObject, "record") };
 			raid.raidDamageSumPanel.recordLinePrefab = RecordLine(raid.raidDamageSumPanel.gameObject, "recordLine").gameObject;
 			raid.raidDamageSumPanel.recordLinePrefab.SetActive(false);
-			raid.raidWinnerInfoPanel = Child<RaidWinnerInfoPanel>(raid.gameObject, "raidWinnerInfoPanel");
+			// The winner's overlay covers the screen (and holds the last attack's reward a level deeper).
+			raid.raidWinnerInfoPanel = Child<RaidWinnerInfoPanel>(manager, "raidWinnerInfoPanel");
 			raid.raidWinnerInfoPanel.raidManager = raid;
 			raid.raidWinnerInfoPanel.cards = Children<MonsterCard>(raid.raidWinnerInfoPanel.gameObject, "card", 3);
 			raid.raidWinnerInfoPanel.gameObject.SetActive(false);

@@ -21,8 +21,9 @@ namespace GameServer
 			routes["/api/field/essence/dungeon/friend/ranking"] = c => EssenceRanking(c.Player).rankings;
 			routes["/api/field/essence/dungeon/play"] = c => EssencePlay(c.Player, (short)c.Int("level"), true);
 			routes["/api/field/essence/dungeon/explay"] = c => EssencePlay(c.Player, (short)c.Int("level"), false);
-			routes["/api/field/essence/dungeon/complete"] = c => EssenceComplete(c.Player, c.Body<EssenceDungeonCombatResult>(), true);
-			routes["/api/field/essence/dungeon/excomplete"] = c => EssenceComplete(c.Player, c.Body<EssenceDungeonCombatResult>(), false);
+			// A run's end always carries its inventory changes (none here), as the result screen reads them.
+			routes["/api/field/essence/dungeon/complete"] = c => { c.modify = new ResultModifyContainer(); return EssenceComplete(c.Player, c.Body<EssenceDungeonCombatResult>(), true); };
+			routes["/api/field/essence/dungeon/excomplete"] = c => { c.modify = new ResultModifyContainer(); return EssenceComplete(c.Player, c.Body<EssenceDungeonCombatResult>(), false); };
 		}
 
 		int EssencePlaysLeft(Account account)
