@@ -88,6 +88,16 @@ namespace Host
 			essence.deckListPanel = new CombatDeckSelectPanel.DeckListPanel();
 			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();
 			Raid(manager);
+			Child<ChampionShipBanner>(main.gameObject, "championShipBanner");
+			ChampionShipPanel championship = Child<ChampionShipPanel>(manager, "championShip");
+			championship.gameObject.SetActive(false);
+			// One goal view for each of the rally kinds' three looks.
+			// A rank row tells the panel of a tap.
+			championship.rankBarPrefab = PlayerLoop.MakePlaceholder(championship.gameObject, "rankBar");
+			championship.rankBarPrefab.GetComponent<UIButtonMessage>().functionName = "OnClickRankBar";
+			championship.rankBarPrefab.SetActive(false);
+			championship.infoView = Child<ChampionShipInfoView>(championship.gameObject, "infoView");
+			championship.infoView.infoByTargets = Children<Transform>(championship.infoView.gameObject, "target", 3).ConvertAll(t => t.gameObject);
 			Child<SocialFeed>(manager, "SocialFeed");
 			// One background a tier; the manager keeps the player's.
 			BackgroundManager background = Child<BackgroundManager>(manager, "Background");
@@ -277,8 +287,9 @@ namespace Host
 
 		/// <summary>
 		/// What the prefabs hold that the code looks for: the banner's letter template, the
-		/// tutorials' scripts, the damage label's, and the tutorial battle's steps, talk boxes,
-		/// pads (on the grid's places) and cards.
+		/// tutorials' scripts, the damage label's, the tutorial battle's steps, talk boxes, pads
+		/// (on the grid's places) and cards, the championship's record and reward rows, and the
+		/// friend card's deck slots.
 		/// </summary>
 		static void Prefabs()
 		{
@@ -306,6 +317,20 @@ namespace Host
 				pop.eventReceiver = tutorial;
 				pop.callWhenFinished = "CardPopEnd";
 			}
+
+			ChampionShipRecordPopup record = Resources.Load<GameObject>("Popups/ChampionShipRecordPopup").GetComponent<ChampionShipRecordPopup>();
+			if (record.rankCounts == null)
+				record.rankCounts = Children<UILabel>(record.gameObject, "rankCount", 3);
+			// A reward tab for each tier (1st, 2nd, 3rd, 4-10, 11-50, 51-100, beyond), each with a look for each reward type.
+			ChampionShipRewardPopup rewards = Resources.Load<GameObject>("Popups/ChampionShipRewardPopup").GetComponent<ChampionShipRewardPopup>();
+			if (rewards.rewardTabs == null)
+			{
+				rewards.rewardTabs = Children<ChampionShipRewardTab>(rewards.gameObject, "tab", 7);
+				rewards.rewardTabs.ForEach(tab => tab.rewardObjectsByType = Children<Transform>(tab.gameObject, "reward", 4).ConvertAll(t => t.gameObject));
+			}
+			FriendInformationPopup friend = Resources.Load<GameObject>("Panels/FriendInformationPopup").GetComponent<FriendInformationPopup>();
+			if (friend.monsterDeckInfo == null)
+				friend.monsterDeckInfo = new PlayerScoreBestScore.MonsterDeckInfo { monsters = DeckSlots(friend.gameObject, "deckSlot", 3).ToArray() };
 
 			Transform letter = ((GameObject)Resources.Load("Popups/BannerText")).transform.FindChild("Letter");
 			if (letter.GetComponentsInChildren<UILabel>(true).Length == 0)

@@ -76,6 +76,7 @@ public class SceneManager : MonoBehaviour
 		{ "Terms&Conditions", new Screen(typeof(TermsConditionsPanel), Main) },
 		{ "InquiryPanel", new Screen(typeof(InquiryPanel), Main) },
 		{ "AttackRankInfoPopup", new Screen(typeof(PlayerScorePopup), Main) },
+		{ "FriendInformationPopup", new Screen(typeof(FriendInformationPopup), Main) },
 		{ "shop", new Screen(typeof(BaitShopPanel), Main) },
 		{ "testScene", new Screen(typeof(TestScene), Main) },
 
@@ -232,8 +233,12 @@ public class SceneManager : MonoBehaviour
 			currentPanel.Hide(false);
 		currentPanel = panel;
 		DefaultBackAction();
+		shown.Add(panel);
 		panel.Show(param);
 	}
+
+	/// <summary>The screens shown since this scene loaded.</summary>
+	readonly HashSet<PanelBase> shown = new HashSet<PanelBase>();
 
 	void ShowRestored(string name, object param)
 	{
@@ -242,6 +247,11 @@ public class SceneManager : MonoBehaviour
 			currentPanel.Hide(true);
 		currentPanel = panel;
 		DefaultBackAction();
+		// A screen new to this scene (its scene was loaded again) that was opened with params is
+		// shown with them first, so that it holds what it held before.
+		Entry opened = history.FindLast(e => e.name == name);
+		if (shown.Add(panel) && opened != null && opened.param.Length > 0)
+			panel.Show(opened.param);
 		panel.Restore(param);
 	}
 

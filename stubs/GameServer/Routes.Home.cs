@@ -42,6 +42,15 @@ namespace GameServer
 			routes["/api/friends/info"] = c => PlayerInformation(c.Int("friendNum"));
 		}
 
+		/// <summary>
+		/// A name for a model whose setter takes Base64 of UTF-8 (FriendSearch.nickname): it holds
+		/// the Base64 then, and goes out as it is held.
+		/// </summary>
+		static string Sent(string name)
+		{
+			return Convert.ToBase64String(Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(name))));
+		}
+
 		/// <summary>Another player's card: level, base stats, first combat deck and raid damage.</summary>
 		FriendSearch PlayerInformation(int playerNum)
 		{
@@ -53,8 +62,7 @@ namespace GameServer
 				var info = new FriendSearch
 				{
 					friendNum = playerNum,
-					// The client's setter reads the name as Base64 of its UTF-8, and it goes out as it is held.
-					nickname = Convert.ToBase64String(Encoding.UTF8.GetBytes(Convert.ToBase64String(Encoding.UTF8.GetBytes(a.player.nickname)))),
+					nickname = Sent(a.player.nickname),
 					level = a.player.level,
 					reviveCount = a.player.reviveCount,
 					baseHP = a.player.baseHp,
@@ -68,6 +76,10 @@ namespace GameServer
 				raids.ForEach(h => info.raidDamage += h.raidDamage);
 				return info;
 			}
+			// The rally's other players have a name and nothing more.
+			RallyRank other = data.rally.players.Find(r => r.playerNum == playerNum);
+			if (other != null)
+				return new FriendSearch { friendNum = playerNum, nickname = Sent(other.nickname), reviveCount = other.reviveCount, deckInfo = new List<Monster>() };
 			throw new ApiError(5001, "NO_PLAYER");
 		}
 

@@ -198,6 +198,7 @@ namespace GameServer
 			if (!plays.TryGetValue(form.stagePlayNum, out play))
 				return false;
 			play.score = form.score;
+			RallyScore(play.account, play.stage, form.score);
 			BestCombatRecord best;
 			if (!bestRecords.TryGetValue(play.stage, out best) || best.bestScore < form.score)
 				bestRecords[play.stage] = new BestCombatRecord { stageNum = (short)form.stageNum, playerNum = play.account.player.playerNum, nickname = play.account.player.nickname, bestScore = form.score };

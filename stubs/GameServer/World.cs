@@ -75,6 +75,7 @@ namespace GameServer
 			AddStageRoutes();
 			AddEssenceRoutes();
 			AddRaidRoutes();
+			AddRallyRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
@@ -122,6 +123,7 @@ namespace GameServer
 			Player p = Copy(account.player);
 			p.nickname = Convert.ToBase64String(Encoding.UTF8.GetBytes(account.player.nickname ?? ""));
 			p.ownedMonsterCount = account.inventory.monsters.Count;
+			p.playerRallyHistory = RallyOf(account);
 			return p;
 		}
 
