@@ -88,6 +88,7 @@ namespace Host
 			essence.deckListPanel = new CombatDeckSelectPanel.DeckListPanel();
 			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();
 			Raid(manager);
+			Gacha(manager);
 			Child<ChampionShipBanner>(main.gameObject, "championShipBanner");
 			ChampionShipPanel championship = Child<ChampionShipPanel>(manager, "championShip");
 			championship.gameObject.SetActive(false);
@@ -148,6 +149,32 @@ namespace Host
 			}
 			reward.verticalHighLight = Children<Transform>(reward.gameObject, "hpColumn", 3).ConvertAll(t => t.gameObject);
 			reward.categoryHighlightlabels = Children<UILabel>(reward.gameObject, "hpLabel", 3);
+		}
+
+		/// <summary>
+		/// The gacha screen: its four machines (gacha points, better, best, gems) with their pin
+		/// tweens, the last with its vending machine, the premium list's slide that ends by telling
+		/// the list, and the popups and scenes that wait hidden.
+		/// </summary>
+		static void Gacha(GameObject manager)
+		{
+			GachaPanel gacha = Child<GachaPanel>(manager, "gacha");
+			gacha.gameObject.SetActive(false);
+			ObjectPhone.PhoneType[] types = { ObjectPhone.PhoneType.NORMAL, ObjectPhone.PhoneType.BEST, ObjectPhone.PhoneType.PREMIUM, ObjectPhone.PhoneType.GEM };
+			for (int i = 0; i < types.Length; i++)
+			{
+				ObjectPhone phone = Child<ObjectPhone>(gacha.gameObject, "phone" + (i + 1));
+				phone.phoneType = types[i];
+				phone.GetComponent<TweenPosition>().tweenGroup = 1;
+				if (types[i] == ObjectPhone.PhoneType.GEM)
+					phone.GetComponent<GemVendingMachine>();
+			}
+			TweenPosition slide = Child<NepGachaPopup>(gacha.gameObject, "NepGachaPopup").GetComponent<TweenPosition>();
+			slide.eventReceiver = slide.gameObject;
+			slide.callWhenFinished = "OnFinishAnimation";
+			// The machines' popups, the draw's scenes and the skip button wait hidden.
+			foreach (string hidden in new[] { "CheapGachaPopup", "NepGachaPopup", "GemGachaPopup", "CutScene", "ResultScene", "EggDrop", "Character", "SkipButton" })
+				gacha.transform.FindChild(hidden).gameObject.SetActive(false);
 		}
 
 		static RaidDamageRecordLine RecordLine(GameObject parent, string name)

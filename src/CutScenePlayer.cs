@@ -2,13 +2,13 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// The gacha's cut scene: it plays until Done is called (the draw's answer is in, or it was
-/// skipped), then ends.
+/// The gacha's cut scene: Play runs it for its length (the screen skipping it goes on without
+/// waiting), and Done ends it.
 /// </summary>
 public class CutScenePlayer : MonoBehaviour
 {
 	public Animation cutScene;
-	public float minimumTime = 1f;
+	public float length = 3f;
 
 	bool done;
 
@@ -17,14 +17,15 @@ public class CutScenePlayer : MonoBehaviour
 		done = false;
 		gameObject.SetActive(true);
 		cutScene.Play();
-		float until = Time.time + minimumTime;
-		while (!done || Time.time < until)
+		float until = Time.time + length;
+		while (!done && Time.time < until)
 			yield return null;
 	}
 
 	public void Done()
 	{
 		done = true;
+		cutScene.Stop();
 	}
 
 	public void Reset()

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -9,20 +10,24 @@ public class EggDrop : MonoBehaviour
 	public GameObject eggPrefab;
 	public int DroppedCount { get; private set; }
 
+	readonly List<GameObject> eggs = new List<GameObject>();
+
 	public IEnumerator Show(int count)
 	{
 		gameObject.SetActive(true);
 		for (DroppedCount = 0; DroppedCount < count; DroppedCount++)
 		{
-			NGUITools.AddChild(gameObject, eggPrefab).SetActive(true);
+			GameObject egg = NGUITools.AddChild(gameObject, eggPrefab);
+			egg.SetActive(true);
+			eggs.Add(egg);
 			yield return new WaitForSeconds(0.2f);
 		}
 	}
 
 	public void Reset()
 	{
-		foreach (Transform egg in transform)
-			Destroy(egg.gameObject);
+		eggs.ForEach(Destroy);
+		eggs.Clear();
 		DroppedCount = 0;
 		gameObject.SetActive(false);
 	}

@@ -76,6 +76,7 @@ namespace GameServer
 			AddEssenceRoutes();
 			AddRaidRoutes();
 			AddRallyRoutes();
+			AddGachaRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
