@@ -89,6 +89,13 @@ namespace Host
 			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();
 			Raid(manager);
 			Gacha(manager);
+			// The shop's four sections (common, theme, monster, stage lures), each a grid in its own box.
+			BaitShopPanel shop = Child<BaitShopPanel>(manager, "shop");
+			shop.gameObject.SetActive(false);
+			shop.BaitListCommon = BaitList(shop.gameObject, "common");
+			shop.BaitListTheme = BaitList(shop.gameObject, "theme");
+			shop.BaitListMonster = BaitList(shop.gameObject, "monster");
+			shop.BaitListStage = BaitList(shop.gameObject, "stage");
 			Child<ChampionShipBanner>(main.gameObject, "championShipBanner");
 			ChampionShipPanel championship = Child<ChampionShipPanel>(manager, "championShip");
 			championship.gameObject.SetActive(false);
@@ -175,6 +182,11 @@ namespace Host
 			// The machines' popups, the draw's scenes and the skip button wait hidden.
 			foreach (string hidden in new[] { "CheapGachaPopup", "NepGachaPopup", "GemGachaPopup", "CutScene", "ResultScene", "EggDrop", "Character", "SkipButton" })
 				gacha.transform.FindChild(hidden).gameObject.SetActive(false);
+		}
+
+		static BaitShopPanel.BaitListPanel BaitList(GameObject shop, string section)
+		{
+			return new BaitShopPanel.BaitListPanel { Grid = Child<SortedGrid>(PlayerLoop.MakePlaceholder(shop, section), "grid") };
 		}
 
 		static RaidDamageRecordLine RecordLine(GameObject parent, string name)

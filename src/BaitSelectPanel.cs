@@ -131,7 +131,7 @@ public class BaitSelectPanel : PanelBase
     private void RequestPurchaseBait()
     {
         SceneManager.Popup("LoadingPopup").ShowProgress<bool>(
-            ApiRequestFactory.PurchaseBait(selected.BaitFieldProduct.baitSale.salesNum),
+            ApiRequestFactory.PurchaseBait(selected.BaitProduct.products[0].productNum),
             OnPurchaseBait);
     }
 

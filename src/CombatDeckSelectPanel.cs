@@ -756,8 +756,16 @@ public class CombatDeckSelectPanel : PanelBase
         StartCoroutine(Initialize());
     }
 
+    void OnClickBait()
+    {
+        SceneManager.ShowPanel("baitSelect", this.param.stage);
+    }
+
     public override void Restore(object param)
     {
+        // The bait select screen hands back the bait chosen.
+        if (param is Bait)
+            this.param.bait = (Bait)param;
         // For tower runs, Back returns to the theme scene instead of the default back behaviour.
         if (this.param.dungeonType == StageStartParam.DungeonType.TOWER)
         {

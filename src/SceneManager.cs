@@ -78,6 +78,7 @@ public class SceneManager : MonoBehaviour
 		{ "AttackRankInfoPopup", new Screen(typeof(PlayerScorePopup), Main) },
 		{ "FriendInformationPopup", new Screen(typeof(FriendInformationPopup), Main) },
 		{ "shop", new Screen(typeof(BaitShopPanel), Main) },
+		{ "baitSelect", new Screen(typeof(BaitSelectPanel), Main) },
 		{ "testScene", new Screen(typeof(TestScene), Main) },
 
 		{ "loading", new Screen(typeof(LoadingPanel), Loading) },

@@ -66,6 +66,7 @@ namespace GameServer
 				s.cleared = account.cleared.Contains(StageKey(theme, s.stageNum));
 				s.completePrecedeStage = s.stageNum == 1 || account.cleared.Contains(StageKey(theme, s.stageNum - 1));
 				s.stageBestScore = BestScore(theme, s.stageNum);
+				s.baitProducts = Lures(account, theme, s.stageNum);
 			}
 			return stages;
 		}

@@ -77,6 +77,7 @@ namespace GameServer
 			AddRaidRoutes();
 			AddRallyRoutes();
 			AddGachaRoutes();
+			AddBaitShopRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

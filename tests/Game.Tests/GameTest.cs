@@ -88,8 +88,8 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		PlayerLoop.RunFrames(2);
 	}
 
-	/// <summary>A new account's first stage, picked on the theme and stage lists and started from the deck screen, at its first fight.</summary>
-	protected IngameManager StartStage(string account)
+	/// <summary>A new account at the deck screen of its first stage, picked on the theme and stage lists.</summary>
+	protected static void ToDeck(string account)
 	{
 		SignIn(account, account);
 		Do("call MainPanel.MoveTheme");
@@ -98,6 +98,12 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		Until(() => Host.Program.Find("stage1") != null, "the stage list");
 		Do("tap stage1");
 		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
+	}
+
+	/// <summary>A new account's first stage, started from the deck screen, at its first fight.</summary>
+	protected IngameManager StartStage(string account)
+	{
+		ToDeck(account);
 		PlayerLoop.RunFrames(2);
 		Do("call CombatDeckSelectPanel.OnClickGo");
 		Until(() => Active<IngameManager>() != null && Active<IngameManager>().stageStatus == StageStatus.PHASE, "the first fight");
