@@ -89,6 +89,20 @@ namespace Host
 			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();
 			Raid(manager);
 			Gacha(manager);
+			// The grow and upgrade screens' five feed slots and the mix screen's two.
+			GrowMonsterPanel grow = Child<GrowMonsterPanel>(manager, "grow");
+			grow.gameObject.SetActive(false);
+			grow.SourceCardSlot = Slots<GrowMonsterPanel.CardSlot>(5);
+			UpgradeMonsterPanel upgrade = Child<UpgradeMonsterPanel>(manager, "upgrade");
+			upgrade.gameObject.SetActive(false);
+			upgrade.SourceCardSlot = Slots<UpgradeMonsterPanel.CardSlot>(5);
+			// The probability counts up from the number its label shows.
+			upgrade.Probability = Child<CRollingNums>(upgrade.gameObject, "Probability");
+			upgrade.Probability.label = Child<UILabel>(upgrade.Probability.gameObject, "label");
+			upgrade.Probability.label.text = "0";
+			MixMonsterPanel mix = Child<MixMonsterPanel>(manager, "mix");
+			mix.gameObject.SetActive(false);
+			mix.CardSlots = Slots<MixMonsterPanel.CardSlot>(2);
 			// The shop's four sections (common, theme, monster, stage lures), each a grid in its own box.
 			BaitShopPanel shop = Child<BaitShopPanel>(manager, "shop");
 			shop.gameObject.SetActive(false);
@@ -182,6 +196,14 @@ namespace Host
 			// The machines' popups, the draw's scenes and the skip button wait hidden.
 			foreach (string hidden in new[] { "CheapGachaPopup", "NepGachaPopup", "GemGachaPopup", "CutScene", "ResultScene", "EggDrop", "Character", "SkipButton" })
 				gacha.transform.FindChild(hidden).gameObject.SetActive(false);
+		}
+
+		static T[] Slots<T>(int count) where T : new()
+		{
+			var slots = new T[count];
+			for (int i = 0; i < count; i++)
+				slots[i] = new T();
+			return slots;
 		}
 
 		static BaitShopPanel.BaitListPanel BaitList(GameObject shop, string section)

@@ -63,6 +63,8 @@ public class SceneManager : MonoBehaviour
 		{ "monsterBook", new Screen(typeof(MonsterBookPanel), Main) },
 		{ "BookMonsterInfoPanel", new Screen(typeof(BookMonsterInfoPanel), Main) },
 		{ "MonsterInfoPanel", new Screen(typeof(MonsterInfoPanel), Main) },
+		{ "MonsterInventoryPanel", new Screen(typeof(MonsterInventoryPanel), Main) },
+		{ "inventory", new Screen(typeof(MonsterInventoryPanel), Main) },
 		{ "gem", new Screen(typeof(GemPanel), Main) },
 		{ "dailyMission", new Screen(typeof(DailyMissionPanel), Main) },
 		{ "achievement", new Screen(typeof(AchievementPanel), Main) },

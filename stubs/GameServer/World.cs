@@ -78,6 +78,7 @@ namespace GameServer
 			AddRallyRoutes();
 			AddGachaRoutes();
 			AddBaitShopRoutes();
+			AddMonsterRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

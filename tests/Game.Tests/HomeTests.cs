@@ -15,7 +15,7 @@ public class HomeTests : GameTest
 		Assert.Equal("Lv [beeb35]" + held.level, Label("UIPanel/level"));
 		Assert.Equal(held.nep.ToString("N0"), Label("HeaderPanel/NepPanel/label"));
 		Assert.Equal(held.tune.ToString("N0") + "/" + held.maxTune.ToString("N0"), Label("HeaderPanel/TunePanel/label"));
-		Assert.Equal("4/30", Label("UIPanel/inv/counterLabel"));
+		Assert.Equal("5/30", Label("UIPanel/inv/counterLabel"));
 	}
 
 	[Fact]

@@ -21,7 +21,7 @@ public class StageTests : GameTest
 		Assert.Equal(30, server.world.PlayerOf("winner").levelXp - 20);
 		Assert.True(fight.combatResult.GetScoreSum() > 0);
 		Assert.Equal(fight.combatResult.GetScoreSum(), server.world.BestScore(1, 1));
-		Assert.Equal(7, SceneManager.Instance.Inventory.monsters.Count);
+		Assert.Equal(8, SceneManager.Instance.Inventory.monsters.Count);
 	}
 
 	[Fact]
