@@ -91,7 +91,7 @@ namespace UnityEngine
 				if (go.transform.parent == null) Refresh(go);
 		}
 
-		/// <summary>Drops every object, scene, timer and the clock: a new player.</summary>
+		/// <summary>Drops every object, scene, timer and the clock, and seeds the random numbers anew: a new player.</summary>
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray()) if (!go.destroyed) DestroyNow(go);
@@ -106,6 +106,7 @@ namespace UnityEngine
 			loadedLevelName = "";
 			Time.Reset();
 			Input.Reset();
+			Random.seed = 1;
 		}
 
 		public static void RunFrames(int count)
