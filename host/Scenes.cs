@@ -100,6 +100,22 @@ namespace Host
 			upgrade.Probability = Child<CRollingNums>(upgrade.gameObject, "Probability");
 			upgrade.Probability.label = Child<UILabel>(upgrade.Probability.gameObject, "label");
 			upgrade.Probability.label.text = "0";
+			// The monster book's count reads "captured/total", and its monster's page has three skill slots.
+			MonsterBookPanel bookList = Child<MonsterBookPanel>(manager, "monsterBook");
+			bookList.gameObject.SetActive(false);
+			bookList.CapturedMonster = Child<StringFormat>(bookList.gameObject, "CapturedMonster");
+			bookList.CapturedMonster.format = "{0}/{1}";
+			// The grid's item template sits high in the scene, so that the cards made from it hold their parts.
+			bookList.GridView = Child<MonsterGridView>(bookList.gameObject, "GridView");
+			bookList.GridView.ItemPrefab = PlayerLoop.MakePlaceholder(manager, "bookItem");
+			bookList.GridView.ItemPrefab.SetActive(false);
+			BookMonsterInfoPanel book = Child<BookMonsterInfoPanel>(manager, "BookMonsterInfoPanel");
+			book.gameObject.SetActive(false);
+			book.MonsterInfo = new BookMonsterInfoPanel.MonsterInfoPanel
+			{
+				Skills = Slots<BookMonsterInfoPanel.SkillPanel>(3),
+				BaitList = new BookMonsterInfoPanel.MonsterInfoPanel.BaitCardList { Grid = Child<UIGrid>(book.gameObject, "baitGrid"), ItemPrefab = PlayerLoop.MakePlaceholder(book.gameObject, "baitCard") },
+			};
 			MixMonsterPanel mix = Child<MixMonsterPanel>(manager, "mix");
 			mix.gameObject.SetActive(false);
 			mix.CardSlots = Slots<MixMonsterPanel.CardSlot>(2);
@@ -179,6 +195,8 @@ namespace Host
 		/// </summary>
 		static void Gacha(GameObject manager)
 		{
+			// The scene's camera and anchors, where the gacha finds its dim layer and zoom.
+			PlayerLoop.MakePlaceholder(manager, "Camera");
 			GachaPanel gacha = Child<GachaPanel>(manager, "gacha");
 			gacha.gameObject.SetActive(false);
 			ObjectPhone.PhoneType[] types = { ObjectPhone.PhoneType.NORMAL, ObjectPhone.PhoneType.BEST, ObjectPhone.PhoneType.PREMIUM, ObjectPhone.PhoneType.GEM };

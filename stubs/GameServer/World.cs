@@ -79,6 +79,7 @@ namespace GameServer
 			AddGachaRoutes();
 			AddBaitShopRoutes();
 			AddMonsterRoutes();
+			AddCollectionRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

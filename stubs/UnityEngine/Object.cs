@@ -501,7 +501,8 @@ namespace UnityEngine
 			{
 				if (part.Length == 0) continue;
 				Transform next = part == ".." ? t.parentValue : t.FindDirect(part);
-				if (next == null && t.gameObject.placeholder && !t.gameObject.destroyed)
+				// A blank placeholder holds whatever is asked of it; what a builder made itself holds only what it added.
+				if (next == null && t.gameObject.placeholder && (!t.gameObject.explicitlyBuilt || t.gameObject.isAsset) && !t.gameObject.destroyed)
 					next = PlayerLoop.MakeChild(t.gameObject, part).transform;
 				if (next == null) return null;
 				t = next;

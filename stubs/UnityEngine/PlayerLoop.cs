@@ -417,12 +417,7 @@ namespace UnityEngine
 					object current = f.GetValue(c);
 					if (current != null)
 					{
-						// A [Serializable] value the scene set already (or each one of a row of
-						// them) still gets its empty parts.
-						if (SerializableClass(f.FieldType)) FillFields(current, go, d, 1);
-						else if (current is IList row)
-							foreach (object element in row)
-								if (element != null && SerializableClass(element.GetType())) FillFields(element, go, d, 1);
+						FillSet(current, go, d, 1);
 						continue;
 					}
 					object value = Blank(f.FieldType, f.Name, go, d, 0);
@@ -435,14 +430,32 @@ namespace UnityEngine
 			return type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && type.IsDefined(typeof(SerializableAttribute), false);
 		}
 
+		/// <summary>
+		/// A [Serializable] value the scene set already (or each one of a row of them) still gets
+		/// its empty parts, and so do the values set within it.
+		/// </summary>
+		static void FillSet(object value, GameObject owner, int d, int nesting)
+		{
+			if (SerializableClass(value.GetType())) FillFields(value, owner, d, nesting);
+			else if (value is IList row)
+				foreach (object element in row)
+					if (element != null && SerializableClass(element.GetType())) FillFields(element, owner, d, nesting);
+		}
+
 		static void FillFields(object o, GameObject owner, int d, int nesting)
 		{
 			foreach (FieldInfo f in o.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-				if (Serialized(f) && f.GetValue(o) == null)
+			{
+				if (!Serialized(f)) continue;
+				object v = f.GetValue(o);
+				if (v != null)
 				{
-					object v = Blank(f.FieldType, f.Name, owner, d, nesting + 1);
-					if (v != null) f.SetValue(o, v);
+					if (nesting < 3 && !(v is Object)) FillSet(v, owner, d, nesting + 1);
+					continue;
 				}
+				v = Blank(f.FieldType, f.Name, owner, d, nesting + 1);
+				if (v != null) f.SetValue(o, v);
+			}
 		}
 
 		static object Blank(Type type, string fieldName, GameObject owner, int d, int nesting)
