@@ -83,7 +83,11 @@ namespace Host
 			main.buttonGroup.raid.titleLabels = Children<UILabel>(main.buttonGroup.raid.gameObject, "title", 4);
 			main.monsterDeckInfo = new MainPanel.MonsterDeckInfo();
 			main.monsterDeckInfo.monsters = DeckSlots(main.gameObject, "deckSlot", 3).ToArray();
-			DeckPanel(manager, "deck");
+			DeckPanel(manager, "CombatDeckSelectPanel");
+			// The deck settings' three slots.
+			CombatDeckSettingPanel decks = Child<CombatDeckSettingPanel>(manager, "deck");
+			decks.gameObject.SetActive(false);
+			decks.DeckList = new CombatDeckSelectPanel.DeckListPanel { Monsters = DeckSlots(decks.gameObject, "deckSlot", 3).ToArray() };
 			EssenceDungeonEntrancePanel essence = Child<EssenceDungeonEntrancePanel>(manager, "essenceDungeon");
 			essence.deckListPanel = new CombatDeckSelectPanel.DeckListPanel();
 			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();

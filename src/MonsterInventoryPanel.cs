@@ -7,12 +7,13 @@ using Zenrilin.Model;
 /// inventory's monsters as cards, limited by what the mode picks (param[0], BROWSE when none) and
 /// by the opener's MonsterInventoryParams (param[1]: excluded ones left out, disabled ones shown
 /// but not pickable, band tags, a monsterNum or rarity). A single pick goes back to the opener
-/// through GoBack(monster), a multiple pick (up to five) through GoBack(list) on OnApply; browsing
-/// opens a card's monster info.
+/// through GoBack(monster), a multiple pick (up to five feeds, or a combat deck's three) through
+/// GoBack(list) on OnApply; browsing opens a card's monster info.
 /// </summary>
 public class MonsterInventoryPanel : PanelBase
 {
 	public const int MaxPicks = 5;
+	public const int DeckSlots = 3;
 
 	public UIGrid grid;
 	public GameObject cardPrefab;
@@ -48,7 +49,7 @@ public class MonsterInventoryPanel : PanelBase
 
 	bool MultiplePick
 	{
-		get { return mode == MonsterInventoryMode.GROW_SOURCE_MULTI_SELECT || mode == MonsterInventoryMode.UPGRADE_SOURCE_MULTI_SELECT; }
+		get { return mode == MonsterInventoryMode.GROW_SOURCE_MULTI_SELECT || mode == MonsterInventoryMode.UPGRADE_SOURCE_MULTI_SELECT || mode == MonsterInventoryMode.COMBAT_DECK_SELECT; }
 	}
 
 	/// <summary>Whether the mode and the opener's limits let a monster be listed.</summary>
@@ -118,7 +119,7 @@ public class MonsterInventoryPanel : PanelBase
 		Monster m = picked.Find(p => p.playerMonsterNum == card.Monster.playerMonsterNum);
 		if (m != null)
 			picked.Remove(m);
-		else if (picked.Count < MaxPicks)
+		else if (picked.Count < (mode == MonsterInventoryMode.COMBAT_DECK_SELECT ? DeckSlots : MaxPicks))
 			picked.Add(card.Monster);
 		card.Selected = m == null && picked.Contains(card.Monster);
 	}

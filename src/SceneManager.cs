@@ -54,7 +54,7 @@ public class SceneManager : MonoBehaviour
 		{ "MainManager", new Screen(typeof(MainManager), Main) },
 		{ "theme", new Screen(typeof(ThemeListPanel), Main) },
 		{ "stage", new Screen(typeof(StageListPanel), Main) },
-		{ "deck", new Screen(typeof(CombatDeckSelectPanel), Main) },
+		{ "deck", new Screen(typeof(CombatDeckSettingPanel), Main) },
 		{ "CombatDeckSelectPanel", new Screen(typeof(CombatDeckSelectPanel), Main) },
 		{ "gacha", new Screen(typeof(GachaPanel), Main) },
 		{ "grow", new Screen(typeof(GrowMonsterPanel), Main) },

@@ -69,6 +69,6 @@ public class StageListPanel : PanelBase
 	void OnClickStage(StageListItem item)
 	{
 		if (item.Stage.completePrecedeStage)
-			SceneManager.GoToScene("deck", new StageStartParam { stage = item.Stage });
+			SceneManager.GoToScene("CombatDeckSelectPanel", new StageStartParam { stage = item.Stage });
 	}
 }

@@ -80,6 +80,7 @@ namespace GameServer
 			AddBaitShopRoutes();
 			AddMonsterRoutes();
 			AddCollectionRoutes();
+			AddInventoryRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
