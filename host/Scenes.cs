@@ -130,6 +130,11 @@ namespace Host
 			shop.BaitListTheme = BaitList(shop.gameObject, "theme");
 			shop.BaitListMonster = BaitList(shop.gameObject, "monster");
 			shop.BaitListStage = BaitList(shop.gameObject, "stage");
+			// The achievement screen's two tabs: not completed and completed.
+			AchievementPanel achievements = Child<AchievementPanel>(manager, "achievement");
+			achievements.gameObject.SetActive(false);
+			achievements.topButton = Child<AchievementTopButton>(achievements.gameObject, "topButton");
+			achievements.topButton.buttonLabels = Slots<AchievementTopButton.ButtonLabel>(2);
 			Child<ChampionShipBanner>(main.gameObject, "championShipBanner");
 			ChampionShipPanel championship = Child<ChampionShipPanel>(manager, "championShip");
 			championship.gameObject.SetActive(false);
@@ -451,14 +456,15 @@ namespace Host
 			return list;
 		}
 
-		/// <summary>What every scene holds: the SceneManager with its InventoryData and LoginManager, and the IAPobject.</summary>
+		/// <summary>What every scene holds: the SceneManager with its InventoryData, LoginManager and AchievementPopup, and the IAPobject.</summary>
 		static GameObject Shell()
 		{
 			Prefabs();
 			var iap = new GameObject("IAPobject");
 			iap.AddComponent<IAPobject>();
 			var manager = new GameObject("SceneManager");
-			manager.AddComponent<SceneManager>();
+			// The popup that tells of achievements and daily missions newly done.
+			manager.AddComponent<SceneManager>().AchievementPopup = Child<AchievementPopup>(manager, "AchievementPopup");
 			manager.AddComponent<InventoryData>();
 			manager.AddComponent<LoginManager>();
 			return manager;

@@ -67,6 +67,7 @@ public class SceneManager : MonoBehaviour
 		{ "inventory", new Screen(typeof(MonsterInventoryPanel), Main) },
 		{ "gem", new Screen(typeof(GemPanel), Main) },
 		{ "dailyMission", new Screen(typeof(DailyMissionPanel), Main) },
+		{ "DailyMissionRewardPanel", new Screen(typeof(DailyMissionRewardPanel), Main) },
 		{ "achievement", new Screen(typeof(AchievementPanel), Main) },
 		{ "championShip", new Screen(typeof(ChampionShipPanel), Main) },
 		{ "essenceDungeon", new Screen(typeof(EssenceDungeonEntrancePanel), Main) },

@@ -130,7 +130,10 @@ namespace GameServer
 				cleared = Array.TrueForAll(param.turnResults, won => won),
 			};
 			if (result.cleared)
+			{
 				account.cleared.Add(play.stage);
+				StageCleared(account);
+			}
 			for (int i = 0; i < play.enemies.Count && i < param.turnResults.Length; i++)
 			{
 				if (!param.turnResults[i])

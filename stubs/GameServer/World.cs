@@ -81,6 +81,7 @@ namespace GameServer
 			AddMonsterRoutes();
 			AddCollectionRoutes();
 			AddInventoryRoutes();
+			AddMissionRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
