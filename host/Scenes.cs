@@ -130,6 +130,11 @@ namespace Host
 			shop.BaitListTheme = BaitList(shop.gameObject, "theme");
 			shop.BaitListMonster = BaitList(shop.gameObject, "monster");
 			shop.BaitListStage = BaitList(shop.gameObject, "stage");
+			// The VIP popup opens from its button, with a bar for each gift of the player's tier.
+			main.vipPopupCurrent = Child<VIP_PopupCurrent>(main.gameObject, "vipPopupCurrent");
+			main.vipPopupCurrent.gameObject.SetActive(false);
+			main.vipPopupCurrent.infoContentsLayer = Child<VIP_Info_Contents>(main.vipPopupCurrent.gameObject, "infoContentsLayer");
+			main.vipPopupCurrent.infoContentsLayer.vipInfoBarPrefab = VipBar();
 			// The achievement screen's two tabs: not completed and completed.
 			AchievementPanel achievements = Child<AchievementPanel>(manager, "achievement");
 			achievements.gameObject.SetActive(false);
@@ -420,6 +425,17 @@ namespace Host
 			if (friend.monsterDeckInfo == null)
 				friend.monsterDeckInfo = new PlayerScoreBestScore.MonsterDeckInfo { monsters = DeckSlots(friend.gameObject, "deckSlot", 3).ToArray() };
 
+			// The charge popup's VIP bar opens the tier list: a panel for each tier, with a bar for each gift.
+			GameObject nep = (GameObject)Resources.Load("Popups/NepPopup");
+			if (nep.GetComponentInChildren<VIP_Progressbar>(true) == null)
+			{
+				VIP_Progressbar vip = Child<VIP_Progressbar>(nep, "vipProgressbar");
+				vip.vipContentsPrefab = Resources.Load<GameObject>("Popups/VIP_Info_Contents");
+				vip.vipContentsPrefab.GetComponent<VIP_Info_Contents>().vipInfoBarPrefab = VipBar();
+				vip.vipInfoPrefab = Resources.Load<GameObject>("Popups/VIP_Info");
+				vip.vipInfoPrefab.GetComponent<VIP_Info>().infoContentsPrefab = vip.vipContentsPrefab;
+			}
+
 			Transform letter = ((GameObject)Resources.Load("Popups/BannerText")).transform.FindChild("Letter");
 			if (letter.GetComponentsInChildren<UILabel>(true).Length == 0)
 			{
@@ -427,6 +443,13 @@ namespace Host
 				letter.gameObject.GetComponent<TweenScale>();
 				letter.gameObject.GetComponent<TweenPosition>();
 			}
+		}
+
+		static GameObject VipBar()
+		{
+			GameObject bar = Resources.Load<GameObject>("Popups/VIP_Info_Bar");
+			bar.GetComponent<VIP_Info_Bar>();
+			return bar;
 		}
 
 		static List<TutorialPad> TutorialPads(GameObject parent, string name, int count)

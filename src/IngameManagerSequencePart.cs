@@ -333,7 +333,7 @@ public partial class IngameManager
             if (Constant.clientVIPInformation != null)
             {
                 vipBenefitCounterRetry.gameObject.SetActive(true);
-                vipBenefitCounterRetry.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_TOWER_FREE_RETRY, Constant.clientVIPInformation);
+                vipBenefitCounterRetry.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_TOWER_FREE_RETRY, Constant.clientVIPInformation, 0);
             }
             else
             {
@@ -347,7 +347,7 @@ public partial class IngameManager
             if (Constant.clientVIPInformation != null)
             {
                 vipBenefitCounterRetry.gameObject.SetActive(true);
-                vipBenefitCounterRetry.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_FREE_RETRY, Constant.clientVIPInformation);
+                vipBenefitCounterRetry.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_FREE_RETRY, Constant.clientVIPInformation, 0);
             }
             else
             {

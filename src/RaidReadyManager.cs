@@ -569,8 +569,8 @@ public class RaidReadyManager : PanelBase
 				combatReadyNoNepPrice.SetActive(true);
 			});
 
-			vipBenefitCounter.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_FREE_RAID, Constant.clientVIPInformation);
-			raidCombatReadyPanel.vipBenefitCounter.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_FREE_RAID, Constant.clientVIPInformation);
+			vipBenefitCounter.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_FREE_RAID, Constant.clientVIPInformation, 0);
+			raidCombatReadyPanel.vipBenefitCounter.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_FREE_RAID, Constant.clientVIPInformation, 0);
 
 			combatReadyNepPrice.SetActive(true);
 			combatReadyNoNepPrice.SetActive(false);

@@ -9,7 +9,7 @@ public class VipBenefitCounter : MonoBehaviour {
 	/// Hides itself whenever the benefit has nothing left today. Types with no case of their own
 	/// keep their earlier label text but are still activated at the end.
 	/// </summary>
-	public void SetVipBenefit(VIP_GIFT_TYPE vipChanceType, ClientVIPInformation vipInfomation, int benefitAmount = 0) {
+	public void SetVipBenefit(VIP_GIFT_TYPE vipChanceType, ClientVIPInformation vipInfomation, int benefitAmount) {
 		if (vipInfomation == null) {
 			gameObject.SetActive(false);
 			return;

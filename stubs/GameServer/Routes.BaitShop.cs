@@ -43,6 +43,13 @@ namespace GameServer
 				throw new ApiError(4202, "NOT_ENOUGH_MONEY");
 			AddMoney(player, pack.priceMoneyType, -pack.price);
 
+			AddBait(c, lure, pack.baitAmount);
+			return true;
+		}
+
+		/// <summary>Lures of a kind into the inventory, told to the game as an insert or a change.</summary>
+		Bait AddBait(Call c, BaitProduct lure, int amount)
+		{
 			Bait bait = c.Player.inventory.baits.Find(b => b.baitNum == lure.baitNum);
 			if (bait == null)
 			{
@@ -52,8 +59,8 @@ namespace GameServer
 			}
 			else
 				c.Modify.modifyBaits = new List<Bait> { bait };
-			bait.amount += pack.baitAmount;
-			return true;
+			bait.amount += amount;
+			return bait;
 		}
 	}
 }

@@ -28,8 +28,6 @@ namespace GameServer
 			routes["/api/home"] = c => Home(c.Player);
 			routes["/api/home/daily/reward"] = c => CollectReward(c.Player);
 			routes["/api/home/popup/notice"] = c => data.popupNotices;
-			routes["/api/player/vipinfo"] = c => data.vipInfo;
-			routes["/api/player/vipdaily"] = c => data.vipDaily;
 			routes["/api/player/vipfree"] = c => data.vipFree;
 			routes["/api/player/vipretention"] = c => data.vipRetention;
 			routes["/api/home/combat/power"] = c => Powers(c.Player);
@@ -91,7 +89,8 @@ namespace GameServer
 				raidStatus = RaidNow().raidStatus,
 				combatPowerList = Powers(account),
 				essenceDungeonPlayMaxCount = 3,
-				remainDailyMissionCount = 5,
+				remainDailyMissionCount = account.missions == null ? data.dailyMissions.missionCount : account.missionsLeft,
+				newArrivalMail = MailOf(account).Count > 0,
 				playableTheme = data.themes.Find(t => t.themeNum == Math.Max(1, account.player.recentThemeNum)),
 				stageNum = (short)Math.Max(1, account.player.recentStageNum),
 			};

@@ -82,6 +82,7 @@ namespace GameServer
 			AddCollectionRoutes();
 			AddInventoryRoutes();
 			AddMissionRoutes();
+			AddMailboxRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
