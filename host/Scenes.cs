@@ -425,11 +425,16 @@ namespace Host
 			if (friend.monsterDeckInfo == null)
 				friend.monsterDeckInfo = new PlayerScoreBestScore.MonsterDeckInfo { monsters = DeckSlots(friend.gameObject, "deckSlot", 3).ToArray() };
 
-			// The charge popup's VIP bar opens the tier list: a panel for each tier, with a bar for each gift.
-			GameObject nep = (GameObject)Resources.Load("Popups/NepPopup");
-			if (nep.GetComponentInChildren<VIP_Progressbar>(true) == null)
+			// The NEP popup: a pack's button buys it, and its VIP bar opens the tier list (a panel
+			// for each tier, with a bar for each gift).
+			NepPopup nep = Resources.Load<GameObject>("Popups/NepPopup").GetComponent<NepPopup>();
+			if (nep.itemPrefab == null)
 			{
-				VIP_Progressbar vip = Child<VIP_Progressbar>(nep, "vipProgressbar");
+				nep.itemPrefab = PlayerLoop.MakePlaceholder(nep.gameObject, "pack");
+				UIButtonMessage buy = nep.itemPrefab.GetComponent<UIButtonMessage>();
+				buy.target = nep.gameObject;
+				buy.functionName = "OnClickProduct";
+				VIP_Progressbar vip = nep.GetComponent<VIP_Progressbar>();
 				vip.vipContentsPrefab = Resources.Load<GameObject>("Popups/VIP_Info_Contents");
 				vip.vipContentsPrefab.GetComponent<VIP_Info_Contents>().vipInfoBarPrefab = VipBar();
 				vip.vipInfoPrefab = Resources.Load<GameObject>("Popups/VIP_Info");

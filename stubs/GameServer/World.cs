@@ -83,6 +83,7 @@ namespace GameServer
 			AddInventoryRoutes();
 			AddMissionRoutes();
 			AddMailboxRoutes();
+			AddShopRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

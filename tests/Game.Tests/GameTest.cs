@@ -52,6 +52,7 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		Constant.selectedServerHost = null;
 		Constant.clientVIPInformation = null;
 		Constant.dailyEvent = null;
+		Constant.packageName = null;
 		Zenrilin.Util.SessionUtil.SessionID = null;
 		com.unity3d.player.PhoneActivity.AnswerPaid(false);
 		typeof(InventoryData).GetProperty("Inventory").SetValue(null, null);
