@@ -135,6 +135,15 @@ namespace Host
 			main.vipPopupCurrent.gameObject.SetActive(false);
 			main.vipPopupCurrent.infoContentsLayer = Child<VIP_Info_Contents>(main.vipPopupCurrent.gameObject, "infoContentsLayer");
 			main.vipPopupCurrent.infoContentsLayer.vipInfoBarPrefab = VipBar();
+			// The player scores: a row for each player (a tap on it tells the list), and the best player's deck.
+			main.playerScorePopup = Child<PlayerScorePopup>(manager, "AttackRankInfoPopup");
+			main.playerScorePopup.gameObject.SetActive(false);
+			main.playerScorePopup.playerScoreList = Child<PlayerScoreList>(main.playerScorePopup.gameObject, "playerScoreList");
+			main.playerScorePopup.playerScoreList.rankBarPrefab = Resources.Load<GameObject>("Panels/PlayerScoreBar");
+			main.playerScorePopup.playerScoreList.rankBarPrefab.GetComponent<PlayerScoreBar>();
+			main.playerScorePopup.playerScoreList.rankBarPrefab.GetComponent<UIButtonMessage>().functionName = "OnClickBar";
+			main.playerScorePopup.playerScoreBestScore = Child<PlayerScoreBestScore>(main.playerScorePopup.gameObject, "bestScore");
+			main.playerScorePopup.playerScoreBestScore.monsterDeckInfo = new PlayerScoreBestScore.MonsterDeckInfo { monsters = DeckSlots(main.playerScorePopup.gameObject, "deckSlot", 3).ToArray() };
 			// The achievement screen's two tabs: not completed and completed.
 			AchievementPanel achievements = Child<AchievementPanel>(manager, "achievement");
 			achievements.gameObject.SetActive(false);
@@ -441,6 +450,26 @@ namespace Host
 				vip.vipInfoPrefab.GetComponent<VIP_Info>().infoContentsPrefab = vip.vipContentsPrefab;
 			}
 
+			// The coupon's and the recommender's popups, each with its input.
+			foreach (string asks in new[] { "Popups/CouponPopup", "Popups/RecommendeePopup" })
+			{
+				GameObject popup = Resources.Load<GameObject>(asks);
+				if (popup.GetComponentsInChildren<UIInput>(true).Length == 0)
+					Child<UIInput>(popup, "input");
+			}
+			// The reincarnation's five pages, and its finish that goes on when its effect ends.
+			ReincarnationPopup revive = Resources.Load<GameObject>("Popups/ReincarnationPopup").GetComponent<ReincarnationPopup>();
+			if (revive.pages == null)
+			{
+				revive.pages = Children<Transform>(revive.gameObject, "page", 5).ConvertAll(t => t.gameObject);
+				revive.backgrounds = Children<Transform>(revive.gameObject, "background", 5).ConvertAll(t => t.gameObject);
+				revive.finishObject = PlayerLoop.MakePlaceholder(revive.gameObject, "finishObject");
+				revive.finishObject.SetActive(false);
+				TweenAlpha effect = revive.finishObject.GetComponent<TweenAlpha>();
+				effect.eventReceiver = revive.gameObject;
+				effect.callWhenFinished = "FinishObjectPlayEnd";
+			}
+
 			Transform letter = ((GameObject)Resources.Load("Popups/BannerText")).transform.FindChild("Letter");
 			if (letter.GetComponentsInChildren<UILabel>(true).Length == 0)
 			{
@@ -484,12 +513,16 @@ namespace Host
 			return list;
 		}
 
-		/// <summary>What every scene holds: the SceneManager with its InventoryData, LoginManager and AchievementPopup, and the IAPobject.</summary>
+		/// <summary>What every scene holds: the SceneManager with its InventoryData, LoginManager and AchievementPopup, the IAPobject and the MusicManager.</summary>
 		static GameObject Shell()
 		{
 			Prefabs();
 			var iap = new GameObject("IAPobject");
 			iap.AddComponent<IAPobject>();
+			// The music, kept from scene to scene.
+			var music = new GameObject("MusicManager");
+			music.AddComponent<AudioSource>();
+			music.AddComponent<MusicManager>();
 			var manager = new GameObject("SceneManager");
 			// The popup that tells of achievements and daily missions newly done.
 			manager.AddComponent<SceneManager>().AchievementPopup = Child<AchievementPopup>(manager, "AchievementPopup");

@@ -184,8 +184,9 @@ public class SceneManager : MonoBehaviour
 	// ---- screens ----
 
 	/// <summary>
-	/// Goes to the screen of that name: in this scene it is shown; in another Unity scene, that
-	/// scene is loaded to show it. A name with no screen logs and stays.
+	/// Goes to the screen of that name: in this scene it is shown; in another Unity scene, or when
+	/// it is a scene's own first screen, that scene is loaded to show it. A name with no screen
+	/// logs and stays.
 	/// </summary>
 	public void GoToScene(string name, params object[] param)
 	{
@@ -195,7 +196,7 @@ public class SceneManager : MonoBehaviour
 			Debug.Log("SceneManager: no screen for \"" + name + "\"; staying");
 			return;
 		}
-		if (scene == Application.loadedLevelName)
+		if (scene == Application.loadedLevelName && name != scene)
 		{
 			ShowPanel(name, param);
 			return;

@@ -91,6 +91,8 @@ namespace GameServer
 				essenceDungeonPlayMaxCount = 3,
 				remainDailyMissionCount = account.missions == null ? data.dailyMissions.missionCount : account.missionsLeft,
 				newArrivalMail = MailOf(account).Count > 0,
+				reviveEnable = account.player.reviveCount < data.settings.reviveCost.Count,
+				reviveCost = data.settings.reviveCost,
 				playableTheme = data.themes.Find(t => t.themeNum == Math.Max(1, account.player.recentThemeNum)),
 				stageNum = (short)Math.Max(1, account.player.recentStageNum),
 			};

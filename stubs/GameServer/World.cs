@@ -84,6 +84,7 @@ namespace GameServer
 			AddMissionRoutes();
 			AddMailboxRoutes();
 			AddShopRoutes();
+			AddSettingsRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

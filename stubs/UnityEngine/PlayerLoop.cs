@@ -53,7 +53,7 @@ namespace UnityEngine
 
 		public static bool HasScene(string name) { return builders.ContainsKey(name); }
 
-		/// <summary>Loads a scene now: what was not kept by DontDestroyOnLoad is destroyed, then the builder runs.</summary>
+		/// <summary>Loads a scene now: what was not kept by DontDestroyOnLoad (nor an asset) is destroyed, then the builder runs.</summary>
 		public static void LoadScene(string name)
 		{
 			Action build;
@@ -63,7 +63,7 @@ namespace UnityEngine
 				return;
 			}
 			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent == null && !go.keepOnLoad && !go.destroyed) DestroyNow(go);
+				if (go.transform.parent == null && !go.keepOnLoad && !go.isAsset && !go.destroyed) DestroyNow(go);
 			loadedLevelName = name;
 			Time.levelLoadTime = Time.time;
 			Build(build);

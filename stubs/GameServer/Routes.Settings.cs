@@ -1,0 +1,100 @@
+// Stand-in for the game's server: the settings screen's answers (push flags, coupons, the
+// recommender, the account switch, the inquiry form) and reincarnation. Coupons are data.json's,
+// one use each an account; an inquiry is kept, as sent, with the others.
+using System.Collections.Generic;
+using Zenrilin.Model;
+
+namespace GameServer
+{
+	public class Coupon
+	{
+		public string code;
+		public int nep;
+	}
+
+	public class SettingsData
+	{
+		public string appVersion;
+		public string[] iapProductTypes;
+		public string[] questionTypes;
+		public List<Coupon> coupons;
+		public List<int> reviveCost;
+	}
+
+	public partial class Data
+	{
+		public SettingsData settings;
+	}
+
+	public partial class Account
+	{
+		public PushSettingUpdateData push = new PushSettingUpdateData { tuneYardPush = true, essenceYardPush = true, gatcharPointYardPush = true, baitYardPush = true };
+		public HashSet<string> coupons = new HashSet<string>();
+		public bool recommended;
+	}
+
+	public partial class World
+	{
+		public readonly List<CustomerRequestData> questions = new List<CustomerRequestData>();
+
+		void AddSettingsRoutes()
+		{
+			routes["/api/setting/main"] = c => new ConfigurationResult
+			{
+				playerNum = c.Player.player.playerNum,
+				tuneYardPush = c.Player.push.tuneYardPush,
+				essenceYardPush = c.Player.push.essenceYardPush,
+				gatcharPointYardPush = c.Player.push.gatcharPointYardPush,
+				baitYardPush = c.Player.push.baitYardPush,
+				appVersion = data.settings.appVersion,
+				iapProductTypes = data.settings.iapProductTypes,
+				questionTypes = data.settings.questionTypes,
+				addRecommend = !c.Player.recommended,
+				coupang = true,
+			};
+			routes["/api/setting/update"] = c => { c.Player.push = c.Body<PushSettingUpdateData>(); return true; };
+			routes["/api/setting/question"] = c => { lock (questions) questions.Add(c.Body<CustomerRequestData>()); return true; };
+			routes["/api/coupon/reward"] = c =>
+			{
+				Coupon coupon = data.settings.coupons.Find(x => x.code == c.Arg("coupon"));
+				if (coupon == null)
+					throw new ApiError(3001, "NOT_FOUND_COUPON");
+				if (!c.Player.coupons.Add(coupon.code))
+					throw new ApiError(3003, "ALREADY_REWARDED_COUPON");
+				AddMoney(c.Player.player, MoneyType.NEP, coupon.nep);
+				return "COUPON_REWARD";
+			};
+			routes["/api/player/recommender/add"] = c =>
+			{
+				if (c.Player.recommended)
+					throw new ApiError(9002, "ALREADY_RECOMMENDED");
+				Account other = null;
+				foreach (Account a in accounts.Values)
+					if (a != c.Player && a.player != null && string.Equals(a.player.nickname, c.Arg("recommender"), System.StringComparison.OrdinalIgnoreCase))
+						other = a;
+				if (other == null)
+					throw new ApiError(2503, "NO_USER");
+				c.Player.recommended = true;
+				return true;
+			};
+			routes["/api/user/change"] = c =>
+			{
+				SwitchForm form = c.Body<SwitchForm>();
+				Account account = c.Player;
+				accounts.Remove(account.memberNum);
+				account.memberNum = form.naverMemberNum;
+				accounts[account.memberNum] = account;
+				return true;
+			};
+			routes["/api/player/revive"] = c =>
+			{
+				Player player = c.Player.player;
+				AddMoney(player, MoneyType.NEP, data.settings.reviveCost[player.reviveCount]);
+				player.reviveCount++;
+				player.level = 1;
+				player.levelXp = 0;
+				return true;
+			};
+		}
+	}
+}
