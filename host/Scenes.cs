@@ -70,6 +70,16 @@ namespace Host
 				cut.gameObject.name = "cutScene0";
 				PlayerLoop.Schedule(18f, () => { if (cut) cut.CutSceneEnd(); });
 			});
+			// The sample scenes: the analytics started with a key and a level (and paused and
+			// resumed with the app), the download of a pack, and the empty scene that frees memory
+			// and loads the scene "stage".
+			PlayerLoop.RegisterScene("example", () =>
+			{
+				new GameObject("Example").AddComponent<Example>();
+				new GameObject("UmengManager").AddComponent<UmengManager>();
+			});
+			PlayerLoop.RegisterScene("test", () => new GameObject("test").AddComponent<test>());
+			PlayerLoop.RegisterScene("emptyScene", () => new GameObject("emptyScene").AddComponent<emptyScene>());
 			PlayerLoop.RegisterScene("cutScene1", () => NGUITools.AddChild(Shell()).AddComponent<CutSceneManager>().gameObject.name = "cutScene1");
 		}
 

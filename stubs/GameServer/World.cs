@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text;
 using Zenrilin.Model;
@@ -142,7 +143,8 @@ namespace GameServer
 		/// <summary>
 		/// The files the download jobs fetch: a card image (normal and awakened) for each monster
 		/// number up to 150, as the loading screen shows monsters the data doesn't hold. The blank
-		/// image is padded past the 90 KB below which the card cache takes a file as broken.
+		/// image is padded past the 90 KB below which the card cache takes a file as broken. And
+		/// the resource pack of the download sample: a zip of the large cards of monster 1.
 		/// </summary>
 		public void WriteFiles(string dir)
 		{
@@ -154,6 +156,11 @@ namespace GameServer
 				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "A.png"), card);
 				File.WriteAllBytes(Path.Combine(dir, "L_" + num + "B.png"), card);
 			}
+			string pack = Path.Combine(dir, "2000.monster.large.1.android.pack.zip");
+			File.Delete(pack);
+			using (ZipArchive zip = ZipFile.Open(pack, ZipArchiveMode.Create))
+				foreach (string name in new[] { "L_1A.png", "L_1B.png" })
+					zip.CreateEntryFromFile(Path.Combine(dir, name), "monster/large/" + name);
 		}
 
 		static string Sha1(string text)

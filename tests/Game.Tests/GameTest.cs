@@ -42,7 +42,7 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		Host.Scenes.Setup(server.Host, account, dataDir);
 	}
 
-	/// <summary>Clears the game's static session: the player, the server choice, the inventory, the panel history.</summary>
+	/// <summary>Clears the game's static session: the player, the server choice, the inventory, the panel history, the card downloads.</summary>
 	public static void ResetSession()
 	{
 		Constant.CurrentPlayer = null;
@@ -59,6 +59,10 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		var history = typeof(SceneManager).GetField("history", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 		history.GetType().GetMethod("Clear").Invoke(history, null);
 		typeof(SceneManager).GetField("pending", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		// A card download that an earlier test's reset cut off leaves the cache waiting for it.
+		FieldInfo cardState = typeof(MonsterCardCacheManager).GetField("downloadState", BindingFlags.Static | BindingFlags.NonPublic);
+		cardState.SetValue(null, Enum.Parse(cardState.FieldType, "WAITING"));
+		((System.Collections.IList)typeof(MonsterCardCacheManager).GetField("downloadQueue", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
 	}
 
 	/// <summary>A new account through the terms, the phone's sign-in and the server list, to its new character.</summary>

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using Zenrilin.Model;
 
-/// <summary>Daily missions and achievements: a mission taken and then done by a stage, the achievement tabs.</summary>
+/// <summary>Daily missions and achievements: a mission taken and then done by a stage, the achievement tabs, the sample panel's mission notice.</summary>
 public class MissionTests : GameTest
 {
 	public MissionTests(ServerFixture fixture) : base(fixture, "tasker") { }
@@ -51,6 +51,16 @@ public class MissionTests : GameTest
 		Do("call AchievementTopButton.OnToggleButton");
 		PlayerLoop.RunFrames(2);
 		Assert.Equal(new[] { "First steps" }, Shown());
+	}
+
+	[Fact]
+	public void TheTestScenePanelShowsTheMissionItBuiltInThePopup()
+	{
+		SignIn("sampler", "sampler");
+		SceneManager.Instance.ShowPanel("testScene");
+		Until(() => Active<AchievementPopupPane>() != null, "the popup");
+
+		Assert.Equal("123", Label("AchievementPopup/childObject/achievementPane/names"));
 	}
 
 	static string[] Shown()
