@@ -89,7 +89,7 @@ namespace GameServer
 				raidStatus = RaidNow().raidStatus,
 				combatPowerList = Powers(account),
 				essenceDungeonPlayMaxCount = 3,
-				remainDailyMissionCount = account.missions == null ? data.dailyMissions.missionCount : account.missionsLeft,
+				remainDailyMissionCount = MissionsLeft(account),
 				newArrivalMail = MailOf(account).Count > 0,
 				reviveEnable = account.player.reviveCount < data.settings.reviveCost.Count,
 				reviveCost = data.settings.reviveCost,

@@ -26,7 +26,7 @@ namespace GameServer
 	public partial class Account
 	{
 		public List<PlayerDailyMission> missions;
-		public short missionsLeft;
+		public short? missionsLeft;		// takes left today; none taken yet: data.json's count
 		public short missionPoint;
 		public short missionGrade = 1;
 		public PlayerDailyMission missionDone;	// completed and not yet shown
@@ -69,8 +69,6 @@ namespace GameServer
 		{
 			if (account.missions == null)
 			{
-				if (account.missionsLeft == 0 && account.missionPoint == 0)
-					account.missionsLeft = data.dailyMissions.missionCount;
 				account.missions = new List<PlayerDailyMission>();
 				for (int i = 0; i < 3; i++)
 				{
@@ -92,9 +90,14 @@ namespace GameServer
 				maxRewardPoint = data.dailyMissions.maxRewardPoint,
 				rewardPoint = account.missionPoint,
 				missionCount = data.dailyMissions.missionCount,
-				remainMissionCount = account.missionsLeft,
+				remainMissionCount = MissionsLeft(account),
 				refreshPrice = data.dailyMissions.refreshPrice,
 			};
+		}
+
+		short MissionsLeft(Account account)
+		{
+			return account.missionsLeft ?? data.dailyMissions.missionCount;
 		}
 
 		PlayerDailyMission MissionOf(Account account, long num)
@@ -108,9 +111,9 @@ namespace GameServer
 		object TakeMission(Account account, long num)
 		{
 			PlayerDailyMission m = MissionOf(account, num);
-			if (account.missionsLeft <= 0 || m.status != MissionStatus.RECEIVE || account.missions.Exists(x => x.status == MissionStatus.PERFORM))
+			if (MissionsLeft(account) <= 0 || m.status != MissionStatus.RECEIVE || account.missions.Exists(x => x.status == MissionStatus.PERFORM))
 				throw new ApiError(4603, "COULDNT_PERFORM");
-			account.missionsLeft--;
+			account.missionsLeft = (short)(MissionsLeft(account) - 1);
 			m.status = MissionStatus.PERFORM;
 			return true;
 		}
