@@ -41,6 +41,7 @@ namespace Host
 					case "--account": account = args[i + 1]; break;
 					case "--data": data = args[i + 1]; break;
 					case "--commands": commands = args[i + 1]; break;
+					case "--package": com.unity3d.player.PhoneActivity.packageName = args[i + 1]; break;
 					default: Console.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
@@ -52,7 +53,13 @@ namespace Host
 				// New characters begin the first-run tutorial (the data file's start skips it).
 				if (tutorial)
 					stand.world.data.player.tutorialStatus = Zenrilin.Model.TutorialStatus.NONE;
-				stand.Start();
+				try { stand.Start(); }
+				catch (System.Net.HttpListenerException e)
+				{
+					// Starts side by side each take a port of their own.
+					Console.WriteLine("can't listen on " + stand.Url + ": " + e.Message + " (give another --port)");
+					return 2;
+				}
 				server = stand.Host;
 			}
 			PlayerLoop.echoLog = false;
@@ -109,26 +116,32 @@ namespace Host
 			return path;
 		}
 
-		/// <summary>The object whose path ends with the given one, an active one first; null when none.</summary>
-		public static GameObject Find(string path)
+		/// <summary>
+		/// The object whose path ends with the given one, an active one first; null when none.
+		/// Of several, the index'th (from 1): as show lists the objects of one path.
+		/// </summary>
+		public static GameObject Find(string path, int index = 1)
 		{
-			GameObject found = null;
-			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
-			{
-				string p = PathOf(go);
-				if (p != path && !p.EndsWith("/" + path))
-					continue;
-				if (go.activeInHierarchy)
-					return go;
-				found = found ?? go;
-			}
-			return found;
+			return UnityEngine.Object.FindObjectsOfType<GameObject>()
+				.Where(go => PathOf(go) == path || PathOf(go).EndsWith("/" + path))
+				.OrderBy(go => go.activeInHierarchy ? 0 : 1)
+				.ElementAtOrDefault(index - 1);
+		}
+
+		/// <summary>"NAME#N": the name and the index N (1 without it).</summary>
+		static string Indexed(string name, out int index)
+		{
+			int hash = name.LastIndexOf('#');
+			index = hash < 0 ? 1 : int.Parse(name.Substring(hash + 1));
+			return hash < 0 ? name : name.Substring(0, hash);
 		}
 
 		/// <summary>NGUI's click: OnClick to the object (its UIButtonMessages pass it on).</summary>
 		public static void Tap(string path)
 		{
-			GameObject go = Find(path);
+			int index;
+			path = Indexed(path, out index);
+			GameObject go = Find(path, index);
 			if (go == null) { Console.WriteLine("tap: no object " + path); return; }
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
 		}
@@ -147,17 +160,14 @@ namespace Host
 		{
 			string[] words = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 			int dot = words[0].LastIndexOf('.');
-			string typeName = words[0].Substring(0, dot), methodName = words[0].Substring(dot + 1);
+			int index;
+			string typeName = Indexed(words[0].Substring(0, dot), out index), methodName = words[0].Substring(dot + 1);
 			string[] args = words.Skip(1).ToArray();
 
-			MonoBehaviour target = null;
-			foreach (MonoBehaviour mb in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
-			{
-				if (mb.GetType().Name != typeName && mb.GetType().FullName != typeName)
-					continue;
-				if (target == null || mb.isActiveAndEnabled && !target.isActiveAndEnabled)
-					target = mb;
-			}
+			MonoBehaviour target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+				.Where(mb => mb.GetType().Name == typeName || mb.GetType().FullName == typeName)
+				.OrderBy(mb => mb.isActiveAndEnabled ? 0 : 1)
+				.ElementAtOrDefault(index - 1);
 			if (target == null) { Console.WriteLine("call: no " + typeName); return; }
 
 			const BindingFlags flags = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;

@@ -38,6 +38,7 @@ namespace GameServer
 		public NameValueCollection query;
 		public string body;
 		public string sid;
+		public string device;		// the "device" cookie: a client before it has a session
 		public Account account;
 		public ResultModifyContainer modify;
 
@@ -117,6 +118,9 @@ namespace GameServer
 				HttpListenerContext context;
 				try { context = listener.GetContext(); }
 				catch (Exception) { return; }
+				// The listener resets a kept-alive connection after 15 s idle, racing a client
+				// that reuses it just then: each answer closes its connection instead.
+				context.Response.KeepAlive = false;
 				try { Handle(context); }
 				catch (Exception e) { Console.Error.WriteLine("GameServer: " + e); }
 				finally { context.Response.Close(); }
@@ -140,7 +144,9 @@ namespace GameServer
 				query = HttpUtility.ParseQueryString(request.Url.Query),
 				body = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd(),
 				sid = request.Headers[Constant.REQUEST_SID],
+				device = request.Cookies["device"] != null ? request.Cookies["device"].Value : null,
 			};
+			string device = call.device;
 
 			int code = 200;
 			string msg = "OK";
@@ -167,6 +173,8 @@ namespace GameServer
 			envelope.WritePropertyName("modifyData");
 			Write(envelope, call.modify);
 			envelope.WriteObjectEnd();
+			if (call.device != device)
+				context.Response.AppendHeader("Set-Cookie", "device=" + call.device + "; Path=/");
 			context.Response.Headers["Player"] = player;
 			context.Response.ContentType = "application/json;charset=utf-8";
 			byte[] bytes = Encoding.UTF8.GetBytes(envelope.ToString());

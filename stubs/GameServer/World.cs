@@ -64,7 +64,7 @@ namespace GameServer
 		readonly string mn = Guid.NewGuid().ToString("N").Substring(0, 8);
 		int nextNum = 1;
 		long nextMonsterNum = 1000;
-		bool termAgreed;
+		readonly HashSet<string> agreedDevices = new HashSet<string>();	// terms agreed before a sign-in
 
 		public World(Server server, string dataFile)
 		{
@@ -183,7 +183,7 @@ namespace GameServer
 			routes["/api/term/agree"] = c =>
 			{
 				if (c.account != null) c.account.agreed = true;
-				else termAgreed = true;
+				else agreedDevices.Add(c.device ?? (c.device = Guid.NewGuid().ToString("N")));
 				return true;
 			};
 			routes["/api/user/login"] = Login;
@@ -223,8 +223,7 @@ namespace GameServer
 			else if (account == null)
 			{
 				string num = string.IsNullOrEmpty(form.memberNum) ? "guest" + nextNum++ : form.memberNum;
-				account = new Account { memberNum = num, agreed = termAgreed };
-				termAgreed = false;
+				account = new Account { memberNum = num, agreed = c.device != null && agreedDevices.Remove(c.device) };
 				accounts[num] = account;
 			}
 

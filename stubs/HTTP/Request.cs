@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace HTTP
@@ -14,7 +13,7 @@ namespace HTTP
 	{
 		public static readonly byte[] EOL = { (byte)'\r', (byte)'\n' };
 
-		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+		static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
 		public string method;
 		public Uri uri;
@@ -42,16 +41,24 @@ namespace HTTP
 			done = false;
 			exception = null;
 			response = null;
-			UnityEngine.PlayerLoop.AwaitIO(Task.Run(() =>
-			{
-				try { response = Fetch(); }
-				catch (Exception e) { exception = e is TaskCanceledException ? new TimeoutException("Request timed out", e) : e; }
-				progress = 1f;
-				done = true;
-			}));
+			UnityEngine.PlayerLoop.AwaitIO(Run());
 		}
 
-		Response Fetch()
+		/// <summary>
+		/// The request on the network. The timeout is the game's, in game time: as a frame waits
+		/// for a request in flight, game time stands still while it travels, so a running server's
+		/// answer always comes however slow this machine is; a server that is not there refuses
+		/// at once.
+		/// </summary>
+		async Task Run()
+		{
+			try { response = await Fetch(); }
+			catch (Exception e) { exception = e; }
+			progress = 1f;
+			done = true;
+		}
+
+		async Task<Response> Fetch()
 		{
 			var message = new HttpRequestMessage(new HttpMethod(method.ToUpperInvariant()), uri);
 			if (bytes != null) message.Content = new ByteArrayContent(bytes);
@@ -62,21 +69,18 @@ namespace HTTP
 						if (message.Content == null) message.Content = new ByteArrayContent(new byte[0]);
 						message.Content.Headers.TryAddWithoutValidation(name, value);
 					}
-			using (var cancel = new CancellationTokenSource(TimeSpan.FromSeconds(timeout)))
+			HttpResponseMessage answer = await client.SendAsync(message);
+			progress = 0.5f;
+			var result = new Response
 			{
-				HttpResponseMessage answer = client.SendAsync(message, cancel.Token).GetAwaiter().GetResult();
-				progress = 0.5f;
-				var result = new Response
-				{
-					status = (int)answer.StatusCode,
-					Bytes = answer.Content.ReadAsByteArrayAsync(cancel.Token).GetAwaiter().GetResult(),
-				};
-				foreach (var h in answer.Headers)
-					foreach (string v in h.Value) result.headers.Add(h.Key, v);
-				foreach (var h in answer.Content.Headers)
-					foreach (string v in h.Value) result.headers.Add(h.Key, v);
-				return result;
-			}
+				status = (int)answer.StatusCode,
+				Bytes = await answer.Content.ReadAsByteArrayAsync(),
+			};
+			foreach (var h in answer.Headers)
+				foreach (string v in h.Value) result.headers.Add(h.Key, v);
+			foreach (var h in answer.Content.Headers)
+				foreach (string v in h.Value) result.headers.Add(h.Key, v);
+			return result;
 		}
 	}
 

@@ -174,10 +174,10 @@ namespace UnityEngine
 		{
 			System.Threading.Tasks.Task[] waiting;
 			lock (io) { waiting = io.ToArray(); io.Clear(); }
-			if (waiting.Length > 0) System.Threading.Tasks.Task.WaitAll(waiting, TimeSpan.FromSeconds(60));
+			if (waiting.Length > 0) System.Threading.Tasks.Task.WaitAll(waiting);
 			var watch = System.Diagnostics.Stopwatch.StartNew();
 			int busy = BusyWorkers();
-			while (busy > idleWorkers && watch.ElapsedMilliseconds < 5000)
+			while ((busy > idleWorkers || System.Threading.ThreadPool.PendingWorkItemCount > 0) && watch.ElapsedMilliseconds < 60000)
 			{
 				System.Threading.Thread.Sleep(1);
 				busy = BusyWorkers();
