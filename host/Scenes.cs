@@ -334,19 +334,66 @@ namespace Host
 				help.Steps = Children<Transform>(help.gameObject, "step", 3).ConvertAll(t => t.gameObject);
 				help.gameObject.SetActive(false);
 				stage.firstCombatHelperPanel = help.gameObject;
-				stage.stageReadyDeckSelectPanel = DeckPanel(root, "stageReadyDeckSelectPanel");
-				stage.pauseMonsterCard = Children<MonsterCard>(root, "pauseMonsterCard", 3).ToArray();
-				stage.failMonsterCard = Children<MonsterCard>(root, "failMonsterCard", 3).ToArray();
-				stage.failMonsterFocus = Children<Transform>(root, "failMonsterFocus", 3).ConvertAll(t => t.gameObject);
-				stage.captureMonsterCard = Children<MonsterCard>(root, "captureMonsterCard", 3);
+				// The fight's deck select (the tower's and the re-hunt's) is a screen of the scene.
+				stage.stageReadyDeckSelectPanel = DeckPanel(manager, "CombatDeckSelectPanel");
+				// The pause, fail and capture panels hold their cards, and show when the code opens them.
+				stage.pausePanel = PlayerLoop.MakePlaceholder(root, "pausePanel");
+				stage.pausePanelMonsterGrid = PlayerLoop.MakePlaceholder(stage.pausePanel, "pausePanelMonsterGrid");
+				stage.failPanel = PlayerLoop.MakePlaceholder(root, "failPanel");
+				stage.failPanelMonsterGrid = PlayerLoop.MakePlaceholder(stage.failPanel, "failPanelMonsterGrid");
+				stage.captureMonsterPanel = PlayerLoop.MakePlaceholder(root, "captureMonsterPanel");
+				stage.captureMonsterInfoPanel = PlayerLoop.MakePlaceholder(root, "captureMonsterInfoPanel");
+				stage.captureMonsterInfoCard = PlayerLoop.MakePlaceholder(root, "captureMonsterInfoCard");
+				stage.pauseMonsterCard = Children<MonsterCard>(stage.pausePanelMonsterGrid, "pauseMonsterCard", 3).ToArray();
+				stage.failMonsterCard = Children<MonsterCard>(stage.failPanelMonsterGrid, "failMonsterCard", 3).ToArray();
+				stage.failMonsterFocus = Children<Transform>(stage.failPanelMonsterGrid, "failMonsterFocus", 3).ConvertAll(t => t.gameObject);
+				stage.captureMonsterCard = Children<MonsterCard>(stage.captureMonsterPanel, "captureMonsterCard", 3);
+				foreach (GameObject hidden in new[] { stage.pausePanel, stage.failPanel, stage.captureMonsterPanel, stage.captureMonsterInfoPanel, stage.captureMonsterInfoCard })
+					hidden.SetActive(false);
+				// The result's counters go on to the next step when they end, as the scene wires them.
+				stage.expLabel = Child<UILabel>(root, "expLabel");
+				stage.clearBonusScoreLabel = Child<UILabel>(root, "clearBonusScoreLabel");
+				stage.sumScoreLabel = Child<UILabel>(root, "sumScoreLabel");
+				Then(stage.expLabel.GetComponent<CommonLabelCountEffect>(), root, "ExpShowEnd");
+				Then(stage.clearBonusScoreLabel.GetComponent<CommonLabelCountEffectRandom>(), root, "ResultRightEnd");
+				Then(stage.sumScoreLabel.GetComponent<CommonLabelCountEffect>(), root, "SumScoreShowEnd");
+				stage.expProgressBar = Child<UISlider>(root, "expProgressBar");
+				CommonSliderEffect bar = stage.expProgressBar.GetComponent<CommonSliderEffect>();
+				bar.eventReceiver = root;
+				bar.callWhenWrapped = "LevelChange";
 				stage.targetMark = Children<Transform>(root, "targetMark", 3).ConvertAll(t => t.gameObject);
 				stage.newLabel = Children<Transform>(root, "newLabel", 3).ConvertAll(t => t.gameObject);
-				stage.levelUpInfoText = Children<UILabel>(root, "levelUpInfoText", 4);
-				stage.levelUpInfoNum = Children<UILabel>(root, "levelUpInfoNum", 4);
+				stage.levelUpPanel = PlayerLoop.MakePlaceholder(root, "levelUpPanel");
+				stage.levelUpPanel.SetActive(false);
+				stage.newLevelLabel = Child<UILabel>(stage.levelUpPanel, "newLevelLabel");
+				stage.levelUpInfoTextGrid = Child<UIGrid>(stage.levelUpPanel, "levelUpInfoTextGrid");
+				stage.levelUpInfoNumGrid = Child<UIGrid>(stage.levelUpPanel, "levelUpInfoNumGrid");
+				stage.levelUpInfoText = Children<UILabel>(stage.levelUpInfoTextGrid.gameObject, "levelUpInfoText", 4);
+				stage.levelUpInfoNum = Children<UILabel>(stage.levelUpInfoNumGrid.gameObject, "levelUpInfoNum", 4);
+				// The tower's roulette: a card in a slot, a name, a new label and a highlight for each enemy.
+				IngameRoulettePanel roulette = Child<IngameRoulettePanel>(root, "roulettePanel");
+				roulette.gameObject.SetActive(false);
+				roulette.cards = Children<Transform>(roulette.gameObject, "slot", 3).ConvertAll(t => Child<MonsterCard>(t.gameObject, "card"));
+				roulette.names = Children<UILabel>(roulette.gameObject, "name", 3);
+				roulette.newLabels = Children<Transform>(roulette.gameObject, "newLabel", 3).ConvertAll(t => t.gameObject);
+				roulette.highlihgts = Children<Transform>(roulette.gameObject, "highlight", 3).ConvertAll(t => t.gameObject);
+				stage.roulettePanel = roulette;
 				stage.baitSound = Clips("Sound/CombatSE/se_bait", 1);
 				stage.largeCardPop = Clips("Sound/Card/se_large_card", 2);
 			}
 			return fight;
+		}
+
+		static void Then(CommonLabelCountEffect counter, GameObject receiver, string step)
+		{
+			counter.eventReceiver = receiver;
+			counter.callWhenFinished = step;
+		}
+
+		static void Then(CommonLabelCountEffectRandom counter, GameObject receiver, string step)
+		{
+			counter.eventReceiver = receiver;
+			counter.callWhenFinished = step;
 		}
 
 		/// <summary>A pool of buff icons that report their end and tics to the fight.</summary>

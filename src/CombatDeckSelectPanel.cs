@@ -749,9 +749,11 @@ public class CombatDeckSelectPanel : PanelBase
 
     public override void Show(params object[] param)
     {
-        // A missing or non-StageStartParam first argument leaves param null, which Init then
-        // dereferences.
+        // The fight's re-hunt opens it with the stage and its hard flag. Any other first argument
+        // that is not a StageStartParam, or none, leaves param null, which Init then dereferences.
         this.param = param.Length < 1 ? null : param[0] as StageStartParam;
+        if (param.Length > 1 && param[0] is Stage)
+            this.param = new StageStartParam { stage = (Stage)param[0], hard = (bool)param[1] };
         base.Show();
         StartCoroutine(Initialize());
     }

@@ -5,8 +5,8 @@ using Zenrilin.Model;
 using Zenrilin.Support;
 
 /// <summary>
-/// The stage steps that Update dispatches to. A stage runs: the player's HP bar fills
-/// (INIT_STAGE), the bait is thrown when one was chosen (THROW_BAIT), the enemy comes in and its
+/// The stage steps that Update dispatches to. A stage runs: its fight is set up anew after a
+/// re-hunt and the player's HP bar fills (INIT_STAGE), the bait is thrown when one was chosen (THROW_BAIT), the enemy comes in and its
 /// HP bar fills (INIT_ENEMY), its phases run with the combat ticking pads (PHASE, PHASE_END_WAIT,
 /// PHASE_CHANGE) until MonsterDead or the time out ends it. A defeated enemy shows its card
 /// (DEFEAT_MONSTER) and the next one is launched (NEXT_ENEMY, NEXT_ENEMY_WAIT); after the third
@@ -19,6 +19,9 @@ public partial class IngameManager : CombatPlayManager
 
 	protected override void ProcessInitStage()
 	{
+		// A re-hunt began the stage anew: its fight is set up as Start set up the first.
+		if (needStageInit)
+			InitStageCombat();
 		if (isPause || HpBarSlidingWait)
 			return;
 		if (playerHpBar.sliderValue != 1f)

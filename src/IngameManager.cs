@@ -367,159 +367,7 @@ public partial class IngameManager : CombatPlayManager
 				combatResult.baitUsed = ingamePanel.stageParam.BaitNum != null && ingamePanel.stageParam.BaitNum.GetValueOrDefault() == 0 ? false : true;
 				combatResult.giveUp   = false;
 				
-				playerCombatStat = new PlayerCombatStat (integrity, playerDecks, player, 0f, 0f);
-				// turn starts at 1, so enemies[turn-1] is the first enemy. The same index picks
-				// the fail-panel card below.
-				enemyCombatStat  = new EnemyCombatStat (integrity, stageStartResult.enemies[turn-1], PlayType.INGAME_COMBAT);
-				combatStat       = new CombatStat (stageStartResult.enemies[turn-1], this);
-				combatStat.GetCombat().SetPadIndex();
-
-				for ( int i = 0; i < playerMonster.Count; i++ )
-				{
-					Zenrilin.Model.Monster monster = playerDecks.Find(m => m.GetSlotNumber (ingamePanel.stageParam.deckType) == i+1);
-
-					if ( monster != null )
-					{
-						if ( monster.combatSkill != null )
-						{
-							// The skill is placed by the monster's own slot number minus one, so
-							// it lands at the same index as the loop's i.
-							AddSkillByNum (monster.combatSkill, monster.GetSlotNumber (ingamePanel.stageParam.deckType) - 1);
-						}
-
-						else
-						{	
-							// Every slot gets a skill object, a NoneSkill when the slot is empty
-							// or has no combat skill, because the skill buttons below are
-							// initialised from combatSkills[i] for each index.
-							combatSkills[i] = new NoneSkill ();
-							combatSkills[i].Init(this, new CombatSkill (), i);
-						}
-					}
-
-					else
-					{
-						combatSkills[i] = new NoneSkill ();
-						combatSkills[i].Init(this, new CombatSkill (), i);
-					}
-				}
-					
-				if ( ingamePanel.stageParam.elixirPower )
-				{
-					// Each elixir is appended and then configured through itemList.Count - 1, so
-					// the index passed to SetItemStat is the item's own position. With all four
-					// flags set the indices are 0, 1, 2 and 3, and the ids are 1001 to 1004.
-					itemList.Add ( new AttackPowerItem () );
-	
-					CombatSkill elixir = new CombatSkill ();
-					SetItemStat (elixir, itemList.Count - 1 , 1001, "ITEM", "ALL", 0, 0, 0, 0, 0, 0, 0, 0, "ElixirPower");
-					itemList[itemList.Count-1].Init (this, elixir, 999);
-				}
-
-				if ( ingamePanel.stageParam.elixirHp )
-				{
-					itemList.Add ( new HPBoostItem () );
-	
-					CombatSkill elixir = new CombatSkill ();
-					SetItemStat (elixir, itemList.Count - 1 , 1002, "ITEM", "ALL", 0, 0, 0, 0, 0, 0, 0, 0, "ElixirHp");
-					itemList[itemList.Count-1].Init (this, elixir, 999);
-				}
-
-				if ( ingamePanel.stageParam.elixirShield )
-				{
-					itemList.Add ( new ShieldItem () );
-	
-					CombatSkill elixir = new CombatSkill ();
-					SetItemStat (elixir, itemList.Count - 1 , 1003, "ITEM", "ALL", 0, 0, 0, 0, 0, 0, 0, 0, "ElixirShield");
-					itemList[itemList.Count-1].Init (this, elixir, 999);
-				}
-
-				if ( ingamePanel.stageParam.elixirTime )
-				{
-					itemList.Add ( new TimeBoostItem () );
-	
-					CombatSkill elixir = new CombatSkill ();
-					// The time elixir is the only one with a non-zero stat argument, 0.20f as its
-					// buff stat, which the time boost reads.
-					SetItemStat (elixir, itemList.Count - 1 , 1004, "ITEM", "ALL", 0, 0, 0, 0, 0, 0.20f, 0, 0, "ElixirTime");
-					itemList[itemList.Count-1].Init (this, elixir, 999);
-				}
-
-				if ( ingamePanel.stageParam.autoCombat > 0 )
-				{
-					AutoCombatOn ( ingamePanel.stageParam.autoCombat );
-				}
-					
-				else
-				{
-					AutoCombatOff ();
-				}
-					
-				// Assumes skillButtons has no more entries than combatSkills; each button binds to
-				// the skill at its own index.
-				for ( int i = 0; i < skillButtons.Count; i++ )
-				{
-					skillButtons[i].GetComponent<SkillButtonScript>().Init (combatSkills[i]);
-				}
-						
-				defenceCutSound			= (AudioClip)Resources.Load("Sound/CombatSE/se_defence_cut");
-				
-				if ( ingamePanel.stageParam.dungeonType != StageStartParam.DungeonType.TOWER )
-				{
-					if ( ingamePanel.stageParam.configBGM )
-					{
-						gameObject.GetComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sound/CombatBGM/bgm_theme_" + ingamePanel.stageParam.ThemeNum.ToString());
-						gameObject.GetComponent<AudioSource>().loop = true;
-						gameObject.GetComponent<AudioSource>().audio.volume = 0.5f;
-						gameObject.GetComponent<AudioSource>().Play();
-					}
-				}
-				
-				else
-				{
-					if ( ingamePanel.stageParam.configBGM )
-					{
-						gameObject.GetComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sound/Raid/raid_ingame_bgm");
-						gameObject.GetComponent<AudioSource>().loop = true;
-						gameObject.GetComponent<AudioSource>().audio.volume = 0.5f;
-						gameObject.GetComponent<AudioSource>().Play();
-					}
-				}
-				
-				SetButtonsEnable ( false );
-				
-				// Both HP bars and labels start at zero before combat begins.
-				playerHpBar.sliderValue = 0;
-				enemyHpBar.sliderValue  = 0;
-					
-				failMonsterCard[turn-1].Enemy = stageStartResult.enemies[turn-1];
-				failMonsterCard[turn-1].gameObject.SetActive ( true );
-				failMonsterCard[turn-1].StatLabel.text = stageStartResult.enemies[turn-1].monsterName;
-				failMonsterCard[turn-1].StatLabel.enabled = true;
-				failMonsterCard[turn-1].UpdateChampionshipBand(ingamePanel.stageParam.stage, false);
-					
-				bool isAddX = false;
-					
-				// A unique enemy that also carries a gem shows the gem beside the fail card. The
-				// grid then shifts 76 units left so the pair stays centred.
-				if ( stageStartResult.enemies[turn-1].unique && stageStartResult.gem != null )
-				{
-					isAddX = true;
-					failGem.SetActive ( true );
-				}
-					
-				failPanelMonsterGrid.transform.localPosition = new Vector3 ( isAddX == false ? 0 : -76, failPanelMonsterGrid.transform.localPosition.y , failPanelMonsterGrid.transform.localPosition.z );
-				failPanelMonsterGrid.GetComponent<UIGrid>().repositionNow = true;
-				
-				FailMonsterFocusOn ( turn-1 );
-				
-				playerHpLabel.text = "0,000";
-				enemyHpLabel.text  = "0,000";
-				
-				vipBenefitCounterToExp.gameObject.SetActive(false);
-				vipBenefitCounterToFailExp.gameObject.SetActive(false);
-				
-				needStageInit = false;
+				InitStageCombat ();
 			}
 			
 			else
@@ -745,5 +593,168 @@ public partial class IngameManager : CombatPlayManager
 		captureMonsterGem.GetComponent<GainGemAniEventReceiver>().gem.gameObject.GetComponent<UIButtonMessage>().target = gameObject;
 		captureMonsterGem.GetComponent<GainGemAniEventReceiver>().gem.gameObject.GetComponent<UIButtonMessage>().functionName = "OnClickGem";
 		captureMonsterGem.SetActive ( false );
+	}
+
+	/// <summary>
+	/// The fight of a started stage: the player's and the first enemy's stats, the deck's skills,
+	/// the elixirs and auto-combat chosen, the skill buttons, the music and the fail panel's first
+	/// card. Start runs it for the first stage; the stage step (ProcessInitStage) runs it again when
+	/// a re-hunt has begun the stage anew (needStageInit).
+	/// </summary>
+	void InitStageCombat()
+	{
+		playerCombatStat = new PlayerCombatStat (integrity, playerDecks, player, 0f, 0f);
+		// turn starts at 1, so enemies[turn-1] is the first enemy. The same index picks
+		// the fail-panel card below.
+		enemyCombatStat  = new EnemyCombatStat (integrity, stageStartResult.enemies[turn-1], PlayType.INGAME_COMBAT);
+		combatStat       = new CombatStat (stageStartResult.enemies[turn-1], this);
+		combatStat.GetCombat().SetPadIndex();
+
+		for ( int i = 0; i < playerMonster.Count; i++ )
+		{
+			Zenrilin.Model.Monster monster = playerDecks.Find(m => m.GetSlotNumber (ingamePanel.stageParam.deckType) == i+1);
+
+			if ( monster != null )
+			{
+				if ( monster.combatSkill != null )
+				{
+					// The skill is placed by the monster's own slot number minus one, so
+					// it lands at the same index as the loop's i.
+					AddSkillByNum (monster.combatSkill, monster.GetSlotNumber (ingamePanel.stageParam.deckType) - 1);
+				}
+
+				else
+				{	
+					// Every slot gets a skill object, a NoneSkill when the slot is empty
+					// or has no combat skill, because the skill buttons below are
+					// initialised from combatSkills[i] for each index.
+					combatSkills[i] = new NoneSkill ();
+					combatSkills[i].Init(this, new CombatSkill (), i);
+				}
+			}
+
+			else
+			{
+				combatSkills[i] = new NoneSkill ();
+				combatSkills[i].Init(this, new CombatSkill (), i);
+			}
+		}
+			
+		if ( ingamePanel.stageParam.elixirPower )
+		{
+			// Each elixir is appended and then configured through itemList.Count - 1, so
+			// the index passed to SetItemStat is the item's own position. With all four
+			// flags set the indices are 0, 1, 2 and 3, and the ids are 1001 to 1004.
+			itemList.Add ( new AttackPowerItem () );
+	
+			CombatSkill elixir = new CombatSkill ();
+			SetItemStat (elixir, itemList.Count - 1 , 1001, "ITEM", "ALL", 0, 0, 0, 0, 0, 0, 0, 0, "ElixirPower");
+			itemList[itemList.Count-1].Init (this, elixir, 999);
+		}
+
+		if ( ingamePanel.stageParam.elixirHp )
+		{
+			itemList.Add ( new HPBoostItem () );
+	
+			CombatSkill elixir = new CombatSkill ();
+			SetItemStat (elixir, itemList.Count - 1 , 1002, "ITEM", "ALL", 0, 0, 0, 0, 0, 0, 0, 0, "ElixirHp");
+			itemList[itemList.Count-1].Init (this, elixir, 999);
+		}
+
+		if ( ingamePanel.stageParam.elixirShield )
+		{
+			itemList.Add ( new ShieldItem () );
+	
+			CombatSkill elixir = new CombatSkill ();
+			SetItemStat (elixir, itemList.Count - 1 , 1003, "ITEM", "ALL", 0, 0, 0, 0, 0, 0, 0, 0, "ElixirShield");
+			itemList[itemList.Count-1].Init (this, elixir, 999);
+		}
+
+		if ( ingamePanel.stageParam.elixirTime )
+		{
+			itemList.Add ( new TimeBoostItem () );
+	
+			CombatSkill elixir = new CombatSkill ();
+			// The time elixir is the only one with a non-zero stat argument, 0.20f as its
+			// buff stat, which the time boost reads.
+			SetItemStat (elixir, itemList.Count - 1 , 1004, "ITEM", "ALL", 0, 0, 0, 0, 0, 0.20f, 0, 0, "ElixirTime");
+			itemList[itemList.Count-1].Init (this, elixir, 999);
+		}
+
+		if ( ingamePanel.stageParam.autoCombat > 0 )
+		{
+			AutoCombatOn ( ingamePanel.stageParam.autoCombat );
+		}
+			
+		else
+		{
+			AutoCombatOff ();
+		}
+			
+		// Assumes skillButtons has no more entries than combatSkills; each button binds to
+		// the skill at its own index.
+		for ( int i = 0; i < skillButtons.Count; i++ )
+		{
+			skillButtons[i].GetComponent<SkillButtonScript>().Init (combatSkills[i]);
+		}
+				
+		defenceCutSound			= (AudioClip)Resources.Load("Sound/CombatSE/se_defence_cut");
+		
+		if ( ingamePanel.stageParam.dungeonType != StageStartParam.DungeonType.TOWER )
+		{
+			if ( ingamePanel.stageParam.configBGM )
+			{
+				gameObject.GetComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sound/CombatBGM/bgm_theme_" + ingamePanel.stageParam.ThemeNum.ToString());
+				gameObject.GetComponent<AudioSource>().loop = true;
+				gameObject.GetComponent<AudioSource>().audio.volume = 0.5f;
+				gameObject.GetComponent<AudioSource>().Play();
+			}
+		}
+		
+		else
+		{
+			if ( ingamePanel.stageParam.configBGM )
+			{
+				gameObject.GetComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sound/Raid/raid_ingame_bgm");
+				gameObject.GetComponent<AudioSource>().loop = true;
+				gameObject.GetComponent<AudioSource>().audio.volume = 0.5f;
+				gameObject.GetComponent<AudioSource>().Play();
+			}
+		}
+		
+		SetButtonsEnable ( false );
+		
+		// Both HP bars and labels start at zero before combat begins.
+		playerHpBar.sliderValue = 0;
+		enemyHpBar.sliderValue  = 0;
+			
+		failMonsterCard[turn-1].Enemy = stageStartResult.enemies[turn-1];
+		failMonsterCard[turn-1].gameObject.SetActive ( true );
+		failMonsterCard[turn-1].StatLabel.text = stageStartResult.enemies[turn-1].monsterName;
+		failMonsterCard[turn-1].StatLabel.enabled = true;
+		failMonsterCard[turn-1].UpdateChampionshipBand(ingamePanel.stageParam.stage, false);
+			
+		bool isAddX = false;
+			
+		// A unique enemy that also carries a gem shows the gem beside the fail card. The
+		// grid then shifts 76 units left so the pair stays centred.
+		if ( stageStartResult.enemies[turn-1].unique && stageStartResult.gem != null )
+		{
+			isAddX = true;
+			failGem.SetActive ( true );
+		}
+			
+		failPanelMonsterGrid.transform.localPosition = new Vector3 ( isAddX == false ? 0 : -76, failPanelMonsterGrid.transform.localPosition.y , failPanelMonsterGrid.transform.localPosition.z );
+		failPanelMonsterGrid.GetComponent<UIGrid>().repositionNow = true;
+		
+		FailMonsterFocusOn ( turn-1 );
+		
+		playerHpLabel.text = "0,000";
+		enemyHpLabel.text  = "0,000";
+		
+		vipBenefitCounterToExp.gameObject.SetActive(false);
+		vipBenefitCounterToFailExp.gameObject.SetActive(false);
+		
+		needStageInit = false;
 	}
 }

@@ -86,6 +86,8 @@ public class SceneManager : MonoBehaviour
 
 		{ "loading", new Screen(typeof(LoadingPanel), Loading) },
 		{ "ingame", new Screen(typeof(IngamePanel), "ingame") },
+		{ "IngamePanel", new Screen(typeof(IngamePanel), "ingame") },
+		{ "StageReadyPanel", new Screen(typeof(CombatDeckSelectPanel), "ingame") },
 		{ "essenceDungeonIngame", new Screen(typeof(IngamePanel), "essenceDungeonIngame") },
 		{ "raidIngame", new Screen(typeof(IngamePanel), "raidIngame") },
 		{ "cutScene0", new Screen(typeof(Tutorial_CutScene01), "cutScene0") },
@@ -196,7 +198,7 @@ public class SceneManager : MonoBehaviour
 			Debug.Log("SceneManager: no screen for \"" + name + "\"; staying");
 			return;
 		}
-		if (scene == Application.loadedLevelName && name != scene)
+		if (scene == Application.loadedLevelName && name != scene || Holds(name))
 		{
 			ShowPanel(name, param);
 			return;
@@ -214,7 +216,7 @@ public class SceneManager : MonoBehaviour
 	/// <summary>Shows a screen of this scene and puts it in the history.</summary>
 	public PanelBase ShowPanel(string name, params object[] param)
 	{
-		if (SceneOf(name) != Application.loadedLevelName)
+		if (SceneOf(name) != Application.loadedLevelName && !Holds(name))
 		{
 			GoToScene(name, param);
 			return null;
@@ -336,6 +338,12 @@ public class SceneManager : MonoBehaviour
 			history.Clear();
 		pending = null;
 		Application.LoadLevel(Application.loadedLevelName);
+	}
+
+	/// <summary>Whether this scene holds a screen of that name itself, though the name's own scene is another (the fight's deck select).</summary>
+	bool Holds(string name)
+	{
+		return Array.Exists(GetComponentsInChildren<PanelBase>(true), p => p.name == name && p.transform.parent == transform && p.GetType() == GetPanelType(name));
 	}
 
 	/// <summary>The screen of that name in this scene, made the first time it is asked for.</summary>

@@ -95,6 +95,7 @@ namespace GameServer
 				reviveCost = data.settings.reviveCost,
 				playableTheme = data.themes.Find(t => t.themeNum == Math.Max(1, account.player.recentThemeNum)),
 				stageNum = (short)Math.Max(1, account.player.recentStageNum),
+				hole = data.themes.Find(t => t.hole != null)?.hole,
 			};
 			// The first sign-in of a day also brings two lucky bags, taken at once.
 			if (account.luckyDate != Today)

@@ -3,6 +3,7 @@
 // defeated monsters in the inventory; the score the client reports is kept as the best record.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using Zenrilin.Model;
@@ -49,6 +50,14 @@ namespace GameServer
 				return new StageContainer { stage = stage, possibleCombat = stage != null };
 			};
 			routes["/api/field/stage/play/begin"] = c => BeginStage(c, c.Body<StageStartParameter>());
+			// The tower (theme 101, stage 101) begins as a stage; its re-hunt costs 500 NEP alone,
+			// unless a VIP free re-hunt is named (vip 15).
+			routes["/api/field/stage/play/holebegin"] = c => BeginStage(c, c.Body<StageStartParameter>());
+			routes["/api/field/stage/play/sameholebegin"] = c =>
+			{
+				StageStartParameter param = c.Body<StageStartParameter>();
+				return Begin(c, param, new Dictionary<MoneyType, int> { { MoneyType.NEP, param.vip == 15 ? 0 : 500 } });
+			};
 			routes["/api/field/stage/play/end"] = c => EndStage(c, c.Body<StageEndParameter>());
 			routes["/api/field/stage/play/calculate"] = c => Calculate(c.Body<CombatCalculateForm>());
 			routes["/api/field/stage/play/retry"] = c => Retry(c);
@@ -67,6 +76,10 @@ namespace GameServer
 				s.completePrecedeStage = s.stageNum == 1 || account.cleared.Contains(StageKey(theme, s.stageNum - 1));
 				s.stageBestScore = BestScore(theme, s.stageNum);
 				s.baitProducts = Lures(account, theme, s.stageNum);
+				// The stage's kinds of monster that the player holds one of, as the book counts them.
+				List<Enemy> enemies;
+				if (data.enemies.TryGetValue(StageKey(theme, s.stageNum), out enemies))
+					s.collectedMonsterCount = enemies.Select(e => e.monsterNum).Distinct().Count(n => account.inventory.monsters.Exists(m => m.monsterNum == n));
 			}
 			return stages;
 		}
@@ -79,18 +92,42 @@ namespace GameServer
 			return found;
 		}
 
-		/// <summary>The play fee and a chosen bait are taken; the stage's three enemies are handed out.</summary>
+		/// <summary>
+		/// The play fee, the elixirs and auto-combat the begin names (at the stage's prices; the
+		/// auto-combat's in NEP by its step of 10 seconds) and a chosen bait are taken; the stage's
+		/// three enemies are handed out.
+		/// </summary>
 		object BeginStage(Call c, StageStartParameter param)
 		{
 			Account account = c.Player;
 			Stage stage = FindStage(param.themeNum, param.stageNum);
-			if (account.player.tune < stage.playFee)
-				throw new ApiError(3001, "NOT_ENOUGH_TUNE");
-			AddMoney(account.player, MoneyType.TUNE, -stage.playFee);
+			var cost = new Dictionary<MoneyType, int> { { MoneyType.TUNE, stage.playFee }, { MoneyType.NEP, stage.playFeeNep } };
+			Action<bool, MoneyType, int> add = (chosen, type, price) => { if (chosen) cost[type] = (cost.ContainsKey(type) ? cost[type] : 0) + price; };
+			add(param.power, stage.powerElixirMoneyType, stage.powerElixirPrice);
+			add(param.hp, stage.hpElixirMoneyType, stage.hpElixirPrice);
+			add(param.shield, stage.shieldMasterMoneyType, stage.shieldMasterPrice);
+			add(param.time, stage.timeElixirMoneyType, stage.timeElixirPrice);
+			if (stage.autoCombatPrice != null)
+				add(param.autoCombat > 0, MoneyType.NEP, new[] { 0, stage.autoCombatPrice.price1, stage.autoCombatPrice.price2, stage.autoCombatPrice.price3 }[Math.Min(param.autoCombat / 10, 3)]);
+			return Begin(c, param, cost);
+		}
+
+		object Begin(Call c, StageStartParameter param, Dictionary<MoneyType, int> cost)
+		{
+			Account account = c.Player;
+			foreach (var pay in cost)
+				if (!account.player.HasMoney(pay.Key, pay.Value))
+					throw new ApiError(3001, "NOT_ENOUGH_" + pay.Key);
+			foreach (var pay in cost)
+				AddMoney(account.player, pay.Key, -pay.Value);
 			if (param.baitNum > 0)
 				TakeBait(c, param.baitNum, 1);
-			account.player.recentThemeNum = param.themeNum;
-			account.player.recentStageNum = param.stageNum;
+			// The home goes back to the last stage of a theme (not the tower's).
+			if (data.themes.Exists(t => t.themeNum == param.themeNum))
+			{
+				account.player.recentThemeNum = param.themeNum;
+				account.player.recentStageNum = param.stageNum;
+			}
 			account.player.lastUseCombatDeckNum = param.combatDeckNum;
 
 			var play = new Play { account = account, stage = StageKey(param.themeNum, param.stageNum), enemies = Copy(data.enemies[StageKey(param.themeNum, param.stageNum)]) };

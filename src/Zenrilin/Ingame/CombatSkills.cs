@@ -588,7 +588,7 @@ namespace Zenrilin.Ingame
 	{
 		protected void InitItem(CombatPlayManager manager, CombatSkill skill, int buttonSlot, string icon, string option)
 		{
-			Init(manager, skill, buttonSlot);
+			base.Init(manager, skill, buttonSlot);
 			iconSpriteName = icon;
 			skillSortOrder = 1000 + skill.skillNum;
 			itemCount = 1;
@@ -655,13 +655,19 @@ namespace Zenrilin.Ingame
 		public override void RemovePassive() { gameManager.ReleaseItemOption("Shield"); }
 	}
 
-	/// <summary>The time elixir: the fight's clock runs slower by its rate.</summary>
+	/// <summary>The time elixir: the fight's clock runs slower by its rate (0.20: at 0.8 of its speed).</summary>
 	public class TimeBoostItem : ElixirItem
 	{
 		public override void Init(CombatPlayManager manager, CombatSkill skill, int buttonSlot)
 		{
 			InitItem(manager, skill, buttonSlot, "skill_icon_20", "TimeBoost");
 			gameManager.SetSkillOption("TimeBoost");
+			// The clock takes the TimeBoost rate from the fight's skills as 2 - stat (a skill's
+			// 1.2 runs it at 0.8): the elixir stands among them with its rate on that scale, and
+			// inactive, so that the skills' reset at each kill leaves it for the whole fight.
+			combatSkill = new CombatSkill { skillType = skill.skillType, skillName = skill.skillName, buffEffectStat = 1 + skill.buffEffectStat };
+			active = false;
+			gameManager.combatSkills.Add(this);
 		}
 
 		public override void RemovePassive()
