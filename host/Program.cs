@@ -50,6 +50,8 @@ namespace Host
 			if (server == null)
 			{
 				stand = new GameServer.Server(port);
+				// The stand-in runs on the game's clock, so what takes time (the yard) follows the frames.
+				stand.clock = () => Time.realtimeSinceStartup;
 				// New characters begin the first-run tutorial (the data file's start skips it).
 				if (tutorial)
 					stand.world.data.player.tutorialStatus = Zenrilin.Model.TutorialStatus.NONE;

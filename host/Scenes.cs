@@ -454,6 +454,7 @@ namespace Host
 		{
 			Resources.Load<GameObject>("Tutorial/Tutorial_01_Main").GetComponent<Tutorial_01_Main>();
 			Resources.Load<GameObject>("Tutorial/Tutorial_04_Theme").GetComponent<Tutorial_04_Theme>();
+			Resources.Load<GameObject>("Tutorial/Tutorial_03_Yard").GetComponent<Tutorial_03_Yard>();
 			Resources.Load<GameObject>("Ingame/Prefab/DamageLabel").GetComponent<UpAndDestroyLabel>();
 			GameObject tutorial = (GameObject)Resources.Load("Ingame/Prefab/IngameTutorial");
 			CombatTutorial battle = tutorial.GetComponent<CombatTutorial>();

@@ -7,7 +7,7 @@ using Zenrilin.Model;
 /// inventory's monsters as cards, limited by what the mode picks (param[0], BROWSE when none) and
 /// by the opener's MonsterInventoryParams (param[1]: excluded ones left out, disabled ones shown
 /// but not pickable, band tags, a monsterNum or rarity). A single pick goes back to the opener
-/// through GoBack(monster), a multiple pick (up to five feeds, or a combat deck's three) through
+/// through GoBack(monster), a multiple pick (up to five feeds or yard workers, or a combat deck's three) through
 /// GoBack(list) on OnApply; browsing opens a card's monster info.
 /// </summary>
 public class MonsterInventoryPanel : PanelBase
@@ -49,7 +49,7 @@ public class MonsterInventoryPanel : PanelBase
 
 	bool MultiplePick
 	{
-		get { return mode == MonsterInventoryMode.GROW_SOURCE_MULTI_SELECT || mode == MonsterInventoryMode.UPGRADE_SOURCE_MULTI_SELECT || mode == MonsterInventoryMode.COMBAT_DECK_SELECT; }
+		get { return mode == MonsterInventoryMode.GROW_SOURCE_MULTI_SELECT || mode == MonsterInventoryMode.UPGRADE_SOURCE_MULTI_SELECT || mode == MonsterInventoryMode.COMBAT_DECK_SELECT || mode == MonsterInventoryMode.YARD_DECK_SELECT; }
 	}
 
 	/// <summary>Whether the mode and the opener's limits let a monster be listed.</summary>
@@ -72,6 +72,8 @@ public class MonsterInventoryPanel : PanelBase
 					|| m.useUpgradeSource && m.rarity == options.upgradeMonsterRarity);
 			case MonsterInventoryMode.MIX_SINGLE_SELECT:
 				return m.mixable && m.isFreeMonster && (options.monsterRarity == null || m.rarity == options.monsterRarity);
+			case MonsterInventoryMode.YARD_DECK_SELECT:
+				return !m.isCombatMonster;
 		}
 		return true;
 	}

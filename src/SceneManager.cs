@@ -83,6 +83,7 @@ public class SceneManager : MonoBehaviour
 		{ "shop", new Screen(typeof(BaitShopPanel), Main) },
 		{ "baitSelect", new Screen(typeof(BaitSelectPanel), Main) },
 		{ "testScene", new Screen(typeof(TestScene), Main) },
+		{ "yard", new Screen(typeof(YardPanel), Main) },
 
 		{ "loading", new Screen(typeof(LoadingPanel), Loading) },
 		{ "ingame", new Screen(typeof(IngamePanel), "ingame") },

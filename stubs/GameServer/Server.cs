@@ -79,6 +79,8 @@ namespace GameServer
 		public readonly int port;
 		public readonly World world;
 		public readonly string filesDir;
+		/// <summary>The server's clock in seconds: the machine's, or the game's frame clock when the start runs both.</summary>
+		public Func<double> clock;
 		HttpListener listener;
 		Thread thread;
 
@@ -86,6 +88,8 @@ namespace GameServer
 		{
 			this.port = port;
 			filesDir = Path.Combine(Path.GetTempPath(), "gameserver-files-" + port);
+			DateTime started = DateTime.UtcNow;
+			clock = () => (DateTime.UtcNow - started).TotalSeconds;
 			world = new World(this, dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json"));
 		}
 

@@ -86,6 +86,7 @@ namespace GameServer
 			AddMailboxRoutes();
 			AddShopRoutes();
 			AddSettingsRoutes();
+			AddYardRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

@@ -20,7 +20,7 @@ public sealed class ServerFixture : IDisposable
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		server = new GameServer.Server(port);
+		server = new GameServer.Server(port) { clock = () => Time.realtimeSinceStartup };
 		server.Start();
 	}
 

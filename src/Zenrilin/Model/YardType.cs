@@ -1,10 +1,13 @@
 namespace Zenrilin.Model
 {
 	/// <summary>
-	/// A yard kind.
+	/// A yard kind: what it produces (the settings' push keys yard1..yard4 in this order).
 	/// </summary>
 	public enum YardType
 	{
-		NONE
+		TUNE,
+		ESSENCE,
+		GATCHAR_POINT,
+		BAIT
 	}
 }
