@@ -96,6 +96,7 @@ namespace Host
 					case "frames": PlayerLoop.RunFrames(int.Parse(rest)); break;
 					case "wait": PlayerLoop.RunSeconds(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); break;
 					case "tap": Tap(rest); break;
+					case "touch": Touch(rest); break;
 					case "call": Call(rest); break;
 					case "type": Type(rest); break;
 					case "show": Console.Write(Show()); break;
@@ -146,6 +147,26 @@ namespace Host
 			GameObject go = Find(path, index);
 			if (go == null) { Console.WriteLine("tap: no object " + path); return; }
 			go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+		}
+
+		/// <summary>
+		/// PATH[#N] [DIRECTION]: a finger on the pad at PATH (at its screen position), or, with a
+		/// direction (UP, DOWN, LEFT, RIGHT), across it that way: the touch screen of a fight.
+		/// </summary>
+		public static void Touch(string rest)
+		{
+			string[] parts = rest.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			int index;
+			string path = Indexed(parts[0], out index);
+			GameObject go = Find(path, index);
+			Component pad = go == null ? null : go.GetComponents<Component>().FirstOrDefault(c => c is Pad || c is TutorialPad);
+			if (pad == null) { Console.WriteLine("touch: no pad " + path); return; }
+			Vector3 at = pad is Pad ? ((Pad)pad).screenPos : ((TutorialPad)pad).screenPos;
+			Direction way = parts.Length > 1 ? (Direction)Enum.Parse(typeof(Direction), parts[1], true) : Direction.NONE;
+			const float reach = 60f;
+			float dx = way == Direction.RIGHT ? reach : way == Direction.LEFT ? -reach : 0f;
+			float dy = way == Direction.UP ? reach : way == Direction.DOWN ? -reach : 0f;
+			Input.Swipe(at.x - dx, at.y - dy, at.x + dx, at.y + dy);
 		}
 
 		public static void Type(string rest)

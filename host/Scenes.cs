@@ -40,7 +40,13 @@ namespace Host
 			PlayerLoop.RegisterScene("login", () => Shell());
 			PlayerLoop.RegisterScene("main", () => Main(Shell()));
 			PlayerLoop.RegisterScene("loading", () => Shell());
-			PlayerLoop.RegisterScene("ingame", () => Fight<IngameManager>(Shell(), "ingame"));
+			// The gacha is a Unity scene of its own (a tutorial player's points depend on it).
+			PlayerLoop.RegisterScene("gacha", () => Gacha(Shell()));
+			PlayerLoop.RegisterScene("ingame", () =>
+			{
+				Fight<IngameManager>(Shell(), "ingame");
+				TutorialBattle();
+			});
 			PlayerLoop.RegisterScene("essenceDungeonIngame", () =>
 			{
 				EssenceDungeonManager fight = Fight<EssenceDungeonManager>(Shell(), "essenceDungeonIngame");
@@ -102,7 +108,6 @@ namespace Host
 			essence.deckListPanel = new CombatDeckSelectPanel.DeckListPanel();
 			essence.deckListPanel.Monsters = DeckSlots(essence.gameObject, "deckSlot", 3).ToArray();
 			Raid(manager);
-			Gacha(manager);
 			// The grow and upgrade screens' five feed slots and the mix screen's two.
 			GrowMonsterPanel grow = Child<GrowMonsterPanel>(manager, "grow");
 			grow.gameObject.SetActive(false);
@@ -445,17 +450,11 @@ namespace Host
 		}
 
 		/// <summary>
-		/// What the prefabs hold that the code looks for: the banner's letter template, the
-		/// tutorials' scripts, the damage label's, the tutorial battle's steps, talk boxes, pads
-		/// (on the grid's places) and cards, the championship's record and reward rows, and the
-		/// friend card's deck slots.
+		/// The tutorial battle's prefab, made with the fight scene so that what it holds refers to
+		/// the scene's own IngameManager: its steps, talk boxes, pads (on the grid's places) and cards.
 		/// </summary>
-		static void Prefabs()
+		static void TutorialBattle()
 		{
-			Resources.Load<GameObject>("Tutorial/Tutorial_01_Main").GetComponent<Tutorial_01_Main>();
-			Resources.Load<GameObject>("Tutorial/Tutorial_04_Theme").GetComponent<Tutorial_04_Theme>();
-			Resources.Load<GameObject>("Tutorial/Tutorial_03_Yard").GetComponent<Tutorial_03_Yard>();
-			Resources.Load<GameObject>("Ingame/Prefab/DamageLabel").GetComponent<UpAndDestroyLabel>();
 			GameObject tutorial = (GameObject)Resources.Load("Ingame/Prefab/IngameTutorial");
 			CombatTutorial battle = tutorial.GetComponent<CombatTutorial>();
 			if (battle.steps.Count == 0)
@@ -477,7 +476,19 @@ namespace Host
 				pop.eventReceiver = tutorial;
 				pop.callWhenFinished = "CardPopEnd";
 			}
+		}
 
+		/// <summary>
+		/// What the prefabs hold that the code looks for: the banner's letter template, the
+		/// tutorials' scripts, the damage label's, the championship's record and reward rows, and
+		/// the friend card's deck slots.
+		/// </summary>
+		static void Prefabs()
+		{
+			Resources.Load<GameObject>("Tutorial/Tutorial_01_Main").GetComponent<Tutorial_01_Main>();
+			Resources.Load<GameObject>("Tutorial/Tutorial_04_Theme").GetComponent<Tutorial_04_Theme>();
+			Resources.Load<GameObject>("Tutorial/Tutorial_03_Yard").GetComponent<Tutorial_03_Yard>();
+			Resources.Load<GameObject>("Ingame/Prefab/DamageLabel").GetComponent<UpAndDestroyLabel>();
 			ChampionShipRecordPopup record = Resources.Load<GameObject>("Popups/ChampionShipRecordPopup").GetComponent<ChampionShipRecordPopup>();
 			if (record.rankCounts == null)
 				record.rankCounts = Children<UILabel>(record.gameObject, "rankCount", 3);

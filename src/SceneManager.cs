@@ -56,7 +56,6 @@ public class SceneManager : MonoBehaviour
 		{ "stage", new Screen(typeof(StageListPanel), Main) },
 		{ "deck", new Screen(typeof(CombatDeckSettingPanel), Main) },
 		{ "CombatDeckSelectPanel", new Screen(typeof(CombatDeckSelectPanel), Main) },
-		{ "gacha", new Screen(typeof(GachaPanel), Main) },
 		{ "grow", new Screen(typeof(GrowMonsterPanel), Main) },
 		{ "upgrade", new Screen(typeof(UpgradeMonsterPanel), Main) },
 		{ "mix", new Screen(typeof(MixMonsterPanel), Main) },
@@ -86,6 +85,7 @@ public class SceneManager : MonoBehaviour
 		{ "yard", new Screen(typeof(YardPanel), Main) },
 
 		{ "loading", new Screen(typeof(LoadingPanel), Loading) },
+		{ "gacha", new Screen(typeof(GachaPanel), "gacha") },
 		{ "ingame", new Screen(typeof(IngamePanel), "ingame") },
 		{ "IngamePanel", new Screen(typeof(IngamePanel), "ingame") },
 		{ "StageReadyPanel", new Screen(typeof(CombatDeckSelectPanel), "ingame") },
@@ -224,7 +224,8 @@ public class SceneManager : MonoBehaviour
 		}
 		param = param ?? new object[0];
 		PanelBase panel = GetPanel(name);
-		if (name != Loading)
+		// The loading screen and a theme's cut scene are passages on the way to a screen.
+		if (name != Loading && !(panel is CutSceneManager))
 			history.Add(new Entry { name = name, param = param });
 		Open(panel, param);
 		return panel;

@@ -93,7 +93,7 @@ namespace GameServer
 				newArrivalMail = MailOf(account).Count > 0,
 				reviveEnable = account.player.reviveCount < data.settings.reviveCost.Count,
 				reviveCost = data.settings.reviveCost,
-				playableTheme = data.themes.Find(t => t.themeNum == Math.Max(1, account.player.recentThemeNum)),
+				playableTheme = ThemeOf(account, data.themes.Find(t => t.themeNum == Math.Max(1, account.player.recentThemeNum))),
 				stageNum = (short)Math.Max(1, account.player.recentStageNum),
 				hole = data.themes.Find(t => t.hole != null)?.hole,
 			};

@@ -37,12 +37,17 @@ namespace GameServer
 
 		void AddStageRoutes()
 		{
-			routes["/api/field/theme/list"] = c => data.themes;
-			routes["/api/field/stage/list"] = c => new StageListContainer
+			routes["/api/field/theme/list"] = c => data.themes.ConvertAll(t => ThemeOf(c.Player, t));
+			routes["/api/field/stage/list"] = c =>
 			{
-				stages = Stages(c.Player, c.Int("themeNum")),
-				theme = data.themes.Find(t => t.themeNum == c.Int("themeNum")),
-				possibleCombat = true,
+				// A theme's stage list once entered, its cut scene has been shown.
+				c.Player.themesEntered.Add(c.Int("themeNum"));
+				return new StageListContainer
+				{
+					stages = Stages(c.Player, c.Int("themeNum")),
+					theme = data.themes.Find(t => t.themeNum == c.Int("themeNum")),
+					possibleCombat = true,
+				};
 			};
 			routes["/api/field/stage"] = c =>
 			{
@@ -65,6 +70,16 @@ namespace GameServer
 		}
 
 		static string StageKey(int theme, int stage) { return theme + "-" + stage; }
+
+		/// <summary>A theme as this player sees it: its cut scene shown once the player has entered it.</summary>
+		Theme ThemeOf(Account account, Theme theme)
+		{
+			if (theme == null)
+				return null;
+			Theme seen = Copy(theme);
+			seen.displayCutScene = account.themesEntered.Contains(theme.themeNum);
+			return seen;
+		}
 
 		/// <summary>A theme's stages as this player sees them: a stage opens once the one before it is cleared.</summary>
 		List<Stage> Stages(Account account, int theme)

@@ -26,6 +26,7 @@ namespace GameServer
 		public bool damageTutorialShown;
 		public string luckyDate;			// the date the lucky bags were last handed out
 		public HashSet<string> cleared = new HashSet<string>();	// stages won, by "theme-stage"
+		public HashSet<int> themesEntered = new HashSet<int>();	// themes whose stage list was asked for
 		public int essencePlays;			// scored essence runs on essenceDate
 		public string essenceDate;
 		public long essencePlayNum;

@@ -134,12 +134,12 @@ public class ShellTests : EngineTest
 	{
 		PlayerLoop.RunFrames(2);
 		SceneManager manager = SceneManager.Instance;
-		manager.GoToScene("gacha");
+		manager.GoToScene("achievement");
 		manager.GoToScene("monsterBook");
 		Assert.IsType<MonsterBookPanel>(manager.GetCurrentPanel());
 
 		manager.GoBack();
-		Assert.IsType<GachaPanel>(manager.GetCurrentPanel());
+		Assert.IsType<AchievementPanel>(manager.GetCurrentPanel());
 		Assert.False(manager.GetPanel("monsterBook").gameObject.activeSelf);
 		manager.GoBack();
 		Assert.IsType<RewardPanel>(manager.GetCurrentPanel());

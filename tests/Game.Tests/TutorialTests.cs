@@ -52,6 +52,7 @@ public class TutorialTests : GameTest
 		Assert.True("cutScene0" == Application.loadedLevelName, "steps " + string.Join(",", seen) + " at " + battle.playStep + " pad " + battle.step2Pads[1].IsLive() + " " + battle.step2Pads[1].status + " " + battle.step2Pads[1].padType + " " + battle.step2Pads[1].direction + " " + battle.step2Pads[1].screenPos + " touch " + fight.padTouchPossible + " " + fight.stageStatus + "\n" + "radius " + fight.padRadius + " " + string.Join("\n", PlayerLoop.exceptions.Take(3)));
 		Assert.Equal(30, seen.Max());
 		Assert.Equal(TutorialStatus.GATCHAR, server.world.PlayerOf("pupil").tutorialStatus);
+		Assert.Empty(PlayerLoop.exceptions);
 	}
 
 	[Fact]
