@@ -83,6 +83,7 @@ public class SceneManager : MonoBehaviour
 		{ "baitSelect", new Screen(typeof(BaitSelectPanel), Main) },
 		{ "testScene", new Screen(typeof(TestScene), Main) },
 		{ "yard", new Screen(typeof(YardPanel), Main) },
+		{ "friend", new Screen(typeof(FriendPanel), Main) },
 
 		{ "loading", new Screen(typeof(LoadingPanel), Loading) },
 		{ "gacha", new Screen(typeof(GachaPanel), "gacha") },

@@ -75,6 +75,7 @@ namespace GameServer
 				if (other == null)
 					throw new ApiError(2503, "NO_USER");
 				c.Player.recommended = true;
+				c.Player.recommender = other.player.playerNum;
 				return true;
 			};
 			routes["/api/user/change"] = c =>

@@ -88,6 +88,7 @@ namespace GameServer
 			AddShopRoutes();
 			AddSettingsRoutes();
 			AddYardRoutes();
+			AddFriendRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>
@@ -265,6 +266,9 @@ namespace GameServer
 			string recommender = c.Arg("recommender");
 			if (!string.IsNullOrEmpty(recommender) && NicknameFree(recommender, null))
 				throw new ApiError(2503, "NO_RECOMMENDER");
+			foreach (Account a in accounts.Values)
+				if (!string.IsNullOrEmpty(recommender) && a.player != null && string.Equals(a.player.nickname, recommender.Trim(), StringComparison.OrdinalIgnoreCase))
+					account.recommender = a.player.playerNum;
 
 			Player player = Copy(data.player);
 			player.playerNum = nextNum++;
