@@ -84,6 +84,7 @@ public class SceneManager : MonoBehaviour
 		{ "testScene", new Screen(typeof(TestScene), Main) },
 		{ "yard", new Screen(typeof(YardPanel), Main) },
 		{ "friend", new Screen(typeof(FriendPanel), Main) },
+		{ "myinfo", new Screen(typeof(MyInfoPanel), Main) },
 
 		{ "loading", new Screen(typeof(LoadingPanel), Loading) },
 		{ "gacha", new Screen(typeof(GachaPanel), "gacha") },

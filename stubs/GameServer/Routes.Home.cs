@@ -38,6 +38,24 @@ namespace GameServer
 				return feed == null ? null : feedMonsters[feed.feedListNum];
 			};
 			routes["/api/friends/info"] = c => PlayerInformation(c.Int("friendNum"));
+			routes["/api/player/main"] = c => PlayerInformation(c.Player.player.playerNum);
+			routes["/api/player/tierup"] = c =>
+			{
+				Account a = c.Player;
+				PlayerTier next = NextTier(a);
+				if (next == null || a.player.level < next.level)
+					throw new ApiError(2801, "TIER_UP_NOT_YET");
+				Pay(c, next.moneyType, next.price);
+				a.player.tier = next.tier;
+				a.tierUpComplete = true;
+				return true;
+			};
+		}
+
+		/// <summary>The tier after the player's, as data.json's rule has it (null: the last).</summary>
+		PlayerTier NextTier(Account a)
+		{
+			return data.playerTiers.Find(t => t.tier == a.player.tier + 1);
 		}
 
 		/// <summary>
@@ -96,7 +114,9 @@ namespace GameServer
 				playableTheme = ThemeOf(account, data.themes.Find(t => t.themeNum == Math.Max(1, account.player.recentThemeNum))),
 				stageNum = (short)Math.Max(1, account.player.recentStageNum),
 				hole = data.themes.Find(t => t.hole != null)?.hole,
+				tierUpComplete = account.tierUpComplete,
 			};
+			account.tierUpComplete = false;
 			// The first sign-in of a day also brings two lucky bags, taken at once.
 			if (account.luckyDate != Today)
 			{

@@ -27,6 +27,7 @@ namespace GameServer
 		public string luckyDate;			// the date the lucky bags were last handed out
 		public HashSet<string> cleared = new HashSet<string>();	// stages won, by "theme-stage"
 		public HashSet<int> themesEntered = new HashSet<int>();	// themes whose stage list was asked for
+		public bool tierUpComplete;			// told by the next home answer
 		public int essencePlays;			// scored essence runs on essenceDate
 		public string essenceDate;
 		public long essencePlayNum;
@@ -50,6 +51,16 @@ namespace GameServer
 		public List<Stage> stages;
 		public Dictionary<string, List<Enemy>> enemies;		// by "theme-stage"
 		public List<Enemy> essenceEnemies;					// the essence dungeon's ten levels
+		public List<PlayerTier> playerTiers;				// the player's tiers after the first
+	}
+
+	/// <summary>A player's tier: the level it needs and its price.</summary>
+	public class PlayerTier
+	{
+		public int tier;
+		public int level;
+		public MoneyType moneyType;
+		public int price;
 	}
 
 	public partial class World
@@ -137,6 +148,8 @@ namespace GameServer
 			p.nickname = Convert.ToBase64String(Encoding.UTF8.GetBytes(account.player.nickname ?? ""));
 			p.ownedMonsterCount = account.inventory.monsters.Count;
 			p.playerRallyHistory = RallyOf(account);
+			PlayerTier next = NextTier(account);
+			p.tierUpEnable = next != null && account.player.level >= next.level;
 			return p;
 		}
 
