@@ -85,6 +85,8 @@ public class SceneManager : MonoBehaviour
 		{ "yard", new Screen(typeof(YardPanel), Main) },
 		{ "friend", new Screen(typeof(FriendPanel), Main) },
 		{ "myinfo", new Screen(typeof(MyInfoPanel), Main) },
+		{ "NoticePanel", new Screen(typeof(NoticePanel), Main) },
+		{ "notice", new Screen(typeof(NoticePanel), Main) },
 
 		{ "loading", new Screen(typeof(LoadingPanel), Loading) },
 		{ "gacha", new Screen(typeof(GachaPanel), "gacha") },

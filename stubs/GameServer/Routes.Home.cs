@@ -39,6 +39,12 @@ namespace GameServer
 			};
 			routes["/api/friends/info"] = c => PlayerInformation(c.Int("friendNum"));
 			routes["/api/player/main"] = c => PlayerInformation(c.Player.player.playerNum);
+			routes["/api/notice/list"] = c =>
+			{
+				List<Notice> notices = Copy(data.notices);
+				notices.ForEach(n => n.confirmed = c.Player.noticesSeen.Contains(n.num));
+				return new NoticeResult { notices = notices, totalNoticeCount = notices.Count, checkNoticeCount = notices.FindAll(n => !n.confirmed).Count };
+			};
 			routes["/api/player/tierup"] = c =>
 			{
 				Account a = c.Player;
@@ -115,8 +121,11 @@ namespace GameServer
 				stageNum = (short)Math.Max(1, account.player.recentStageNum),
 				hole = data.themes.Find(t => t.hole != null)?.hole,
 				tierUpComplete = account.tierUpComplete,
+				// The notices the player has not been shown come with the home, once.
+				notices = Copy(data.notices.FindAll(n => !account.noticesSeen.Contains(n.num))),
 			};
 			account.tierUpComplete = false;
+			home.notices.ForEach(n => account.noticesSeen.Add(n.num));
 			// The first sign-in of a day also brings two lucky bags, taken at once.
 			if (account.luckyDate != Today)
 			{

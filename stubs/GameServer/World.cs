@@ -28,6 +28,7 @@ namespace GameServer
 		public HashSet<string> cleared = new HashSet<string>();	// stages won, by "theme-stage"
 		public HashSet<int> themesEntered = new HashSet<int>();	// themes whose stage list was asked for
 		public bool tierUpComplete;			// told by the next home answer
+		public HashSet<int> noticesSeen = new HashSet<int>();
 		public int essencePlays;			// scored essence runs on essenceDate
 		public string essenceDate;
 		public long essencePlayNum;
@@ -52,6 +53,7 @@ namespace GameServer
 		public Dictionary<string, List<Enemy>> enemies;		// by "theme-stage"
 		public List<Enemy> essenceEnemies;					// the essence dungeon's ten levels
 		public List<PlayerTier> playerTiers;				// the player's tiers after the first
+		public List<Notice> notices;
 	}
 
 	/// <summary>A player's tier: the level it needs and its price.</summary>

@@ -1,10 +1,12 @@
 namespace Zenrilin.Model
 {
 	/// <summary>
-	/// Where a notice links to.
+	/// What a notice's link opens: a web page, or a screen of the game named by its url.
 	/// </summary>
 	public enum NoticeUrlType
 	{
-		NONE
+		NONE,
+		WEB,
+		SCENE
 	}
 }
