@@ -173,6 +173,9 @@ namespace Host
 		{
 			string[] parts = rest.Split(new[] { ' ' }, 2);
 			GameObject go = Find(parts[0]);
+			// A popup list takes the text as its selection.
+			UIPopupList list = go == null ? null : go.GetComponents<Component>().OfType<UIPopupList>().FirstOrDefault();
+			if (list != null) { list.selection = parts.Length > 1 ? parts[1] : ""; return; }
 			UIInput input = go == null ? null : go.GetComponent<UIInput>();
 			if (input == null) { Console.WriteLine("type: no input " + parts[0]); return; }
 			input.text = parts.Length > 1 ? parts[1] : "";

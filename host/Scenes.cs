@@ -175,6 +175,17 @@ namespace Host
 			championship.infoView = Child<ChampionShipInfoView>(championship.gameObject, "infoView");
 			championship.infoView.infoByTargets = Children<Transform>(championship.infoView.gameObject, "target", 3).ConvertAll(t => t.gameObject);
 			Child<SocialFeed>(manager, "SocialFeed");
+			// The settings' toggles, keyed as their handlers name them (the push ones in capitals,
+			// as the all-button matches them): a check mark shows each one on.
+			ConfigPanel config = Child<ConfigPanel>(manager, "setup");
+			config.gameObject.SetActive(false);
+			config.toggleButtons = Array.ConvertAll(new[] { "bgm", "sfx", "vibrate", "YARD1", "YARD2", "YARD3", "YARD4", "RAID", "EVENT", "YARD_ALL" }, key =>
+			{
+				GameObject toggle = PlayerLoop.MakePlaceholder(config.gameObject, key);
+				UISprite check = Child<UISprite>(toggle, "check");
+				check.spriteName = "check";
+				return new ConfigPanel.ConfigToggleButton { key = key, label = Child<UILabel>(toggle, "label"), background = toggle.GetComponent<UISprite>(), checkedMarker = check.gameObject };
+			});
 			// One background a tier; the manager keeps the player's.
 			BackgroundManager background = Child<BackgroundManager>(manager, "Background");
 			background.backgrounds = new BackgroundManager.Background[4];

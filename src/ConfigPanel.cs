@@ -509,6 +509,12 @@ public class ConfigPanel : PanelBase
         SceneManager.iapObject.OpenGameCenter();
     }
 
+    /// <summary>The inquiry form, with the configuration it lists its choices from.</summary>
+    void OnClickInquiry()
+    {
+        SceneManager.ShowPanel("InquiryPanel", configurationResult);
+    }
+
     void OnClickChangePassword()
     {
         // 게스트...

@@ -47,6 +47,7 @@ public class SceneManager : MonoBehaviour
 		{ "Panel11_SelectServer", new Screen(typeof(ServerStatusPanel), Login) },
 		{ "Panel9_PopupNotice", new Screen(typeof(PopupNoticePanel), Login) },
 		{ "FindPasswordPanel", new Screen(typeof(FindPasswordPanel), Login) },
+		{ "ChangePasswordPanel", new Screen(typeof(ChangePasswordPanel), Main) },
 
 		{ "main", new Screen(typeof(RewardPanel), Main) },
 		{ "RewardPanel", new Screen(typeof(RewardPanel), Main) },

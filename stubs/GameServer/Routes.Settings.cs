@@ -19,6 +19,8 @@ namespace GameServer
 		public string[] questionTypes;
 		public List<Coupon> coupons;
 		public List<int> reviveCost;
+		public string password;				// a new account's, until changed
+		public string noAccountMessage;		// a password to issue for an id no account has
 	}
 
 	public partial class Data
@@ -31,6 +33,7 @@ namespace GameServer
 		public PushSettingUpdateData push = new PushSettingUpdateData { tuneYardPush = true, essenceYardPush = true, gatcharPointYardPush = true, baitYardPush = true };
 		public HashSet<string> coupons = new HashSet<string>();
 		public bool recommended;
+		public string password;
 	}
 
 	public partial class World
@@ -63,6 +66,26 @@ namespace GameServer
 					throw new ApiError(3003, "ALREADY_REWARDED_COUPON");
 				AddMoney(c.Player.player, MoneyType.NEP, coupon.nep);
 				return "COUPON_REWARD";
+			};
+			routes["/api/user/change/password"] = c =>
+			{
+				ChangePasswordData form = c.Body<ChangePasswordData>();
+				Account a = c.Player;
+				if (form.passwd != (a.password ?? data.settings.password))
+					throw new ApiError(2601, "WRONG_PASSWORD");
+				if (string.IsNullOrEmpty(form.newPasswd))
+					throw new ApiError(2602, "EMPTY_PASSWORD");
+				a.password = form.newPasswd;
+				return "CHANGE_PASSWORD_COMPLETE";
+			};
+			// A temporary password for the account that signs in with that id.
+			routes["/api/user/issue/temporary/password"] = c =>
+			{
+				Account a;
+				if (!accounts.TryGetValue(c.Arg("id") ?? "", out a))
+					throw new ApiError(750, data.settings.noAccountMessage);
+				a.password = new System.Random().Next(100000, 1000000).ToString();
+				return true;
 			};
 			routes["/api/player/recommender/add"] = c =>
 			{

@@ -274,6 +274,13 @@ public class UIPopupList : MonoBehaviour
 	public string functionName = "OnSelectionChange";
 	public OnSelectionChange onSelectionChange;
 
+	/// <summary>With none selected, the first item is, as the kit does when it starts.</summary>
+	void Start()
+	{
+		if (string.IsNullOrEmpty(mSelectedItem) && items.Count > 0)
+			selection = items[0];
+	}
+
 	public string selection
 	{
 		get { return mSelectedItem; }
