@@ -510,6 +510,10 @@ namespace Host
 				rewards.rewardTabs = Children<ChampionShipRewardTab>(rewards.gameObject, "tab", 7);
 				rewards.rewardTabs.ForEach(tab => tab.rewardObjectsByType = Children<Transform>(tab.gameObject, "reward", 4).ConvertAll(t => t.gameObject));
 			}
+			// The lure's popup: a card slot for each of its three workers.
+			BaitInfoPopup lure = Resources.Load<GameObject>("Popups/BaitInfoPopup").GetComponent<BaitInfoPopup>();
+			if (lure.WorkerMonster == null)
+				lure.WorkerMonster = new BaitInfoPopup.WorkerMonsterPanel { CardPanels = Children<Transform>(lure.gameObject, "workerPanel", 3).ConvertAll(t => t.gameObject).ToArray() };
 			FriendInformationPopup friend = Resources.Load<GameObject>("Panels/FriendInformationPopup").GetComponent<FriendInformationPopup>();
 			if (friend.monsterDeckInfo == null)
 				friend.monsterDeckInfo = new PlayerScoreBestScore.MonsterDeckInfo { monsters = DeckSlots(friend.gameObject, "deckSlot", 3).ToArray() };

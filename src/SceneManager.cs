@@ -122,7 +122,16 @@ public class SceneManager : MonoBehaviour
 	public AchievementPopup AchievementPopup;
 	public GameObject ClickBlocker;
 	public GameObject ActivityIndicator;
-	public List<SmartAdvice> smartAdvices = new List<SmartAdvice>();
+	/// <summary>
+	/// The advices the screens check for: on entering the home screen with a full monster
+	/// inventory, one whose button extends it ("extendSlot"); after an extension, one that tells
+	/// of it.
+	/// </summary>
+	public List<SmartAdvice> smartAdvices = new List<SmartAdvice>
+	{
+		new SmartAdvice(1, scene: Main, checkPoint: CheckPoint.ENTER, type: ButtonType.OK, parameter: "extendSlot", conditions: new ICondition[] { new InventoryCondition(inventory => inventory.IsMonsterInventoryFull) }),
+		new SmartAdvice(2, scene: Main, checkPoint: CheckPoint.COMPLETE_EXPAND_SLOT, type: ButtonType.OK, conditions: new ICondition[] { new InventoryCondition() }),
+	};
 
 	public Action<SmartAdvice> onCloseSmartAdviceGameObject;
 	public event Action<SmartAdvice> onCloseSmartAdviceEvent;

@@ -1,11 +1,23 @@
 // Stand-in for the game's server: the monster book. Its collection is every monster data.json
 // names (the starting ones, the stages' enemies, the gacha's and the mix's), each marked captured
-// when the player holds one of its kind; a stage's enemies also tell where they appear.
+// when the player holds one of its kind; a stage's enemies also tell where they appear, and
+// data.json's book names the awakened monsters and each one's lures.
 using System.Collections.Generic;
 using Zenrilin.Model;
 
 namespace GameServer
 {
+	public class BookData
+	{
+		public List<int> awaken;
+		public Dictionary<string, List<BaitCollectionData>> baits;	// by monster number
+	}
+
+	public partial class Data
+	{
+		public BookData book;
+	}
+
 	public partial class World
 	{
 		void AddCollectionRoutes()
@@ -42,6 +54,11 @@ namespace GameServer
 			int captured = 0;
 			foreach (MonsterCollectionData entry in book)
 			{
+				// data.json's book: the awakened monsters and each monster's lures.
+				List<BaitCollectionData> lures;
+				entry.awaken = data.book.awaken.Contains(entry.monsterNum);
+				if (data.book.baits.TryGetValue(entry.monsterNum.ToString(), out lures))
+					entry.baits = Copy(lures);
 				entry.owned = entry.captureFighterType = account.inventory.monsters.Exists(m => m.monsterNum == entry.monsterNum);
 				if (entry.owned)
 					captured++;

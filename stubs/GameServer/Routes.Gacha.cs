@@ -59,7 +59,7 @@ namespace GameServer
 			c.Modify.insertMonsters = new List<Monster>();
 			for (int i = 0; i < amount; i++)
 			{
-				Monster monster = Copy(data.gacha.monsters[nextGachaMonster++ % data.gacha.monsters.Count]);
+				Monster monster = Priced(Copy(data.gacha.monsters[nextGachaMonster++ % data.gacha.monsters.Count]));
 				monster.playerMonsterNum = nextMonsterNum++;
 				monster.newCollected = true;
 				c.Player.inventory.monsters.Add(monster);

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the inventory's sales, extensions and decks. A monster sells for
 // ten TUNE a level, a bait for its sell price; five more monster slots or fifty more gem slots, or
-// one more combat deck, cost 50 NEP; a saved combat deck is what the monsters' decks say after.
+// one more combat deck, cost 50 NEP; a saved combat deck is what the monsters' decks say after;
+// a lock keeps a monster from being sold or fed.
 using System.Collections.Generic;
 using Zenrilin.Model;
 
@@ -9,6 +10,13 @@ namespace GameServer
 	public partial class World
 	{
 		const int ExtendPrice = 50;
+
+		/// <summary>A monster priced for a sale: ten TUNE a level.</summary>
+		static Monster Priced(Monster m)
+		{
+			m.sellPrice = m.level * 10;
+			return m;
+		}
 
 		void AddInventoryRoutes()
 		{
@@ -25,6 +33,16 @@ namespace GameServer
 				return true;
 			};
 			routes["/api/inventory/updateCombatDeck"] = c => SaveDeck(c, c.Body<UpdateCombatDeckData>());
+			routes["/api/inventory/lock"] = c => Lock(c, 1);
+			routes["/api/inventory/unlock"] = c => Lock(c, 0);
+		}
+
+		/// <summary>The monsters locked (1) or unlocked (0), told to the client.</summary>
+		object Lock(Call c, int locked)
+		{
+			c.Modify.modifyMonsters = new List<Monster>(System.Array.ConvertAll(c.Longs("playerMonsterNums"), n => Owned(c, n)));
+			c.Modify.modifyMonsters.ForEach(m => m.lockSell = locked);
+			return true;
 		}
 
 		List<MonsterSellResult> SellMonsters(Call c, List<Monster> sold)
@@ -35,8 +53,8 @@ namespace GameServer
 			var results = new List<MonsterSellResult>();
 			foreach (Monster m in sold)
 			{
-				AddMoney(c.Player.player, MoneyType.TUNE, m.level * 10);
-				results.Add(new MonsterSellResult { playerMonsterNum = m.playerMonsterNum, moneyType = MoneyType.TUNE, price = m.level * 10 });
+				AddMoney(c.Player.player, MoneyType.TUNE, m.sellPrice);
+				results.Add(new MonsterSellResult { playerMonsterNum = m.playerMonsterNum, moneyType = MoneyType.TUNE, price = m.sellPrice });
 			}
 			return results;
 		}

@@ -39,6 +39,9 @@ namespace GameServer
 			List<Monster> feed = new List<Monster>(Array.ConvertAll(c.Longs(name), n => Owned(c, n)));
 			if (feed.Count == 0)
 				throw new ApiError(4302, "NO_SOURCE");
+			// A locked monster is neither sold nor fed.
+			if (feed.Exists(m => m.lockSell == 1))
+				throw new ApiError(4308, "LOCKED_MONSTER");
 			return feed;
 		}
 
@@ -74,6 +77,7 @@ namespace GameServer
 				target.monsterStat.hp += 20;
 				target.monsterStat.attackPower += 4;
 			}
+			Priced(target);
 			if (target.level >= target.maxLevelByGrade)
 			{
 				target.levelXp = 0;
@@ -114,7 +118,7 @@ namespace GameServer
 			if (made == null)
 				throw new ApiError(4307, "NO_HIGHER_RARITY");
 			Remove(c, mixed);
-			made = Copy(made);
+			made = Priced(Copy(made));
 			made.playerMonsterNum = nextMonsterNum++;
 			made.newCollected = true;
 			c.Player.inventory.monsters.Add(made);

@@ -243,7 +243,7 @@ namespace GameServer
 				monsterStat = new MonsterStat { hp = enemy.hp, attackPower = enemy.attackPower, criticalAttackRate = enemy.criticalAttackRate, criticalAttackFactor = enemy.criticalAttackFactor },
 				monsterDecks = new List<MonsterDeck>(),
 			};
-			account.inventory.monsters.Add(monster);
+			account.inventory.monsters.Add(Priced(monster));
 			return monster;
 		}
 

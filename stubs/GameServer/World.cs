@@ -292,7 +292,7 @@ namespace GameServer
 			account.inventory = new Inventory
 			{
 				playerNum = player.playerNum,
-				monsters = Copy(data.monsters),
+				monsters = Copy(data.monsters).ConvertAll(Priced),
 				baits = Copy(data.baits),
 				playerGems = Copy(data.gems),
 			};

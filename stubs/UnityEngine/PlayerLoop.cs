@@ -548,36 +548,53 @@ namespace UnityEngine
 		static void Remap(Component c, Dictionary<Object, Object> map)
 		{
 			for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
-				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				{
-					if (f.IsInitOnly || f.FieldType.IsValueType || f.FieldType == typeof(string)) continue;
-					object v = f.GetValue(c);
-					if (v is Object o)
-					{
-						Object m;
-						if (map.TryGetValue(o, out m)) f.SetValue(c, m);
-					}
-					else if (v is Array a)
-					{
-						var copy = (Array)a.Clone();
-						for (int i = 0; i < copy.Length; i++)
-						{
-							Object m;
-							if (copy.GetValue(i) is Object e && map.TryGetValue(e, out m)) copy.SetValue(m, i);
-						}
-						f.SetValue(c, copy);
-					}
-					else if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
-					{
-						var copy = (IList)Activator.CreateInstance(v.GetType());
-						foreach (object e in list)
-						{
-							Object m;
-							copy.Add(e is Object eo && map.TryGetValue(eo, out m) ? m : e);
-						}
-						f.SetValue(c, copy);
-					}
-				}
+				RemapFields(c, t, map, 0);
+		}
+
+		static void RemapFields(object o, Type t, Dictionary<Object, Object> map, int nesting)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (f.IsInitOnly || f.FieldType.IsValueType || f.FieldType == typeof(string)) continue;
+				object v = f.GetValue(o);
+				if (v != null) f.SetValue(o, RemapValue(v, map, nesting));
+			}
+		}
+
+		static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		/// <summary>
+		/// A field's value in the copy: an object of the copied tree becomes its copy; arrays and
+		/// lists are copied with their elements so; a [Serializable] class is copied with its own
+		/// fields so, as Unity copies what it serialized.
+		/// </summary>
+		static object RemapValue(object v, Dictionary<Object, Object> map, int nesting)
+		{
+			Object m;
+			if (v is Object o)
+				return map.TryGetValue(o, out m) ? m : o;
+			if (v is Array a)
+			{
+				var copy = (Array)a.Clone();
+				for (int i = 0; i < copy.Length; i++)
+					if (copy.GetValue(i) != null) copy.SetValue(RemapValue(copy.GetValue(i), map, nesting), i);
+				return copy;
+			}
+			if (v is IList list && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
+			{
+				var copy = (IList)Activator.CreateInstance(v.GetType());
+				foreach (object e in list)
+					copy.Add(e == null ? null : RemapValue(e, map, nesting));
+				return copy;
+			}
+			if (nesting < 3 && SerializableClass(v.GetType()))
+			{
+				object copy = memberwiseClone.Invoke(v, null);
+				for (Type t = v.GetType(); t != null && t != typeof(object); t = t.BaseType)
+					RemapFields(copy, t, map, nesting + 1);
+				return copy;
+			}
+			return v;
 		}
 
 		// ---- calling game code by name ----

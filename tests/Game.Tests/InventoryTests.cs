@@ -69,4 +69,25 @@ public class InventoryTests : GameTest
 		Assert.Equal(tune + 10, server.world.PlayerOf("keeper").tune);
 		Assert.Null(Host.Program.Find("monster104"));
 	}
+
+	[Fact]
+	public void AFullInventorysAdviceExtendsItForItsPriceAndTheHomesCountersFollow()
+	{
+		server.world.data.player.inventorySlot = 5;
+		try { SignIn("crowded", "Crowded"); }
+		finally { server.world.data.player.inventorySlot = 30; }
+		Until(() => Label("SmartAdvicePopup/messageLabel") == "ADVICE_ID_01", "the advice");
+		Assert.Equal("5/5", Label("UIPanel/inv/counterLabel"));
+		int nep = server.world.PlayerOf("crowded").nep;
+
+		Do("call CommonPopup.OnClickOk");
+		Until(() => Label("CommonPopup/messageLabel") == "CONFIRM_EXTEND_INVENTORY", "the price asked");
+		Do("call CommonPopup.OnClickOk");
+		Until(() => Label("SmartAdvicePopup/messageLabel") == "ADVICE_ID_02", "the extension told");
+		Do("call CommonPopup.OnClickOk");
+		Until(() => Label("UIPanel/inv/counterLabel") == "5/10", "the counters");
+
+		Assert.Equal(10, server.world.PlayerOf("crowded").inventorySlot);
+		Assert.Equal(nep - 50, server.world.PlayerOf("crowded").nep);
+	}
 }

@@ -34,6 +34,7 @@ namespace Zenrilin.Model
 		public bool newCollected;
 		public bool myMonster = true;
 		public int lockSell;
+		public int sellPrice;					// what a sale pays (TUNE)
 		public long CreateDtm;
 		public string imgUrl;
 		public string awakenImgUrl;
