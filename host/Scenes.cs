@@ -175,6 +175,15 @@ namespace Host
 			championship.infoView = Child<ChampionShipInfoView>(championship.gameObject, "infoView");
 			championship.infoView.infoByTargets = Children<Transform>(championship.infoView.gameObject, "target", 3).ConvertAll(t => t.gameObject);
 			Child<SocialFeed>(manager, "SocialFeed");
+			// The gem screen: a gem of the list and a slot of the monster tell the screen of a tap.
+			GemPanel gems = Child<GemPanel>(manager, "gem");
+			gems.gameObject.SetActive(false);
+			gems.gemPrefab = PlayerLoop.MakePlaceholder(gems.gameObject, "gemPrefab");
+			gems.gemPrefab.SetActive(false);
+			Tell(gems.gemPrefab, gems.gameObject, "OnClickGem");
+			gems.monsterSlots = Children<GemObject>(gems.gameObject, "slot", 3).ToArray();
+			foreach (GemObject slot in gems.monsterSlots)
+				Tell(slot.gameObject, gems.gameObject, "OnClickSlot");
 			// The settings' toggles, keyed as their handlers name them (the push ones in capitals,
 			// as the all-button matches them): a check mark shows each one on.
 			ConfigPanel config = Child<ConfigPanel>(manager, "setup");
@@ -398,6 +407,14 @@ namespace Host
 				stage.largeCardPop = Clips("Sound/Card/se_large_card", 2);
 			}
 			return fight;
+		}
+
+		/// <summary>A tap on the object sends that function, with the object, to the receiver.</summary>
+		static void Tell(GameObject button, GameObject receiver, string function)
+		{
+			UIButtonMessage message = button.GetComponent<UIButtonMessage>();
+			message.target = receiver;
+			message.functionName = function;
 		}
 
 		static void Then(CommonLabelCountEffect counter, GameObject receiver, string step)

@@ -5,8 +5,8 @@ using Zenrilin.Support;
 using Zenrilin.Util;
 
 /// <summary>
-/// The "gem" screen. INVENTORY lists the player's gems: picked ones are sold, and the gem slots
-/// extended. EQUIP shows one monster at a time with its three slots (first, second, skill): a
+/// The "gem" screen. INVENTORY lists the player's gems: picked ones are sold or the first picked
+/// upgraded with the others, and the gem slots extended. EQUIP shows one monster at a time with its three slots (first, second, skill): a
 /// free gem tapped goes into the slot of its kind, a filled slot tapped takes its gem out for the
 /// fee of its level. Every change comes back through the inventory sync, which redraws.
 /// </summary>
@@ -58,6 +58,8 @@ public class GemPanel : PanelBase
 	{
 		Inventory inventory = InventoryData.Inventory;
 		Player player = SessionUtil.FindPlayer();
+		// The slots used and the gems of each level (Gem.Upgradable) as the gems are now.
+		inventory.CalculateGemUsedSlot();
 		selected.RemoveAll(g => !inventory.playerGems.Contains(g));
 
 		foreach (Transform child in gemGrid.transform)
@@ -126,6 +128,36 @@ public class GemPanel : PanelBase
 		SceneManager.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK_CANCEL, "CONFIRM_SELL_GEM", () =>
 		{
 			SceneManager.Popup("LoadingPopup").ShowProgress<object>(ApiRequestFactory.SellGem(nums), r =>
+			{
+				selected.Clear();
+				Refresh();
+			});
+		});
+	}
+
+	/// <summary>
+	/// The first gem picked goes up a level, fed the others picked (of its level), for the fee of
+	/// the level it reaches; it needs enough free gems of its level (Gem.Upgradable).
+	/// </summary>
+	void OnClickUpgrade()
+	{
+		if (selected.Count < 2 || !selected[0].Upgradable)
+		{
+			SceneManager.ShowMessage("NO_SELECTED_GEM");
+			return;
+		}
+		Gem target = selected[0];
+		GemFee fee = Gem.gemUpgradeInfo[target.gemLevel + 1];
+		Player player = SessionUtil.FindPlayer();
+		if (!player.HasMoney(MoneyType.ESSENCE, fee.essence) || !player.HasMoney(MoneyType.NEP, fee.nep))
+		{
+			SceneManager.PopupChargeMoney(player.HasMoney(MoneyType.ESSENCE, fee.essence) ? MoneyType.NEP : MoneyType.ESSENCE);
+			return;
+		}
+		long[] sources = selected.GetRange(1, selected.Count - 1).ConvertAll(g => g.playerGemNum).ToArray();
+		SceneManager.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK_CANCEL, "CONFIRM_UPGRADE_GEM", () =>
+		{
+			SceneManager.Popup("LoadingPopup").ShowProgress<object>(ApiRequestFactory.UpgradeGem(false, target.playerGemNum, sources), r =>
 			{
 				selected.Clear();
 				Refresh();

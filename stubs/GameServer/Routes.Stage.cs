@@ -23,6 +23,7 @@ namespace GameServer
 			public string stage;
 			public List<Enemy> enemies;
 			public int score;
+			public Gem gem;
 		}
 
 		/// <summary>The best score reported for a stage (0: none yet).</summary>
@@ -145,7 +146,7 @@ namespace GameServer
 			}
 			account.player.lastUseCombatDeckNum = param.combatDeckNum;
 
-			var play = new Play { account = account, stage = StageKey(param.themeNum, param.stageNum), enemies = Copy(data.enemies[StageKey(param.themeNum, param.stageNum)]) };
+			var play = new Play { account = account, stage = StageKey(param.themeNum, param.stageNum), enemies = Copy(data.enemies[StageKey(param.themeNum, param.stageNum)]), gem = StageGem(StageKey(param.themeNum, param.stageNum)) };
 			long num = nextPlayNum++;
 			plays[num] = play;
 			return new StageStartResult
@@ -154,6 +155,7 @@ namespace GameServer
 				enemies = play.enemies,
 				newFlags = new bool[play.enemies.Count],
 				showDamageTutorial = account.damageTutorialShown,
+				gem = play.gem,
 			};
 		}
 
@@ -185,6 +187,8 @@ namespace GameServer
 			{
 				account.cleared.Add(play.stage);
 				StageCleared(account);
+				if (play.gem != null)
+					GiveGem(c, play.gem);
 			}
 			for (int i = 0; i < play.enemies.Count && i < param.turnResults.Length; i++)
 			{

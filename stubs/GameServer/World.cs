@@ -102,6 +102,7 @@ namespace GameServer
 			AddSettingsRoutes();
 			AddYardRoutes();
 			AddFriendRoutes();
+			AddGemRoutes();
 		}
 
 		/// <summary>A fresh copy of a part of data.json, so accounts never share objects.</summary>

@@ -163,7 +163,8 @@ namespace UnityEngine
 			int max, available, io2;
 			System.Threading.ThreadPool.GetMaxThreads(out max, out io2);
 			System.Threading.ThreadPool.GetAvailableThreads(out available, out io2);
-			return max - available;
+			// The frame's own thread is not counted: a test may run its frames on a pool thread.
+			return max - available - (System.Threading.Thread.CurrentThread.IsThreadPoolThread ? 1 : 0);
 		}
 
 		/// <summary>
@@ -181,6 +182,10 @@ namespace UnityEngine
 			{
 				System.Threading.Thread.Sleep(1);
 				busy = BusyWorkers();
+				// Workers busy for seconds with nothing queued are not the game's answers being
+				// parsed but another's that stay (a test runner's): they count as idle from now on.
+				if (System.Threading.ThreadPool.PendingWorkItemCount == 0 && watch.ElapsedMilliseconds > 5000)
+					idleWorkers = busy;
 			}
 			idleWorkers = Math.Min(idleWorkers, busy);
 		}

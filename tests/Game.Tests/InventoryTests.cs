@@ -90,4 +90,23 @@ public class InventoryTests : GameTest
 		Assert.Equal(10, server.world.PlayerOf("crowded").inventorySlot);
 		Assert.Equal(nep - 50, server.world.PlayerOf("crowded").nep);
 	}
+
+	[Fact]
+	public void ASoldGemPaysAndAnotherGoesIntoTheMonstersSlotOfItsKind()
+	{
+		SignIn("jeweller", "Jeweller");
+		int essence = server.world.PlayerOf("jeweller").essence;
+		Do("call MainPanel.MoveGemInventory");
+		Until(() => Host.Program.Find("Gem7") != null, "the gems");
+		Do("tap Gem7", "call GemPanel.OnClickSell", "call CommonPopup.OnClickOk");
+		Until(() => Host.Program.Find("Gem7") == null, "the sale");
+		Assert.Equal(essence + 100, server.world.PlayerOf("jeweller").essence);
+
+		Do("call CommonHeader.OnClickBack", "call MainPanel.MoveGemEquip");
+		Until(() => Active<GemPanel>() != null && Active<GemPanel>().Mode == GemPanel.GemPanelDisplayMode.EQUIP && Host.Program.Find("Gem6") != null, "the equip view");
+		Do("tap Gem6");
+		Until(() => SceneManager.Instance.Inventory.monsters[0].gemFirst == 6, "the gem in its slot");
+		Assert.Equal("gem_icon_02", Host.Program.Find("gem/slot0/gemSprite").GetComponent<UISprite>().spriteName);
+		Assert.True(SceneManager.Instance.Inventory.playerGems.Find(g => g.playerGemNum == 6).IsUsing);
+	}
 }
