@@ -125,8 +125,23 @@ public class BaitSelectPanel : PanelBase
         SceneManager.GoBack(b);
     }
 
+    /// <summary>
+    /// A refused purchase (too little money) opens the money's charge; a bought one shows the
+    /// lures held on the stage's product, which the deck screen shares, and can be used at once.
+    /// </summary>
     private void OnPurchaseBait(bool result)
     {
+        BaitCard card = selected;
+        BaitProduct bait = card.BaitProduct;
+        if (!result)
+        {
+            SceneManager.PopupChargeMoney(bait.products[0].priceMoneyType);
+            return;
+        }
+        bait.amount = InventoryData.Inventory.baits.Find(b => b.baitNum == bait.baitNum).amount;
+        card.BaitProduct = bait;
+        selected = null;
+        OnFocusBaitCard(card);
     }
     private void RequestPurchaseBait()
     {

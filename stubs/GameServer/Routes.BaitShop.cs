@@ -1,6 +1,6 @@
 // Stand-in for the game's server: the bait shop. data.json's lures, each with the packs it sells
 // and the stages it works on; a purchase takes the pack's price and adds its count to the
-// player's baits.
+// player's baits, or answers false when the money is short.
 using System.Collections.Generic;
 using Zenrilin.Model;
 
@@ -40,7 +40,7 @@ namespace GameServer
 			Product pack = lure.products.Find(p => p.productNum == productNum);
 			Player player = c.Player.player;
 			if (!player.HasMoney(pack.priceMoneyType, pack.price))
-				throw new ApiError(4202, "NOT_ENOUGH_MONEY");
+				return false;
 			AddMoney(player, pack.priceMoneyType, -pack.price);
 
 			AddBait(c, lure, pack.baitAmount);

@@ -40,4 +40,24 @@ public class BaitTests : GameTest
 		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
 		Assert.Equal(1, Active<CombatDeckSelectPanel>().GetParam().bait.baitNum);
 	}
+
+	[Fact]
+	public void ALureBoughtInTheSelectPanelCanBeUsedAtOnceAndTheDeckScreenSeesIt()
+	{
+		ToDeck("buyer");
+		Do("call CombatDeckSelectPanel.OnClickBait");
+		Until(() => Active<BaitSelectPanel>() != null && Active<BaitSelectPanel>().ListView.Items.Count == 2, "the stage's lures");
+		PlayerLoop.RunFrames(2);
+		BaitSelectPanel select = Active<BaitSelectPanel>();
+		BaitCard fly = select.ListView.Items.First(c => c.BaitProduct.baitName == "Fly");
+		fly.SendMessage("OnClick");
+
+		Do("call BaitSelectPanel.OnClickBuy", "call CommonPopup.OnClickOk");
+		Until(() => fly.Amount.text == "3", "the bought lures");
+		Assert.True(select.UseButton.isEnabled);
+		Do("call BaitSelectPanel.OnClickUse");
+		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
+		Assert.Equal(2, Active<CombatDeckSelectPanel>().GetParam().bait.baitNum);
+		Assert.Equal(3, Active<CombatDeckSelectPanel>().GetParam().stage.baitProducts.Find(b => b.baitNum == 2).amount);
+	}
 }
