@@ -145,9 +145,11 @@ namespace Host
 			shop.BaitListTheme = BaitList(shop.gameObject, "theme");
 			shop.BaitListMonster = BaitList(shop.gameObject, "monster");
 			shop.BaitListStage = BaitList(shop.gameObject, "stage");
-			// The VIP popup opens from its button, with a bar for each gift of the player's tier.
+			// The VIP popup opens from its button, with a bar for each gift of the player's tier and its
+			// own header, whose back closes it.
 			main.vipPopupCurrent = Child<VIP_PopupCurrent>(main.gameObject, "vipPopupCurrent");
 			main.vipPopupCurrent.gameObject.SetActive(false);
+			main.vipPopupCurrent.commonHeader = Child<CommonHeader>(main.vipPopupCurrent.gameObject, "header");
 			main.vipPopupCurrent.infoContentsLayer = Child<VIP_Info_Contents>(main.vipPopupCurrent.gameObject, "infoContentsLayer");
 			main.vipPopupCurrent.infoContentsLayer.vipInfoBarPrefab = VipBar();
 			// The player scores: a row for each player (a tap on it tells the list), and the best player's deck.

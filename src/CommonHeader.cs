@@ -126,9 +126,10 @@ public class CommonHeader : MonoBehaviour
 		popupEnabled = enable;
 	}
 
+	/// <summary>A popup's own header with a BackAction runs it; otherwise back goes through the screen shown.</summary>
 	void OnClickBack()
 	{
-		PanelBase panel = SceneManager.Instance != null ? SceneManager.Instance.GetCurrentPanel() : null;
+		PanelBase panel = SceneManager.Instance != null && (SceneManager.Instance.HeaderPanel == this || BackAction == null) ? SceneManager.Instance.GetCurrentPanel() : null;
 		if (panel != null)
 			panel.OnBackButtonPressed();
 		else if (BackAction != null)

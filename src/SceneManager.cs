@@ -488,17 +488,24 @@ public class SceneManager : MonoBehaviour
 			return;
 		MoneyPopup popup = Popup<MoneyPopup>("MoneyPopup_" + type);
 		popup.chargeType = type;
-		if (popup.gameObject.activeSelf)
-			popup.ShopPopup(null, okAction, cancelAction);
-		else
+		if (startedMoneyPopups.Add(popup))
 			StartCoroutine(OpenMoneyPopup(popup, okAction, cancelAction));
+		else
+			popup.ShopPopup(null, okAction, cancelAction);
 	}
 
-	/// <summary>A new money popup opens its shop itself when it starts; the actions are given after.</summary>
+	readonly HashSet<MoneyPopup> startedMoneyPopups = new HashSet<MoneyPopup>();
+
+	/// <summary>
+	/// A new money popup opens its shop itself when it starts (later openings ask it again); the
+	/// actions are given after. Money already full gets the popup's message and no popup.
+	/// </summary>
 	IEnumerator OpenMoneyPopup(MoneyPopup popup, Action okAction, Action cancelAction)
 	{
 		popup.gameObject.SetActive(true);
 		yield return null;
+		if (SessionUtil.FindPlayer().HasFullMoney(popup.chargeType))
+			popup.Hide();
 		popup.okAction = okAction;
 		popup.cancelAction = cancelAction;
 	}

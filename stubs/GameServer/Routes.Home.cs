@@ -28,8 +28,6 @@ namespace GameServer
 			routes["/api/home"] = c => Home(c.Player);
 			routes["/api/home/daily/reward"] = c => CollectReward(c.Player);
 			routes["/api/home/popup/notice"] = c => data.popupNotices;
-			routes["/api/player/vipfree"] = c => data.vipFree;
-			routes["/api/player/vipretention"] = c => data.vipRetention;
 			routes["/api/home/combat/power"] = c => Powers(c.Player);
 			routes["/api/feed/list"] = c => feeds;
 			routes["/api/feed/monster"] = c =>

@@ -57,12 +57,13 @@ namespace GameServer
 			};
 			routes["/api/field/stage/play/begin"] = c => BeginStage(c, c.Body<StageStartParameter>());
 			// The tower (theme 101, stage 101) begins as a stage; its re-hunt costs 500 NEP alone,
-			// unless a VIP free re-hunt is named (vip 15).
+			// unless a VIP free re-hunt is named (vip 15) and the tier has one left today.
 			routes["/api/field/stage/play/holebegin"] = c => BeginStage(c, c.Body<StageStartParameter>());
 			routes["/api/field/stage/play/sameholebegin"] = c =>
 			{
 				StageStartParameter param = c.Body<StageStartParameter>();
-				return Begin(c, param, new Dictionary<MoneyType, int> { { MoneyType.NEP, param.vip == 15 ? 0 : 500 } });
+				bool free = param.vip == 15 && UseFree(c.Player, VIP_GIFT_TYPE.VIP_GIFT_TOWER_FREE_RECOMBAT, TierGift(c.Player).holeFreeSameMonsterCount);
+				return Begin(c, param, new Dictionary<MoneyType, int> { { MoneyType.NEP, free ? 0 : 500 } });
 			};
 			routes["/api/field/stage/play/end"] = c => EndStage(c, c.Body<StageEndParameter>());
 			routes["/api/field/stage/play/calculate"] = c => Calculate(c.Body<CombatCalculateForm>());
@@ -265,11 +266,11 @@ namespace GameServer
 			return true;
 		}
 
-		/// <summary>A retry costs 10 NEP unless a VIP free retry is named.</summary>
+		/// <summary>A retry costs 10 NEP unless a VIP free retry is named and one is left today.</summary>
 		object Retry(Call c)
 		{
 			Account account = c.Player;
-			if (c.Int("vip") == 0)
+			if (c.Int("vip") == 0 || !UseFree(account, VIP_GIFT_TYPE.VIP_GIFT_FREE_RETRY, TierGift(account).retryCount))
 			{
 				if (account.player.nep < 10)
 					throw new ApiError(3001, "NOT_ENOUGH_NEP");

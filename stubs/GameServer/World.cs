@@ -44,9 +44,6 @@ namespace GameServer
 		public List<Gem> gems;
 		public List<PlayerDailyRewardInfo> dailyRewards;
 		public VIPInfo vipInfo;
-		public VIPDaily vipDaily;
-		public VIPFree vipFree;
-		public List<VIPRetention> vipRetention;
 		public List<ImagePopupNotice> popupNotices;
 		public List<Theme> themes;
 		public List<Stage> stages;

@@ -4,7 +4,8 @@
 // answers, as the phone does, by a message to the IAPobject game object on a later frame.
 // Sign-in answers with the account that `account` names (none: the login fails as a cancelled
 // one); logout succeeds; push answers a registration key; every billing request answers unpaid,
-// unless a test's own call to AnswerPaid says otherwise; the rest log and return defaults.
+// unless a test's own call to AnswerPaid says otherwise (a paid answer's receipt is recorded for
+// the server's check, Redeem); the rest log and return defaults.
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
@@ -25,9 +26,27 @@ namespace com.unity3d.player
 		public static string packageName;
 
 		static bool paid;
+		static readonly System.Collections.Generic.HashSet<string> receipts = new System.Collections.Generic.HashSet<string>();
 
 		/// <summary>For tests only: whether the stores answer a purchase as paid.</summary>
 		public static void AnswerPaid(bool value) { paid = value; }
+
+		/// <summary>
+		/// The stores' record, asked by the game's server as a store is: true, once, for a receipt
+		/// (signed data and signature) that a store gave for a paid purchase.
+		/// </summary>
+		public static bool Redeem(string signedData, string signature)
+		{
+			lock (receipts) return receipts.Remove(signedData + "|||" + signature);
+		}
+
+		/// <summary>A paid purchase's receipt: the product in signed data, and a signature no one else can make.</summary>
+		static string Receipt(string productId)
+		{
+			string receipt = "{\"productId\":\"" + productId + "\"}|||" + System.Guid.NewGuid().ToString("N");
+			lock (receipts) receipts.Add(receipt);
+			return receipt;
+		}
 
 		static void Answer(string method, string arg)
 		{
@@ -70,19 +89,19 @@ namespace com.unity3d.player
 		// billing: unpaid unless a test said paid
 		public void RequestGoogleIAP(string iapid, string devPayload)
 		{
-			if (paid) Answer("GOOGLE_OnComplete", "{\"productId\":\"" + iapid + "\"}|||" + Sign(iapid));
+			if (paid) Answer("GOOGLE_OnComplete", Receipt(iapid));
 			else Answer("GOOGLE_OnError", "cancelled");
 		}
 
 		public void TStorePaymentRequest(string appid, string pid, string devPayload)
 		{
-			if (paid) Answer("TSTORE_OnComplete", "{\"productId\":\"" + pid + "\"}|||" + Sign(pid));
+			if (paid) Answer("TSTORE_OnComplete", Receipt(pid));
 			else Answer("TSTORE_OnFail", "cancelled");
 		}
 
 		public void InitlaizeNaverIAPObject(string productID, object price, object productNum, bool guest, string memberNo)
 		{
-			if (paid) Answer("NaverIAP_OnPaymentCompleted", "{\"productId\":\"" + productID + "\"}|||" + Sign(productID));
+			if (paid) Answer("NaverIAP_OnPaymentCompleted", Receipt(productID));
 			else Debug.Log("Phone: Naver purchase of " + productID + " cancelled");
 		}
 

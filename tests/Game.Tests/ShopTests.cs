@@ -14,11 +14,17 @@ public class ShopTests : GameTest
 		int nep = server.world.PlayerOf("buyer").nep;
 		Do("call CommonHeader.OnClickTune");
 		Until(() => Label("MoneyPopup_TUNE/priceLabel") == "30", "the tune popup");
+		Assert.Equal("5", Label("MoneyPopup_TUNE/remainCountLabel"));
 		Do("call MoneyPopup.OnClickChargeButton");
 		Until(() => Label("CommonPopup/messageLabel") == "POPUP_COMPLETE_TUNE", "the charge");
 
 		Assert.Equal(nep - 30, server.world.PlayerOf("buyer").nep);
 		Assert.Equal(server.world.PlayerOf("buyer").maxTune, Zenrilin.Util.SessionUtil.FindPlayer().tune);
+
+		// Opened again once some tune is spent, the popup counts the charge taken.
+		Zenrilin.Util.SessionUtil.FindPlayer().tune -= 50;
+		Do("call CommonPopup.OnClickOk", "call CommonHeader.OnClickTune");
+		Until(() => Label("MoneyPopup_TUNE/remainCountLabel") == "4", "the charges left");
 	}
 
 	[Fact]
@@ -55,5 +61,19 @@ public class ShopTests : GameTest
 		Do("tap Product0");
 		Until(() => Label("CommonPopup/messageLabel") == "CHARGE_NEP_SUCCESS", "the purchase");
 		Assert.Equal(nep + 60, server.world.PlayerOf("spender").nep);
+	}
+
+	[Fact]
+	public void AReceiptNoStoreGaveForAPaidPurchaseIsRefused()
+	{
+		SignIn("forger", "forger");
+		Constant.packageName += ".google";
+		int nep = server.world.PlayerOf("forger").nep;
+		Do("call CommonHeader.OnClickNep");
+		Until(() => Host.Program.Find("Product0") != null, "the packs");
+
+		Do("tap Product0", "call IAPobject.GOOGLE_OnComplete {\"productId\":\"nep_60\"}|||forged");
+		Until(() => Label("CommonPopup/messageLabel") == "IAP_PURCHASE_CANCEL", "the refusal");
+		Assert.Equal(nep, server.world.PlayerOf("forger").nep);
 	}
 }
