@@ -270,11 +270,14 @@ public class SceneManager : MonoBehaviour
 			currentPanel.Hide(true);
 		currentPanel = panel;
 		DefaultBackAction();
-		// A screen new to this scene (its scene was loaded again) that was opened with params is
-		// shown with them first, so that it holds what it held before.
+		// A screen new to this scene (its scene was loaded again) is shown first, with the params
+		// it was opened with, so that it holds what it held before; one with a Restore of its own
+		// (the raid's ready screen, whose Show reads the lobby's answer) restores itself unless it
+		// had params.
 		Entry opened = history.FindLast(e => e.name == name);
-		if (shown.Add(panel) && opened != null && opened.param.Length > 0)
-			panel.Show(opened.param);
+		object[] openedWith = opened != null ? opened.param : new object[0];
+		if (shown.Add(panel) && (openedWith.Length > 0 || panel.GetType().GetMethod("Restore").DeclaringType == typeof(PanelBase)))
+			panel.Show(openedWith);
 		panel.Restore(param);
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the essence dungeon. Three scored runs a day; each run's best
-// is kept and ranked. The enemies of each ten levels come from data.json, stronger every ten.
+// is kept and ranked (by place), and its monsters' essence goes to the player, capped as the
+// money is. The enemies of each ten levels come from data.json, stronger every ten.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -45,8 +46,11 @@ namespace GameServer
 				possiblePlayCount = EssencePlaysLeft(account),
 				maxPlayCount = EssencePlaysADay,
 				myRank = mine == null ? 0 : mine.rank,
+				myRankType = RankType.RANK,
 				scrore = mine == null ? 0 : mine.score,
 				level = mine == null ? (short)0 : mine.level,
+				playTime = mine == null ? 0 : mine.playTime,
+				predictRewardEssence = mine == null ? 0 : RunEssence(mine.level),
 				possibleCombat = true,
 			};
 		}
@@ -74,11 +78,22 @@ namespace GameServer
 			return new EssenceDungeonStartResult { playNum = account.essencePlayNum, enemies = enemies };
 		}
 
+		/// <summary>The essence of a run that reached that level: each monster beaten before it gives its gainEssence.</summary>
+		int RunEssence(int level)
+		{
+			int essence = 0;
+			for (int beaten = 0; beaten < level - 1; beaten++)
+				essence += data.essenceEnemies[beaten % data.essenceEnemies.Count].gainEssence;
+			return essence;
+		}
+
 		/// <summary>A scored run's level, score and time (checked against the client's checksum) become its best when they beat it.</summary>
 		object EssenceComplete(Account account, EssenceDungeonCombatResult result, bool scored)
 		{
 			if (result.cs != Sha1(EssenceChecksumPrefix + result.playNum + result.level + result.score))
 				throw new ApiError(4002, "INVALID_CHECKSUM");
+			if (scored)
+				AddMoney(account.player, MoneyType.ESSENCE, RunEssence(result.level));
 			Ranking best;
 			if (scored && (!essenceBest.TryGetValue(account, out best) || best.score < result.score))
 				essenceBest[account] = new Ranking { playerNum = account.player.playerNum, nickname = account.player.nickname, score = result.score, level = result.level, playTime = result.playTime, reviveCount = account.player.reviveCount };

@@ -96,10 +96,10 @@ namespace GameServer
 				raids.ForEach(h => info.raidDamage += h.raidDamage);
 				return info;
 			}
-			// The rally's other players have a name and nothing more.
-			RallyRank other = data.rally.players.Find(r => r.playerNum == playerNum);
+			// The rally's other players: their level, stage and deck as data.json gives them.
+			RallyPlayer other = data.rally.players.Find(r => r.playerNum == playerNum);
 			if (other != null)
-				return new FriendSearch { friendNum = playerNum, nickname = Sent(other.nickname), reviveCount = other.reviveCount, deckInfo = new List<Monster>() };
+				return new FriendSearch { friendNum = playerNum, nickname = Sent(other.nickname), reviveCount = other.reviveCount, level = other.level, themeNum = other.themeNum, stageNum = other.stageNum, deckInfo = Copy(other.deck.ConvertAll(n => data.monsters.Find(m => m.monsterNum == n))) };
 			throw new ApiError(5001, "NO_PLAYER");
 		}
 

@@ -12,8 +12,17 @@ namespace GameServer
 	{
 		public PlayerRallyHistory history;
 		public int hours;
-		public List<RallyRank> players;
+		public List<RallyPlayer> players;
 		public ChampionshipRewards rewards;
+	}
+
+	/// <summary>A rally player of data.json, with what its card shows: its level, its stage and its deck (data.json's monsters, by number).</summary>
+	public class RallyPlayer : RallyRank
+	{
+		public int level;
+		public int themeNum;
+		public int stageNum;
+		public List<int> deck;
 	}
 
 	public partial class Data
@@ -42,7 +51,7 @@ namespace GameServer
 		/// <summary>The data's players and every account with points, highest first (the earlier on a tie).</summary>
 		List<RallyRank> RallyRanking()
 		{
-			List<RallyRank> ranks = Copy(data.rally.players);
+			List<RallyRank> ranks = data.rally.players.ConvertAll(p => Copy<RallyRank>(p));
 			foreach (Account a in accounts.Values)
 				if (a.player != null && a.rallyPoint > 0)
 					ranks.Add(new RallyRank { nickname = a.player.nickname, playerNum = a.player.playerNum, point = a.rallyPoint, time = a.rallyTime, reviveCount = a.player.reviveCount });

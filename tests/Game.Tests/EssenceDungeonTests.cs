@@ -40,6 +40,13 @@ public class EssenceDungeonTests : GameTest
 		var sent = JsonParser.Parse<EssenceDungeonCombatResult>(server.world.lastBodies["/api/field/essence/dungeon/complete"]);
 		Assert.Equal(reached, sent.level);
 		Assert.Equal(reached.ToString(), Label("resultPanel/levelLabel"));
+
+		// Back at the entrance: a play fewer, the run ranked by place, its monsters' essence paid.
+		int essence = server.world.data.player.essence;
+		Do("call ED_ResultPanel.OnClickOk");
+		Until(() => Label("essenceDungeonRecord/myRank/rankBarPrefab/rankLabel") == "1", "the entrance's ranking again");
+		Assert.Equal("2 / 3", Label("essenceDungeon/playCountLabel"));
+		Assert.Equal(essence + 5 * (reached - 1), server.world.PlayerOf("delver").essence);
 	}
 
 	[Fact]
