@@ -161,11 +161,15 @@ namespace Host
 			main.playerScorePopup.playerScoreList.rankBarPrefab.GetComponent<UIButtonMessage>().functionName = "OnClickBar";
 			main.playerScorePopup.playerScoreBestScore = Child<PlayerScoreBestScore>(main.playerScorePopup.gameObject, "bestScore");
 			main.playerScorePopup.playerScoreBestScore.monsterDeckInfo = new PlayerScoreBestScore.MonsterDeckInfo { monsters = DeckSlots(main.playerScorePopup.gameObject, "deckSlot", 3).ToArray() };
-			// The achievement screen's two tabs: not completed and completed.
+			// The achievement screen's two tabs: not completed and completed; a row's tap opens it.
 			AchievementPanel achievements = Child<AchievementPanel>(manager, "achievement");
 			achievements.gameObject.SetActive(false);
 			achievements.topButton = Child<AchievementTopButton>(achievements.gameObject, "topButton");
 			achievements.topButton.buttonLabels = Slots<AchievementTopButton.ButtonLabel>(2);
+			achievements.achievementPrefab = PlayerLoop.MakePlaceholder(achievements.gameObject, "achievementPrefab");
+			achievements.achievementPrefab.SetActive(false);
+			achievements.achievementPrefab.GetComponent<AchievementPane>();
+			Tell(achievements.achievementPrefab, achievements.gameObject, "OnClickPanel");
 			Child<ChampionShipBanner>(main.gameObject, "championShipBanner");
 			ChampionShipPanel championship = Child<ChampionShipPanel>(manager, "championShip");
 			championship.gameObject.SetActive(false);

@@ -92,8 +92,10 @@ public class AchievementPopup : MonoBehaviour
         }
     }
 
+    /// <summary>The panes added show (each by its own delay); the popup waits for the next notice.</summary>
     private void StartAnimation()
     {
+        this.workStatus = status.WAITING;
     }
 
     enum popupType
