@@ -92,9 +92,17 @@ public class AchievementPopup : MonoBehaviour
         }
     }
 
-    /// <summary>The panes added show (each by its own delay); the popup waits for the next notice.</summary>
+    /// <summary>The panes added show (each by its own delay); once they have closed the popup waits for the next notice.</summary>
     private void StartAnimation()
     {
+        this.workStatus = status.DISPLAY;
+        StartCoroutine(WaitForPanesClosed());
+    }
+
+    IEnumerator WaitForPanesClosed()
+    {
+        while (childObject.GetComponentsInChildren<AchievementPopupPane>().Length > 0)
+            yield return null;
         this.workStatus = status.WAITING;
     }
 

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: daily missions and achievements. Each account is offered three
-// of data.json's missions; taking one runs it (one take of the day), the next stage cleared
-// completes it for its points (and the grade's rewards those points reach, in NEP), and a refresh
+// of data.json's missions; taking one runs it (one take of the day), what a cleared stage or a
+// fight's count brings that the mission asks for advances it, and at its target it is done for its
+// points (and the grade's rewards those points reach, in NEP), and a refresh
 // (for NEP) offers the next three. With all the grade's points the grade can go up. The
 // achievements are data.json's, as they stand.
 using System.Collections.Generic;
@@ -30,12 +31,12 @@ namespace GameServer
 		public short missionPoint;
 		public short missionGrade = 1;
 		public PlayerDailyMission missionDone;	// completed and not yet shown
+		public int missionOffer;				// the next of data.json's missions to offer
 	}
 
 	public partial class World
 	{
 		long nextMissionNum = 1;
-		int nextMissionOffer;
 
 		void AddMissionRoutes()
 		{
@@ -59,7 +60,7 @@ namespace GameServer
 			routes["/api/daily/mission/reward/list"] = c => data.dailyMissions.rewards.FindAll(r => r.missionGrade == c.Int("grade"));
 			routes["/api/daily/mission/complete"] = c => c.Player.missionDone;
 			routes["/api/daily/mission/complete/confirm"] = c => { c.Player.missionDone = null; c.Player.player.needConfirmDailyMission = false; return true; };
-			routes["/api/field/stage/play/daily/mission/perform"] = c => true;
+			routes["/api/field/stage/play/daily/mission/perform"] = c => CountMission(c.Player, c.Int("id"), c.Int("count"));
 			routes["/api/achievement/list"] = c => new AchievementInfo { clearedAchievements = data.achievements.FindAll(a => a.achieved), unClearedAchievements = data.achievements.FindAll(a => !a.achieved) };
 			routes["/api/achievement/confirm/list"] = c => new List<UnConfirmAchievement>();
 			routes["/api/achievement/confirm"] = c => { c.Player.player.needConfirmAchievement = false; return true; };
@@ -72,7 +73,7 @@ namespace GameServer
 				account.missions = new List<PlayerDailyMission>();
 				for (int i = 0; i < 3; i++)
 				{
-					PlayerDailyMission m = Copy(data.dailyMissions.missions[nextMissionOffer++ % data.dailyMissions.missions.Count]);
+					PlayerDailyMission m = Copy(data.dailyMissions.missions[account.missionOffer++ % data.dailyMissions.missions.Count]);
 					m.num = nextMissionNum++;
 					account.missions.Add(m);
 				}
@@ -118,14 +119,46 @@ namespace GameServer
 			return true;
 		}
 
-		/// <summary>A stage cleared completes the running mission: its points, and its popup next.</summary>
-		void StageCleared(Account account)
+		PlayerDailyMission RunningMission(Account account)
 		{
-			PlayerDailyMission m = account.missions == null ? null : account.missions.Find(x => x.status == MissionStatus.PERFORM);
-			if (m == null)
+			return account.missions == null ? null : account.missions.Find(x => x.status == MissionStatus.PERFORM);
+		}
+
+		/// <summary>
+		/// A stage cleared counts for the running mission when it meets what the mission asks: a
+		/// bait mission its bait used, a monster mission one of its monsters caught, another its
+		/// theme (and stage, where it names one). A fight's pads and combos count only as the fight
+		/// reports them (CountMission).
+		/// </summary>
+		void StageCleared(Account account, int theme, int stage, int baitNum, List<Enemy> caught)
+		{
+			PlayerDailyMission m = RunningMission(account);
+			if (m == null || m.combatDailyMissionType != null)
+				return;
+			bool meets = m.displayType == MissionDisplyType.BAIT ? m.bait != null && m.bait.baitNum == baitNum
+				: m.displayType == MissionDisplyType.MONSTER ? m.missionMonsters != null && caught.Exists(e => m.missionMonsters.Exists(x => x.monsterNum == e.monsterNum))
+				: (m.themeNum == 0 || m.themeNum == theme) && (m.stageNum == 0 || m.stageNum == stage);
+			if (meets)
+				Advance(account, m, 1);
+		}
+
+		/// <summary>A fight's count of what the running combat mission asks for.</summary>
+		object CountMission(Account account, int missionId, int count)
+		{
+			PlayerDailyMission m = RunningMission(account);
+			if (m == null || m.missionId != missionId || m.combatDailyMissionType == null)
+				return false;
+			Advance(account, m, count);
+			return true;
+		}
+
+		/// <summary>The mission's count goes up; at its target it is done: its points, and its popup next.</summary>
+		void Advance(Account account, PlayerDailyMission m, int count)
+		{
+			m.performCount = (short)System.Math.Min(m.performCount + count, m.clearCount);
+			if (m.performCount < m.clearCount)
 				return;
 			m.status = MissionStatus.COMPLETE;
-			m.performCount = m.clearCount;
 			short before = account.missionPoint;
 			account.missionPoint = (short)System.Math.Min(account.missionPoint + m.rewardPoint, data.dailyMissions.maxRewardPoint);
 			foreach (DailyMissionReward r in data.dailyMissions.rewards)

@@ -24,6 +24,7 @@ namespace GameServer
 			public List<Enemy> enemies;
 			public int score;
 			public Gem gem;
+			public int baitNum;
 		}
 
 		/// <summary>The best score reported for a stage (0: none yet).</summary>
@@ -147,7 +148,7 @@ namespace GameServer
 			}
 			account.player.lastUseCombatDeckNum = param.combatDeckNum;
 
-			var play = new Play { account = account, stage = StageKey(param.themeNum, param.stageNum), enemies = Copy(data.enemies[StageKey(param.themeNum, param.stageNum)]), gem = StageGem(StageKey(param.themeNum, param.stageNum)) };
+			var play = new Play { account = account, stage = StageKey(param.themeNum, param.stageNum), enemies = Copy(data.enemies[StageKey(param.themeNum, param.stageNum)]), gem = StageGem(StageKey(param.themeNum, param.stageNum)), baitNum = param.baitNum };
 			long num = nextPlayNum++;
 			plays[num] = play;
 			return new StageStartResult
@@ -187,7 +188,7 @@ namespace GameServer
 			if (result.cleared)
 			{
 				account.cleared.Add(play.stage);
-				StageCleared(account);
+				StageCleared(account, param.themeNum, param.stageNum, play.baitNum, play.enemies);
 				if (play.gem != null)
 					GiveGem(c, play.gem);
 			}

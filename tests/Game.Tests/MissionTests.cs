@@ -14,7 +14,10 @@ public class MissionTests : GameTest
 		SignIn("tasker", "tasker");
 		Do("call MainPanel.OnClickDailyMission");
 		Until(() => Active<DailyMissionPane>() != null, "the missions");
-		Do("call DailyMissionPane.OnClickButton", "call CommonPopup.OnClickOk");
+		DailyMissionPane meadow = Object.FindObjectsOfType<DailyMissionPane>().First(p => p.mission.name == "Meadow walk");
+		meadow.SendMessage("OnClickPanel");
+		meadow.SendMessage("OnClickButton");
+		Do("call CommonPopup.OnClickOk");
 		Until(() => Label("dailyMission/count") == "4", "the take");
 		DailyMissionPane running = Object.FindObjectsOfType<DailyMissionPane>().Single(p => p.mission.status == MissionStatus.PERFORM);
 		Assert.Equal("DAILY_MISSION_BUTTON_CANCEL", running.button.label.text);
@@ -37,6 +40,43 @@ public class MissionTests : GameTest
 		Assert.Equal(running.mission.name, Active<AchievementPopupPane>().dailyMission.name);
 		// Its 10 points reach the grade's first reward, 10 NEP.
 		Assert.Equal(nep + 10, server.world.PlayerOf("tasker").nep);
+	}
+
+	[Fact]
+	public void AStageClearedWithoutTheBaitLeavesTheBaitMissionRunning()
+	{
+		SignIn("baiter", "baiter");
+		DailyMissionResult missions = null;
+		// Offered (refreshing the offer as the screen would) until the bait mission comes.
+		for (int i = 0; i < 6 && (missions == null || !missions.playerDailyMissions.Exists(m => m.displayType == MissionDisplyType.BAIT)); i++)
+		{
+			SceneManager.Instance.StartCoroutine((missions == null ? Zenrilin.Support.ApiRequestFactory.DailyMissionList() : Zenrilin.Support.ApiRequestFactory.DailyMissionRefresh()).Send<DailyMissionResult>(r => missions = r));
+			PlayerLoop.RunFrames(5);
+		}
+		PlayerDailyMission bait = missions.playerDailyMissions.Find(m => m.displayType == MissionDisplyType.BAIT);
+		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionPerform(bait.longNum).Send<bool>(null));
+		PlayerLoop.RunFrames(5);
+
+		Do("call MainPanel.MoveTheme");
+		Until(() => Host.Program.Find("theme1") != null, "the theme list");
+		Do("tap theme1");
+		Until(() => Host.Program.Find("stage1") != null, "the stage list");
+		Do("tap stage1");
+		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
+		PlayerLoop.RunFrames(2);
+		Do("call CombatDeckSelectPanel.OnClickGo");
+		Until(() => Active<IngameManager>() != null && Active<IngameManager>().stageStatus == StageStatus.PHASE, "the first fight");
+		IngameManager fight = Active<IngameManager>();
+		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
+			TapPads(fight);
+		Until(() => server.world.lastBodies.ContainsKey("/api/field/stage/play/end"), "the clear");
+		PlayerLoop.RunFrames(5);
+
+		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionList().Send<DailyMissionResult>(r => missions = r));
+		PlayerLoop.RunFrames(5);
+		PlayerDailyMission after = missions.playerDailyMissions.Find(m => m.longNum == bait.longNum);
+		Assert.Equal(MissionStatus.PERFORM, after.status);
+		Assert.Equal(0, after.performCount);
 	}
 
 	[Fact]
