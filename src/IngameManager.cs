@@ -609,6 +609,9 @@ public partial class IngameManager : CombatPlayManager
 		enemyCombatStat  = new EnemyCombatStat (integrity, stageStartResult.enemies[turn-1], PlayType.INGAME_COMBAT);
 		combatStat       = new CombatStat (stageStartResult.enemies[turn-1], this);
 		combatStat.GetCombat().SetPadIndex();
+		// The running combat missions, whose counts the fight reports (CallMissionCountApi).
+		if (stageStartResult.combatDailyMissions != null)
+			stageStartResult.combatDailyMissions.ForEach(combatResult.AddDailyMission);
 
 		for ( int i = 0; i < playerMonster.Count; i++ )
 		{

@@ -158,6 +158,8 @@ namespace GameServer
 				newFlags = new bool[play.enemies.Count],
 				showDamageTutorial = account.damageTutorialShown,
 				gem = play.gem,
+				// The running mission when a fight's count is what it asks.
+				combatDailyMissions = RunningMission(account) != null && RunningMission(account).combatDailyMissionType != null ? new List<PlayerDailyMission> { RunningMission(account) } : null,
 			};
 		}
 
