@@ -77,7 +77,7 @@ namespace GameServer
 		{
 			NewDay(account);
 			VipGift gift = TierGift(account);
-			return new VIPDaily { playerNum = account.player.playerNum, vipLevel = Vip(account).vipLevel, freeTune = gift.chargeTuneAbleCount, freeEssence = gift.chargeEssenceAbleCount, growBonus = gift.growBonusCount, fatherHelp = gift.fatherHelpCount, luckyCount = gift.luckyChanceCount };
+			return new VIPDaily { playerNum = account.player.playerNum, vipLevel = gift.vipLevel, freeTune = gift.chargeTuneAbleCount, freeEssence = gift.chargeEssenceAbleCount, growBonus = gift.growBonusCount, fatherHelp = gift.fatherHelpCount, luckyCount = gift.luckyChanceCount };
 		}
 
 		/// <summary>The tier's free uses, less those taken today.</summary>

@@ -151,6 +151,7 @@ namespace GameServer
 			var play = new Play { account = account, stage = StageKey(param.themeNum, param.stageNum), enemies = Copy(data.enemies[StageKey(param.themeNum, param.stageNum)]), gem = StageGem(StageKey(param.themeNum, param.stageNum)), baitNum = param.baitNum };
 			long num = nextPlayNum++;
 			plays[num] = play;
+			PlayerDailyMission mission = RunningMission(account);
 			return new StageStartResult
 			{
 				stagePlayNum = num,
@@ -159,7 +160,7 @@ namespace GameServer
 				showDamageTutorial = account.damageTutorialShown,
 				gem = play.gem,
 				// The running mission when a fight's count is what it asks.
-				combatDailyMissions = RunningMission(account) != null && RunningMission(account).combatDailyMissionType != null ? new List<PlayerDailyMission> { RunningMission(account) } : null,
+				combatDailyMissions = mission != null && mission.combatDailyMissionType != null ? new List<PlayerDailyMission> { mission } : null,
 			};
 		}
 

@@ -97,6 +97,12 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 	protected static void ToDeck(string account)
 	{
 		SignIn(account, account);
+		OpenFirstStage();
+	}
+
+	/// <summary>From the home screen, the deck screen of the first stage, picked on the theme and stage lists.</summary>
+	protected static void OpenFirstStage()
+	{
 		Do("call MainPanel.MoveTheme");
 		Until(() => Host.Program.Find("theme1") != null, "the theme list");
 		Do("tap theme1");
@@ -109,6 +115,12 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 	protected IngameManager StartStage(string account)
 	{
 		ToDeck(account);
+		return Go();
+	}
+
+	/// <summary>The stage of the deck screen started, at its first fight.</summary>
+	protected static IngameManager Go()
+	{
 		PlayerLoop.RunFrames(2);
 		Do("call CombatDeckSelectPanel.OnClickGo");
 		Until(() => Active<IngameManager>() != null && Active<IngameManager>().stageStatus == StageStatus.PHASE, "the first fight");

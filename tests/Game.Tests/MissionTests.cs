@@ -23,16 +23,9 @@ public class MissionTests : GameTest
 		Assert.Equal("DAILY_MISSION_BUTTON_CANCEL", running.button.label.text);
 		int nep = server.world.PlayerOf("tasker").nep;
 
-		Do("call CommonHeader.OnClickBack", "call MainPanel.MoveTheme");
-		Until(() => Host.Program.Find("theme1") != null, "the theme list");
-		Do("tap theme1");
-		Until(() => Host.Program.Find("stage1") != null, "the stage list");
-		Do("tap stage1");
-		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
-		PlayerLoop.RunFrames(2);
-		Do("call CombatDeckSelectPanel.OnClickGo");
-		Until(() => Active<IngameManager>() != null && Active<IngameManager>().stageStatus == StageStatus.PHASE, "the first fight");
-		IngameManager fight = Active<IngameManager>();
+		Do("call CommonHeader.OnClickBack");
+		OpenFirstStage();
+		IngameManager fight = Go();
 		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
 			TapPads(fight);
 		Until(() => Active<AchievementPopupPane>() != null, "the mission's notice");
@@ -57,16 +50,8 @@ public class MissionTests : GameTest
 		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionPerform(bait.longNum).Send<bool>(null));
 		PlayerLoop.RunFrames(5);
 
-		Do("call MainPanel.MoveTheme");
-		Until(() => Host.Program.Find("theme1") != null, "the theme list");
-		Do("tap theme1");
-		Until(() => Host.Program.Find("stage1") != null, "the stage list");
-		Do("tap stage1");
-		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
-		PlayerLoop.RunFrames(2);
-		Do("call CombatDeckSelectPanel.OnClickGo");
-		Until(() => Active<IngameManager>() != null && Active<IngameManager>().stageStatus == StageStatus.PHASE, "the first fight");
-		IngameManager fight = Active<IngameManager>();
+		OpenFirstStage();
+		IngameManager fight = Go();
 		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
 			TapPads(fight);
 		Until(() => server.world.lastBodies.ContainsKey("/api/field/stage/play/end"), "the clear");
