@@ -553,7 +553,7 @@ public partial class IngameManager : CombatPlayManager
 
 	/// <summary>
 	/// Disables all end-of-combat buttons before leaving so the scene change cannot be triggered
-	/// twice.
+	/// twice; the running combat missions' counts are reported as on the other exits.
 	/// </summary>
 	private void MoveStage()
 	{
@@ -561,6 +561,7 @@ public partial class IngameManager : CombatPlayManager
 		this.combatEndConfirmButton.isEnabled = flag;
 		this.combatEndReStageButton.isEnabled = flag;
 		this.reHuntingButton.isEnabled = flag;
+		base.StartCoroutine("CallMissionCountApi");
 		this.ingamePanel.SceneManager.ResetPanelHistory();
 		bool flag2 = this.ingamePanel.stageParam.dungeonType != StageStartParam.DungeonType.TOWER;
 		if (flag2)

@@ -1,9 +1,10 @@
 // Stand-in for the game's server: daily missions and achievements. Each account is offered three
 // of data.json's missions; taking one runs it (one take of the day), what a cleared stage or a
 // fight's count brings that the mission asks for advances it, and at its target it is done for its
-// points (and the grade's rewards those points reach, in NEP), and a refresh
-// (for NEP) offers the next three. With all the grade's points the grade can go up. The
-// achievements are data.json's, as they stand.
+// points; a grade's reward those points reach is taken once (in NEP), and a refresh
+// (for NEP) offers the next three. With all the grade's points the grade can go up. Each account
+// counts what data.json's achievements count (captures, stage clears, a rally joined); each tier
+// the count reaches pays its reward and is listed as unconfirmed until the client confirms the list.
 using System.Collections.Generic;
 using Zenrilin.Model;
 
@@ -21,7 +22,13 @@ namespace GameServer
 	public partial class Data
 	{
 		public MissionData dailyMissions;
-		public List<Achievement> achievements;
+		public List<AchievementData> achievements;
+	}
+
+	/// <summary>data.json's achievement: what it counts (CAPTURE, CLEAR or RALLY) and its tiers.</summary>
+	public class AchievementData : Achievement
+	{
+		public string counts;
 	}
 
 	public partial class Account
@@ -32,11 +39,16 @@ namespace GameServer
 		public short missionGrade = 1;
 		public PlayerDailyMission missionDone;	// completed and not yet shown
 		public int missionOffer;				// the next of data.json's missions to offer
+		public HashSet<string> missionRewardsTaken = new HashSet<string>();	// by "grade-point"
+		public Dictionary<short, int> achievementCounts = new Dictionary<short, int>();
+		public List<UnConfirmAchievement> unconfirmed = new List<UnConfirmAchievement>();
+		public List<UnConfirmAchievement> unconfirmedListed = new List<UnConfirmAchievement>();	// the last list the client got
 	}
 
 	public partial class World
 	{
 		long nextMissionNum = 1;
+		int nextAchievementRewardNum = 1;
 
 		void AddMissionRoutes()
 		{
@@ -57,13 +69,20 @@ namespace GameServer
 				c.Player.missionPoint = 0;
 				return Missions(c.Player);
 			};
-			routes["/api/daily/mission/reward/list"] = c => data.dailyMissions.rewards.FindAll(r => r.missionGrade == c.Int("grade"));
+			routes["/api/daily/mission/reward/list"] = c => MissionRewards(c.Player, (short)c.Int("grade"));
+			routes["/api/daily/mission/reward"] = c => TakeMissionReward(c.Player, c.Int("point"));
 			routes["/api/daily/mission/complete"] = c => c.Player.missionDone;
 			routes["/api/daily/mission/complete/confirm"] = c => { c.Player.missionDone = null; c.Player.player.needConfirmDailyMission = false; return true; };
 			routes["/api/field/stage/play/daily/mission/perform"] = c => CountMission(c.Player, c.Int("id"), c.Int("count"));
-			routes["/api/achievement/list"] = c => new AchievementInfo { clearedAchievements = data.achievements.FindAll(a => a.achieved), unClearedAchievements = data.achievements.FindAll(a => !a.achieved) };
-			routes["/api/achievement/confirm/list"] = c => new List<UnConfirmAchievement>();
-			routes["/api/achievement/confirm"] = c => { c.Player.player.needConfirmAchievement = false; return true; };
+			routes["/api/achievement/list"] = c => Achievements(c.Player);
+			routes["/api/achievement/confirm/list"] = c => c.Player.unconfirmedListed = new List<UnConfirmAchievement>(c.Player.unconfirmed);
+			routes["/api/achievement/confirm"] = c =>
+			{
+				// What the client was listed is confirmed; a tier reached since then waits for its own notice.
+				c.Player.unconfirmed.RemoveAll(c.Player.unconfirmedListed.Contains);
+				c.Player.player.needConfirmAchievement = c.Player.unconfirmed.Count > 0;
+				return true;
+			};
 		}
 
 		DailyMissionResult Missions(Account account)
@@ -78,8 +97,7 @@ namespace GameServer
 					account.missions.Add(m);
 				}
 			}
-			List<DailyMissionReward> rewards = Copy(data.dailyMissions.rewards.FindAll(r => r.missionGrade == account.missionGrade));
-			rewards.ForEach(r => r.reward = r.requiredPoint <= account.missionPoint);
+			List<DailyMissionReward> rewards = GradeRewards(account, account.missionGrade);
 			return new DailyMissionResult
 			{
 				playerDailyMissions = account.missions,
@@ -94,6 +112,38 @@ namespace GameServer
 				remainMissionCount = MissionsLeft(account),
 				refreshPrice = data.dailyMissions.refreshPrice,
 			};
+		}
+
+		/// <summary>A grade's rewards, each marked when the account has taken it.</summary>
+		List<DailyMissionReward> GradeRewards(Account account, short grade)
+		{
+			List<DailyMissionReward> rewards = Copy(data.dailyMissions.rewards.FindAll(r => r.missionGrade == grade));
+			rewards.ForEach(r => r.reward = account.missionRewardsTaken.Contains(grade + "-" + r.requiredPoint));
+			return rewards;
+		}
+
+		/// <summary>A grade's rewards and the account's points in it (a grade passed had them all), and whether the grades beside it have rewards.</summary>
+		DailyMissionRewardResult MissionRewards(Account account, short grade)
+		{
+			return new DailyMissionRewardResult
+			{
+				dailyMissionRewards = GradeRewards(account, grade),
+				missionGrade = grade,
+				maxRewardPoint = data.dailyMissions.maxRewardPoint,
+				rewardPoint = grade < account.missionGrade ? data.dailyMissions.maxRewardPoint : grade == account.missionGrade ? account.missionPoint : (short)0,
+				prevGradeMission = data.dailyMissions.rewards.Exists(r => r.missionGrade == grade - 1),
+				nextGradeMission = data.dailyMissions.rewards.Exists(r => r.missionGrade == grade + 1),
+			};
+		}
+
+		/// <summary>The account's grade's reward at a point its mission points reach, taken once, in NEP.</summary>
+		DailyMissionRewardResult TakeMissionReward(Account account, int point)
+		{
+			DailyMissionReward reward = data.dailyMissions.rewards.Find(r => r.missionGrade == account.missionGrade && r.requiredPoint == point);
+			if (reward == null || point > account.missionPoint || !account.missionRewardsTaken.Add(account.missionGrade + "-" + point))
+				throw new ApiError(4604, "COULDNT_REWARD");
+			AddMoney(account.player, MoneyType.NEP, reward.amount);
+			return MissionRewards(account, account.missionGrade);
 		}
 
 		short MissionsLeft(Account account)
@@ -159,13 +209,51 @@ namespace GameServer
 			if (m.performCount < m.clearCount)
 				return;
 			m.status = MissionStatus.COMPLETE;
-			short before = account.missionPoint;
 			account.missionPoint = (short)System.Math.Min(account.missionPoint + m.rewardPoint, data.dailyMissions.maxRewardPoint);
-			foreach (DailyMissionReward r in data.dailyMissions.rewards)
-				if (r.missionGrade == account.missionGrade && r.requiredPoint > before && r.requiredPoint <= account.missionPoint)
-					AddMoney(account.player, MoneyType.NEP, r.amount);
 			account.missionDone = m;
 			account.player.needConfirmDailyMission = true;
+		}
+
+		/// <summary>
+		/// The account's achievements as far as its counts go: the tiers reached (the level), the
+		/// next tier's count and reward (the last tier's once all are reached).
+		/// </summary>
+		AchievementInfo Achievements(Account account)
+		{
+			var info = new AchievementInfo { clearedAchievements = new List<Achievement>(), unClearedAchievements = new List<Achievement>() };
+			foreach (Achievement a in Copy(data.achievements.ConvertAll(x => (Achievement)x)))
+			{
+				int count;
+				account.achievementCounts.TryGetValue(a.num, out count);
+				a.achievementDetails.ForEach(t => t.achieved = count >= t.clearCount);
+				AchievementDetail next = a.achievementDetails.Find(t => !t.achieved) ?? a.achievementDetails[a.achievementDetails.Count - 1];
+				a.accumulateCount = (short)count;
+				a.clearedCount = next.clearCount;
+				a.level = (short)a.achievementDetails.FindAll(t => t.achieved).Count;
+				a.achieved = next.achieved;
+				a.rewardMoneyType = next.rewardMoneyType;
+				a.rewardAmount = next.rewardAmount;
+				(a.achieved ? info.clearedAchievements : info.unClearedAchievements).Add(a);
+			}
+			return info;
+		}
+
+		/// <summary>What achievements count happened (count times): each tier its count reaches pays its reward, once, and waits to be confirmed.</summary>
+		void Achieve(Account account, string counts, int count)
+		{
+			foreach (AchievementData a in data.achievements.FindAll(x => x.counts == counts))
+			{
+				int before;
+				account.achievementCounts.TryGetValue(a.num, out before);
+				account.achievementCounts[a.num] = before + count;
+				foreach (AchievementDetail t in a.achievementDetails)
+					if (before < t.clearCount && before + count >= t.clearCount)
+					{
+						AddMoney(account.player, t.RewardMoneyType, t.rewardAmount);
+						account.unconfirmed.Add(new UnConfirmAchievement { rewardNum = nextAchievementRewardNum++, achievementNum = a.num, rewardMoneyType = t.rewardMoneyType, rewardAmount = t.rewardAmount, level = t.level, name = a.name });
+						account.player.needConfirmAchievement = true;
+					}
+			}
 		}
 	}
 }

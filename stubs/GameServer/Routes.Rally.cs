@@ -83,6 +83,8 @@ namespace GameServer
 		{
 			if (stage == StageKey(data.rally.history.themeNum, data.rally.history.stageNum) && DateTime.Now < rallyEnds && score > account.rallyPoint)
 			{
+				if (account.rallyPoint == 0)
+					Achieve(account, "RALLY", 1);
 				account.rallyPoint = score;
 				account.rallyTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 			}

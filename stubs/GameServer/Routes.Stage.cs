@@ -192,6 +192,7 @@ namespace GameServer
 			{
 				account.cleared.Add(play.stage);
 				StageCleared(account, param.themeNum, param.stageNum, play.baitNum, play.enemies);
+				Achieve(account, "CLEAR", 1);
 				if (play.gem != null)
 					GiveGem(c, play.gem);
 			}
@@ -208,6 +209,7 @@ namespace GameServer
 				c.Modify.insertMonsters = c.Modify.insertMonsters ?? new List<Monster>();
 				c.Modify.insertMonsters.Add(caught);
 			}
+			Achieve(account, "CAPTURE", result.monsters.Count);
 			BestCombatRecord best;
 			bestRecords.TryGetValue(play.stage, out best);
 			result.bestCombatRecord = best;

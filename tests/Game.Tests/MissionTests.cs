@@ -3,13 +3,13 @@ using UnityEngine;
 using Xunit;
 using Zenrilin.Model;
 
-/// <summary>Daily missions and achievements: a mission taken and then done by a stage, the achievement tabs, the sample panel's mission notice.</summary>
+/// <summary>Daily missions and achievements: a mission taken and then done by a stage, its reward taken from the list, achievements counted by stages, the sample panel's mission notice.</summary>
 public class MissionTests : GameTest
 {
 	public MissionTests(ServerFixture fixture) : base(fixture, "tasker") { }
 
 	[Fact]
-	public void ATakenMissionRunsAndTheNextStageClearedCompletesIt()
+	public void ATakenMissionRunsTheNextStageClearedCompletesItAndItsRewardIsTakenFromTheList()
 	{
 		SignIn("tasker", "tasker");
 		Do("call MainPanel.OnClickDailyMission");
@@ -28,10 +28,21 @@ public class MissionTests : GameTest
 		IngameManager fight = Go();
 		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
 			TapPads(fight);
-		Until(() => Active<AchievementPopupPane>() != null, "the mission's notice");
+		Until(() => Object.FindObjectsOfType<AchievementPopupPane>().Any(p => p.dailyMission != null), "the mission's notice");
 
-		Assert.Equal(running.mission.name, Active<AchievementPopupPane>().dailyMission.name);
-		// Its 10 points reach the grade's first reward, 10 NEP.
+		Assert.Equal(running.mission.name, Object.FindObjectsOfType<AchievementPopupPane>().First(p => p.dailyMission != null).dailyMission.name);
+		Assert.Equal(nep, server.world.PlayerOf("tasker").nep);
+
+		// Its 10 points reach the grade's first reward, 10 NEP, taken by its card; the second is not reached.
+		SceneManager.Instance.GoToScene("dailyMission", null);
+		Until(() => Active<DailyMissionPanel>() != null && Active<DailyMissionPane>() != null, "the missions");
+		Do("call DailyMissionPanel.OnClickRewardList");
+		Until(() => Label("DailyMissionRewardPanel/gradeLabel") == "1" && Active<DailyMissionRewardCard>() != null, "the reward list");
+		Do("call DailyMissionRewardCard#2.OnClickButton", "call DailyMissionRewardCard#1.OnClickButton");
+		Until(() => server.world.PlayerOf("tasker").nep == nep + 10, "the reward");
+		Until(() => Object.FindObjectsOfType<DailyMissionRewardCard>().Count(c => c.dailyMissionReward.reward) == 1, "the card taken");
+		Do("call DailyMissionRewardPanel.OnClickNext");
+		Until(() => Label("DailyMissionRewardPanel/gradeLabel") == "2", "the next grade");
 		Assert.Equal(nep + 10, server.world.PlayerOf("tasker").nep);
 	}
 
@@ -65,17 +76,69 @@ public class MissionTests : GameTest
 	}
 
 	[Fact]
-	public void TheTabsShowTheUnclearedAchievementsAndThenTheCleared()
+	public void AWonStagesAttackPadsCountForTheRunningPadMissionWhenItIsLeft()
 	{
-		SignIn("achiever", "achiever");
-		Do("call MainPanel.MoveAchievement");
+		SignIn("sprinter", "sprinter");
+		DailyMissionResult missions = null;
+		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionList().Send<DailyMissionResult>(r => missions = r));
+		PlayerLoop.RunFrames(5);
+		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionRefresh().Send<DailyMissionResult>(r => missions = r));
+		PlayerLoop.RunFrames(5);
+		PlayerDailyMission pads = missions.playerDailyMissions.Find(m => m.combatDailyMissionType != null);
+		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionPerform(pads.longNum).Send<bool>(null));
+		PlayerLoop.RunFrames(5);
+
+		OpenFirstStage();
+		IngameManager fight = Go();
+		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
+			TapPads(fight);
+		PlayerLoop.RunSeconds(8);
+		Do("call IngameManager.MoveStage");
+		Until(() => server.world.lastBodies.ContainsKey("/api/field/stage/play/daily/mission/perform"), "the count");
+		PlayerLoop.RunFrames(5);
+
+		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionList().Send<DailyMissionResult>(r => missions = r));
+		PlayerLoop.RunFrames(5);
+		PlayerDailyMission after = missions.playerDailyMissions.Find(m => m.longNum == pads.longNum);
+		Assert.Equal(MissionStatus.PERFORM, after.status);
+		Assert.True(after.performCount > 0 && after.performCount < after.clearCount);
+	}
+
+	[Fact]
+	public void ThreeCapturesReachTheHuntersTierPaidOnceAndTheTabsFollowTheCounts()
+	{
+		SignIn("hunter", "hunter");
+		int points = server.world.PlayerOf("hunter").gatcharPoint;
+		OpenFirstStage();
+		IngameManager fight = Go();
+		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
+			TapPads(fight);
+		// The stage's three captures reach the Hunter's first tier; the clear and the rally's score reach the others.
+		Until(() => Object.FindObjectsOfType<AchievementPopupPane>().Any(p => p.UnConfirmAchievement != null && p.UnConfirmAchievement.name == "Hunter"), "the Hunter's notice");
+		Until(() => server.world.lastBodies.ContainsKey("/api/achievement/confirm"), "the notice confirmed");
+		Assert.Equal(points + 30, server.world.PlayerOf("hunter").gatcharPoint);
+
+		// Three more captures pay no tier again.
+		Do("call IngameManager.MoveStage");
+		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
+		fight = Go();
+		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
+			TapPads(fight);
+		Until(() => Active<IngameManager>().stageStatus == StageStatus.FINISH, "the second clear");
+		PlayerLoop.RunSeconds(3);
+		Assert.Equal(points + 30, server.world.PlayerOf("hunter").gatcharPoint);
+
+		SceneManager.Instance.GoToScene("achievement", null);
 		Until(() => Active<AchievementPane>() != null, "the achievements");
 		PlayerLoop.RunFrames(2);
-		Assert.Equal(new[] { "Hunter", "Champion" }, Shown());
-
+		Assert.Equal(new[] { "Hunter" }, Shown());
+		Assert.Equal("6/10", Active<AchievementPane>().progressBar.label.text);
+		Do("tap achievementPrefab");
+		PlayerLoop.RunFrames(2);
+		Assert.True(Active<AchievementPane>().isOpened);
 		Do("call AchievementTopButton.OnToggleButton");
 		PlayerLoop.RunFrames(2);
-		Assert.Equal(new[] { "First steps" }, Shown());
+		Assert.Equal(new[] { "Champion", "First steps" }, Shown().OrderBy(n => n).ToArray());
 	}
 
 	[Fact]
