@@ -1,5 +1,5 @@
 // Stand-in for the game's server: the home screen's answers (inventory, the daily login reward,
-// the VIP tables, the image notices).
+// the VIP tables, the image notices, data.json's lucky bags).
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -7,6 +7,11 @@ using Zenrilin.Model;
 
 namespace GameServer
 {
+	public partial class Data
+	{
+		public List<GatcharResult> luckyBags;		// handed out with the first home answer of a day
+	}
+
 	public partial class World
 	{
 		static string Today { get { return DateTime.Now.ToString("yyyy-MM-dd"); } }
@@ -124,15 +129,11 @@ namespace GameServer
 			};
 			account.tierUpComplete = false;
 			home.notices.ForEach(n => account.noticesSeen.Add(n.num));
-			// The first sign-in of a day also brings two lucky bags, taken at once.
+			// The first sign-in of a day also brings data.json's lucky bags, taken at once.
 			if (account.luckyDate != Today)
 			{
 				account.luckyDate = Today;
-				home.luckyChances = new List<GatcharResult>
-				{
-					new GatcharResult { resultMoneyType = MoneyType.TUNE.ToString(), resultMoneyAmount = 50 },
-					new GatcharResult { resultMoneyType = MoneyType.GATCHAR_POINT.ToString(), resultMoneyAmount = 20 },
-				};
+				home.luckyChances = Copy(data.luckyBags);
 				foreach (GatcharResult bag in home.luckyChances)
 					AddMoney(account.player, (MoneyType)Enum.Parse(typeof(MoneyType), bag.resultMoneyType), bag.resultMoneyAmount);
 			}

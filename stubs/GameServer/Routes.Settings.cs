@@ -38,6 +38,8 @@ namespace GameServer
 
 	public partial class World
 	{
+		const int ReviveLevel = 50;			// the game offers reincarnation from this level (MainPanel)
+		const int LastReincarnation = 5;	// its banners name five (REINCARNATION_END1 to 5)
 		public readonly List<CustomerRequestData> questions = new List<CustomerRequestData>();
 
 		void AddSettingsRoutes()
@@ -113,10 +115,16 @@ namespace GameServer
 			routes["/api/player/revive"] = c =>
 			{
 				Player player = c.Player.player;
+				if (player.level < ReviveLevel)
+					throw new ApiError(5101, "NOT_ENOUGH_LEVEL");
+				if (player.reviveCount >= LastReincarnation)
+					throw new ApiError(5102, "NO_MORE_REINCARNATION");
 				AddMoney(player, MoneyType.NEP, data.settings.reviveCost[player.reviveCount]);
 				player.reviveCount++;
 				player.level = 1;
 				player.levelXp = 0;
+				player.levelupRemainXp = 100;
+				player.levelupProgressRate = 0;
 				return true;
 			};
 		}
