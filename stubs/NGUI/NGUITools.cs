@@ -1,5 +1,7 @@
-// Stand-in for the NGUI kit: NGUITools and Localization. Not NGUI's code. No language file ships,
-// so Localization answers each key with itself.
+// Stand-in for the NGUI kit: NGUITools and Localization. Not NGUI's code. Localization reads the
+// game's language file (Resources/English.txt, "KEY = text" lines) and answers a key it lacks with
+// the key itself.
+using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
@@ -113,10 +115,25 @@ public static class NGUITools
 public class Localization
 {
 	static Localization mInstance;
+	readonly Dictionary<string, string> mDictionary = new Dictionary<string, string>();
 
-	public static Localization instance { get { return mInstance ?? (mInstance = new Localization()); } }
+	public static Localization instance { get { return mInstance ?? (mInstance = new Localization((TextAsset)Resources.Load("English", typeof(TextAsset)))); } }
 
-	public string Get(string key) { return key; }
+	Localization(TextAsset language)
+	{
+		foreach (string line in language.text.Split('\n'))
+		{
+			int equals = line.IndexOf('=');
+			if (equals > 0 && !line.StartsWith("//"))
+				mDictionary[line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim().Replace("\\n", "\n");
+		}
+	}
+
+	public string Get(string key)
+	{
+		string text;
+		return key != null && mDictionary.TryGetValue(key, out text) ? text : key;
+	}
 
 	public static string Localize(string key) { return instance.Get(key); }
 }

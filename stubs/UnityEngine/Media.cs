@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): assets, sound, animation, particles, cameras and
 // colliders. Not Unity's code. Nothing is drawn or heard: each part keeps the state its callers set
 // and read (what is playing, which clip, for how long); a clip ends after its length.
-// Resources.Load and asset bundles hand out blank placeholders, since no scene or asset is shipped.
+// Resources.Load and asset bundles hand out blank placeholders, since no scene or asset is shipped;
+// only a text the game ships under Resources/ (its language file) loads as a TextAsset with its text.
 using System;
 using System.Collections.Generic;
 
@@ -313,9 +314,17 @@ namespace UnityEngine
 			string key = type.FullName + ":" + path;
 			Object o;
 			if (loaded.TryGetValue(key, out o) && o) return o;
-			o = PlayerLoop.BlankAsset(path, type);
+			o = Shipped(path, type) ?? PlayerLoop.BlankAsset(path, type);
 			loaded[key] = o;
 			return o;
+		}
+
+		/// <summary>A text asset shipped beside the program under Resources/ (as Unity's Assets/Resources), or null.</summary>
+		static Object Shipped(string path, Type type)
+		{
+			string file = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", path + ".txt");
+			if (type != typeof(TextAsset) || !System.IO.File.Exists(file)) return null;
+			return new TextAsset { name = path, text = System.IO.File.ReadAllText(file), bytes = System.IO.File.ReadAllBytes(file) };
 		}
 
 		public static AsyncOperation UnloadUnusedAssets() { return null; }

@@ -42,7 +42,7 @@ public class PostBoxTests : GameTest
 		Until(() => Active<VIP_Info_Bar>() != null, "the VIP popup");
 		PlayerLoop.RunFrames(2);
 		string[] bars = Object.FindObjectsOfType<VIP_Info_Bar>().Where(b => b.gameObject.activeInHierarchy).Select(b => b.bonusLabel.text).ToArray();
-		Assert.Equal(new[] { "VIP_GIFT_FREE_RETRY", "VIP_GIFT_TUNE_COUNT", "VIP_GIFT_GACHA_BONUS" }, bars);
+		Assert.Equal(new[] { "Free retries: 1", "Tune charges: 2 a day", "VIP_GIFT_GACHA_BONUS" }, bars);
 
 		server.world.data.vipInfo.vipPoint = 0;
 		ClientVIPInformation.ClearVipInfo();
