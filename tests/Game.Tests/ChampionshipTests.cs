@@ -13,8 +13,7 @@ public class ChampionshipTests : GameTest
 	public void TheRanksShowTheStandInsRankingAndTheRewardsMarkThePlayersTier()
 	{
 		IngameManager fight = StartStage("champion");
-		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
-			TapPads(fight);
+		PlayToTheEnd(fight);
 		PlayerLoop.RunSeconds(3);
 		int score = fight.combatResult.GetScoreSum();
 		Do("call IngameManager.MoveStage");

@@ -146,6 +146,13 @@ public abstract class GameTest : EngineTest, IClassFixture<ServerFixture>
 		PlayerLoop.Step();
 	}
 
+	/// <summary>The fight played to its end, each attack pad tapped as it comes.</summary>
+	protected static void PlayToTheEnd(IngameManager fight)
+	{
+		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
+			TapPads(fight);
+	}
+
 	protected static void Do(params string[] commands)
 	{
 		foreach (string c in commands) Host.Program.Run(c);

@@ -25,9 +25,7 @@ public class MissionTests : GameTest
 
 		Do("call CommonHeader.OnClickBack");
 		OpenFirstStage();
-		IngameManager fight = Go();
-		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
-			TapPads(fight);
+		PlayToTheEnd(Go());
 		Until(() => Object.FindObjectsOfType<AchievementPopupPane>().Any(p => p.dailyMission != null), "the mission's notice");
 
 		Assert.Equal(running.mission.name, Object.FindObjectsOfType<AchievementPopupPane>().First(p => p.dailyMission != null).dailyMission.name);
@@ -50,27 +48,14 @@ public class MissionTests : GameTest
 	public void AStageClearedWithoutTheBaitLeavesTheBaitMissionRunning()
 	{
 		SignIn("baiter", "baiter");
-		DailyMissionResult missions = null;
-		// Offered (refreshing the offer as the screen would) until the bait mission comes.
-		for (int i = 0; i < 6 && (missions == null || !missions.playerDailyMissions.Exists(m => m.displayType == MissionDisplyType.BAIT)); i++)
-		{
-			SceneManager.Instance.StartCoroutine((missions == null ? Zenrilin.Support.ApiRequestFactory.DailyMissionList() : Zenrilin.Support.ApiRequestFactory.DailyMissionRefresh()).Send<DailyMissionResult>(r => missions = r));
-			PlayerLoop.RunFrames(5);
-		}
-		PlayerDailyMission bait = missions.playerDailyMissions.Find(m => m.displayType == MissionDisplyType.BAIT);
-		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionPerform(bait.longNum).Send<bool>(null));
-		PlayerLoop.RunFrames(5);
+		PlayerDailyMission bait = Take(m => m.displayType == MissionDisplyType.BAIT);
 
 		OpenFirstStage();
-		IngameManager fight = Go();
-		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
-			TapPads(fight);
+		PlayToTheEnd(Go());
 		Until(() => server.world.lastBodies.ContainsKey("/api/field/stage/play/end"), "the clear");
 		PlayerLoop.RunFrames(5);
 
-		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionList().Send<DailyMissionResult>(r => missions = r));
-		PlayerLoop.RunFrames(5);
-		PlayerDailyMission after = missions.playerDailyMissions.Find(m => m.longNum == bait.longNum);
+		PlayerDailyMission after = Missions().playerDailyMissions.Find(m => m.longNum == bait.longNum);
 		Assert.Equal(MissionStatus.PERFORM, after.status);
 		Assert.Equal(0, after.performCount);
 	}
@@ -79,27 +64,16 @@ public class MissionTests : GameTest
 	public void AWonStagesAttackPadsCountForTheRunningPadMissionWhenItIsLeft()
 	{
 		SignIn("sprinter", "sprinter");
-		DailyMissionResult missions = null;
-		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionList().Send<DailyMissionResult>(r => missions = r));
-		PlayerLoop.RunFrames(5);
-		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionRefresh().Send<DailyMissionResult>(r => missions = r));
-		PlayerLoop.RunFrames(5);
-		PlayerDailyMission pads = missions.playerDailyMissions.Find(m => m.combatDailyMissionType != null);
-		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionPerform(pads.longNum).Send<bool>(null));
-		PlayerLoop.RunFrames(5);
+		PlayerDailyMission pads = Take(m => m.combatDailyMissionType != null);
 
 		OpenFirstStage();
-		IngameManager fight = Go();
-		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
-			TapPads(fight);
+		PlayToTheEnd(Go());
 		PlayerLoop.RunSeconds(8);
 		Do("call IngameManager.MoveStage");
 		Until(() => server.world.lastBodies.ContainsKey("/api/field/stage/play/daily/mission/perform"), "the count");
 		PlayerLoop.RunFrames(5);
 
-		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionList().Send<DailyMissionResult>(r => missions = r));
-		PlayerLoop.RunFrames(5);
-		PlayerDailyMission after = missions.playerDailyMissions.Find(m => m.longNum == pads.longNum);
+		PlayerDailyMission after = Missions().playerDailyMissions.Find(m => m.longNum == pads.longNum);
 		Assert.Equal(MissionStatus.PERFORM, after.status);
 		Assert.True(after.performCount > 0 && after.performCount < after.clearCount);
 	}
@@ -110,9 +84,7 @@ public class MissionTests : GameTest
 		SignIn("hunter", "hunter");
 		int points = server.world.PlayerOf("hunter").gatcharPoint;
 		OpenFirstStage();
-		IngameManager fight = Go();
-		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
-			TapPads(fight);
+		PlayToTheEnd(Go());
 		// The stage's three captures reach the Hunter's first tier; the clear and the rally's score reach the others.
 		Until(() => Object.FindObjectsOfType<AchievementPopupPane>().Any(p => p.UnConfirmAchievement != null && p.UnConfirmAchievement.name == "Hunter"), "the Hunter's notice");
 		Until(() => server.world.lastBodies.ContainsKey("/api/achievement/confirm"), "the notice confirmed");
@@ -121,10 +93,7 @@ public class MissionTests : GameTest
 		// Three more captures pay no tier again.
 		Do("call IngameManager.MoveStage");
 		Until(() => Active<CombatDeckSelectPanel>() != null, "the deck screen");
-		fight = Go();
-		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
-			TapPads(fight);
-		Until(() => Active<IngameManager>().stageStatus == StageStatus.FINISH, "the second clear");
+		PlayToTheEnd(Go());
 		PlayerLoop.RunSeconds(3);
 		Assert.Equal(points + 30, server.world.PlayerOf("hunter").gatcharPoint);
 
@@ -149,6 +118,27 @@ public class MissionTests : GameTest
 		Until(() => Active<AchievementPopupPane>() != null, "the popup");
 
 		Assert.Equal("123", Label("AchievementPopup/childObject/achievementPane/names"));
+	}
+
+	/// <summary>The account's missions as the stand-in holds them (refreshed: the next offer, for its NEP).</summary>
+	static DailyMissionResult Missions(bool refreshed = false)
+	{
+		DailyMissionResult missions = null;
+		SceneManager.Instance.StartCoroutine((refreshed ? Zenrilin.Support.ApiRequestFactory.DailyMissionRefresh() : Zenrilin.Support.ApiRequestFactory.DailyMissionList()).Send<DailyMissionResult>(r => missions = r));
+		PlayerLoop.RunFrames(5);
+		return missions;
+	}
+
+	/// <summary>The first mission offered that is wanted (the offer refreshed as the screen would until it comes), taken.</summary>
+	static PlayerDailyMission Take(System.Predicate<PlayerDailyMission> wanted)
+	{
+		DailyMissionResult missions = Missions();
+		for (int i = 0; i < 6 && !missions.playerDailyMissions.Exists(wanted); i++)
+			missions = Missions(true);
+		PlayerDailyMission mission = missions.playerDailyMissions.Find(wanted);
+		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.DailyMissionPerform(mission.longNum).Send<bool>(null));
+		PlayerLoop.RunFrames(5);
+		return mission;
 	}
 
 	static string[] Shown()

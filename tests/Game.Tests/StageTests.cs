@@ -12,8 +12,7 @@ public class StageTests : GameTest
 	public void TappingDefeatsTheEnemiesAndTheWinLevelsUpThenTalliesTheScore()
 	{
 		IngameManager fight = StartStage("winner");
-		for (int i = 0; i < 5000 && fight.stageStatus != StageStatus.FINISH; i++)
-			TapPads(fight);
+		PlayToTheEnd(fight);
 
 		Assert.Equal(StageStatus.FINISH, fight.stageStatus);
 		// The player starts 20 EXP short of level 11; the stage gives 30.
