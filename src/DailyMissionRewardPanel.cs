@@ -30,14 +30,15 @@ public class DailyMissionRewardPanel : PanelBase
 		if (result != null)
 		{
 			playerGrade = result.missionGrade;
-			StartCoroutine(LoadGrade(playerGrade));
+			StartCoroutine(Load(ApiRequestFactory.DailyMissionRewardList(playerGrade)));
 		}
 	}
 
-	IEnumerator LoadGrade(int grade)
+	/// <summary>A grade's rewards as the server answers (its list, or a reward taken), shown as cards.</summary>
+	IEnumerator Load(ApiRequest request)
 	{
 		SceneManager.Popup("LoadingPopup").Show();
-		yield return StartCoroutine(ApiRequestFactory.DailyMissionRewardList(grade).Send<DailyMissionRewardResult>(OnLoadRewards));
+		yield return StartCoroutine(request.Send<DailyMissionRewardResult>(OnLoadRewards));
 		SceneManager.Popup("LoadingPopup").Hide();
 	}
 
@@ -63,13 +64,13 @@ public class DailyMissionRewardPanel : PanelBase
 	void OnClickPrev()
 	{
 		if (shown != null && shown.prevGradeMission)
-			StartCoroutine(LoadGrade(shown.missionGrade - 1));
+			StartCoroutine(Load(ApiRequestFactory.DailyMissionRewardList(shown.missionGrade - 1)));
 	}
 
 	void OnClickNext()
 	{
 		if (shown != null && shown.nextGradeMission)
-			StartCoroutine(LoadGrade(shown.missionGrade + 1));
+			StartCoroutine(Load(ApiRequestFactory.DailyMissionRewardList(shown.missionGrade + 1)));
 	}
 
 	/// <summary>A reward not yet taken, of the player's grade, that its points reach is taken.</summary>
@@ -78,11 +79,6 @@ public class DailyMissionRewardPanel : PanelBase
 		DailyMissionReward reward = (sender as DailyMissionRewardCard).dailyMissionReward;
 		if (reward.reward || shown.missionGrade != playerGrade || reward.requiredPoint > shown.rewardPoint)
 			return;
-		SceneManager.Popup("LoadingPopup").Show();
-		StartCoroutine(ApiRequestFactory.DailyMissionReward(reward.requiredPoint).Send<DailyMissionRewardResult>(r =>
-		{
-			SceneManager.Popup("LoadingPopup").Hide();
-			OnLoadRewards(r);
-		}));
+		StartCoroutine(Load(ApiRequestFactory.DailyMissionReward(reward.requiredPoint)));
 	}
 }

@@ -123,7 +123,7 @@ namespace GameServer
 				player.reviveCount++;
 				player.level = 1;
 				player.levelXp = 0;
-				player.levelupRemainXp = 100;
+				player.levelupRemainXp = player.level * 100;	// level 1's need, by AddXp's rule
 				player.levelupProgressRate = 0;
 				return true;
 			};
