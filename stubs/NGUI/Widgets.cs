@@ -195,7 +195,7 @@ public class UICheckbox : MonoBehaviour
 
 	public UISprite checkSprite;
 	public bool startsChecked;
-	public Transform radioButtonRoot;
+	[NonSerialized] public Transform radioButtonRoot;	// no scene here puts a box in a group: only the code does
 	public bool optionCanBeNone;
 	public GameObject eventReceiver;
 	public string functionName = "OnActivate";

@@ -41,6 +41,12 @@ public class SettingsTests : GameTest
 		Assert.Equal("The raid boss froze.", sent.content);
 		Assert.Equal("asker@example.org", sent.replyMail);
 		Assert.Equal("BUG", sent.type);
+
+		Do("call CommonPopup.OnClickOk", "call ConfigPanel.OnClickInquiry");
+		Until(() => Active<InquiryPanel>() != null, "the inquiry form again");
+		Do("type InquiryPanel/inqTitle Again", "type InquiryPanel/inqBody Still frozen.", "type InquiryPanel/inqEmail asker@example.org", "tap InquiryPanel/inqCheckbox", "tap InquiryPanel/inqCheckbox", "call InquiryPanel.onClickRegister");
+		Assert.Equal("INQ_NEED_TERM", Label("CommonPopup/messageLabel"));
+		Assert.Single(server.world.questions);
 	}
 
 	/// <summary>The settings screen, once its configuration has come (it lets clicks through then).</summary>
