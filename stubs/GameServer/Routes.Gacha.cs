@@ -56,17 +56,21 @@ namespace GameServer
 				player.gatcharMileage = player.gatcharMileage >= player.gatcharMileageMax ? 0 : player.gatcharMileage + 1;
 
 			var results = new List<GatcharResult>();
-			c.Modify.insertMonsters = new List<Monster>();
 			for (int i = 0; i < amount; i++)
-			{
-				Monster monster = Priced(Copy(data.gacha.monsters[nextGachaMonster++ % data.gacha.monsters.Count]));
-				monster.playerMonsterNum = nextMonsterNum++;
-				monster.newCollected = true;
-				c.Player.inventory.monsters.Add(monster);
-				c.Modify.insertMonsters.Add(monster);
-				results.Add(new GatcharResult { resultMonster = monster });
-			}
+				results.Add(new GatcharResult { resultMonster = GiveMonster(c, Copy(data.gacha.monsters[nextGachaMonster++ % data.gacha.monsters.Count])) });
 			return results;
+		}
+
+		/// <summary>A drawn monster into the inventory, told to the game as an insert.</summary>
+		Monster GiveMonster(Call c, Monster monster)
+		{
+			Priced(monster);
+			monster.playerMonsterNum = nextMonsterNum++;
+			monster.newCollected = true;
+			c.Player.inventory.monsters.Add(monster);
+			c.Modify.insertMonsters = c.Modify.insertMonsters ?? new List<Monster>();
+			c.Modify.insertMonsters.Add(monster);
+			return monster;
 		}
 	}
 }

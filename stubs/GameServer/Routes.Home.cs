@@ -30,7 +30,7 @@ namespace GameServer
 		void AddHomeRoutes()
 		{
 			routes["/api/inventory"] = c => c.Player.inventory;
-			routes["/api/home"] = c => Home(c.Player);
+			routes["/api/home"] = c => Home(c);
 			routes["/api/home/daily/reward"] = c => CollectReward(c.Player);
 			routes["/api/home/popup/notice"] = c => data.popupNotices;
 			routes["/api/home/combat/power"] = c => Powers(c.Player);
@@ -108,8 +108,9 @@ namespace GameServer
 			throw new ApiError(5001, "NO_PLAYER");
 		}
 
-		Home Home(Account account)
+		Home Home(Call c)
 		{
+			Account account = c.Player;
 			var home = new Home
 			{
 				playerDailyReward = DailyReward(account),
@@ -134,8 +135,19 @@ namespace GameServer
 			{
 				account.luckyDate = Today;
 				home.luckyChances = Copy(data.luckyBags);
+				// Each bag is handed by its kind, as the gacha, the post box and a stage hand theirs.
 				foreach (GatcharResult bag in home.luckyChances)
-					AddMoney(account.player, (MoneyType)Enum.Parse(typeof(MoneyType), bag.resultMoneyType), bag.resultMoneyAmount);
+					if (bag.IsMonster)
+						GiveMonster(c, bag.resultMonster);
+					else if (bag.IsBait)
+						AddBait(c, data.baitShop.Find(l => l.baitNum == bag.resultBait.baitNum), bag.resultBait.amount);
+					else if (bag.IsGem)
+					{
+						bag.resultGem.playerGemNum = nextGemNum++;
+						GiveGem(c, bag.resultGem);
+					}
+					else
+						AddMoney(account.player, (MoneyType)Enum.Parse(typeof(MoneyType), bag.resultMoneyType), bag.resultMoneyAmount);
 			}
 			return home;
 		}

@@ -17,8 +17,8 @@ namespace UnityEngine
 		/// <summary>Exceptions thrown by game code inside the loop, logged as Unity does and kept here.</summary>
 		public static readonly List<Exception> exceptions = new List<Exception>();
 
-		/// <summary>How deep blank placeholder children are made for serialized fields.</summary>
-		public static int placeholderDepth = 4;
+		/// <summary>How deep blank placeholder children are made for serialized fields (a card prefab within a list item's prefab within a panel's prefab).</summary>
+		public static int placeholderDepth = 5;
 
 		internal static bool building, filling, makingAsset, inFrame;
 		internal static readonly List<Object> destroyQueue = new List<Object>();
