@@ -104,7 +104,13 @@ namespace GameServer
 			// The rally's other players: their level, stage and deck as data.json gives them.
 			RallyPlayer other = data.rally.players.Find(r => r.playerNum == playerNum);
 			if (other != null)
-				return new FriendSearch { friendNum = playerNum, nickname = Sent(other.nickname), reviveCount = other.reviveCount, level = other.level, themeNum = other.themeNum, stageNum = other.stageNum, deckInfo = Copy(other.deck.ConvertAll(n => data.monsters.Find(m => m.monsterNum == n))) };
+			{
+				// Each monster sits in the slot of its place in the player's deck list.
+				List<Monster> deck = Copy(other.deck.ConvertAll(n => data.monsters.Find(m => m.monsterNum == n)));
+				for (int i = 0; i < deck.Count; i++)
+					deck[i].monsterDecks = new List<MonsterDeck> { new MonsterDeck { deckType = DeckType.COMBAT1, deckNum = (short)(i + 1) } };
+				return new FriendSearch { friendNum = playerNum, nickname = Sent(other.nickname), reviveCount = other.reviveCount, level = other.level, themeNum = other.themeNum, stageNum = other.stageNum, deckInfo = deck };
+			}
 			throw new ApiError(5001, "NO_PLAYER");
 		}
 
