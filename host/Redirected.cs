@@ -10,7 +10,9 @@ namespace Host
 	/// <summary>
 	/// What a WebRequest to a host the game's code names (its card and resource servers) gets:
 	/// the request goes where PlayerLoop.redirects says, as the player's network would resolve
-	/// it, and its answer is a stream that takes the read timeouts the code sets on it.
+	/// it, and its answer is a stream that takes the read timeouts the code sets on it. The frame
+	/// waits for it, as for the game's other requests, until the game has closed the answer (a
+	/// thread of the game's own may read it).
 	/// </summary>
 	class Redirected : IWebRequestCreate
 	{
@@ -30,10 +32,20 @@ namespace Host
 
 			public override async Task<WebResponse> GetResponseAsync()
 			{
-				HttpResponseMessage answer = await client.GetAsync(PlayerLoop.Redirect(uri.ToString()));
-				if (!answer.IsSuccessStatusCode)
-					throw new WebException((int)answer.StatusCode + " " + answer.ReasonPhrase, WebExceptionStatus.ProtocolError);
-				return new Response(uri, await answer.Content.ReadAsByteArrayAsync());
+				var closed = new TaskCompletionSource<bool>();
+				PlayerLoop.AwaitIO(closed.Task);
+				try
+				{
+					HttpResponseMessage answer = await client.GetAsync(PlayerLoop.Redirect(uri.ToString()));
+					if (!answer.IsSuccessStatusCode)
+						throw new WebException((int)answer.StatusCode + " " + answer.ReasonPhrase, WebExceptionStatus.ProtocolError);
+					return new Response(uri, await answer.Content.ReadAsByteArrayAsync(), closed);
+				}
+				catch
+				{
+					closed.TrySetResult(true);
+					throw;
+				}
 			}
 
 			public override IAsyncResult BeginGetResponse(AsyncCallback callback, object state)
@@ -56,18 +68,28 @@ namespace Host
 		{
 			readonly Uri uri;
 			readonly byte[] bytes;
+			readonly TaskCompletionSource<bool> closed;
 
-			public Response(Uri uri, byte[] bytes) { this.uri = uri; this.bytes = bytes; }
+			public Response(Uri uri, byte[] bytes, TaskCompletionSource<bool> closed) { this.uri = uri; this.bytes = bytes; this.closed = closed; }
 
 			public override Uri ResponseUri { get { return uri; } }
 			public override long ContentLength { get { return bytes.Length; } set { } }
-			public override Stream GetResponseStream() { return new Body(bytes); }
+			public override Stream GetResponseStream() { return new Body(bytes, closed); }
+			public override void Close() { closed.TrySetResult(true); }
 		}
 
 		/// <summary>The answer's bytes, read with or without a timeout.</summary>
 		class Body : MemoryStream
 		{
-			public Body(byte[] bytes) : base(bytes, false) { }
+			readonly TaskCompletionSource<bool> closed;
+
+			public Body(byte[] bytes, TaskCompletionSource<bool> closed) : base(bytes, false) { this.closed = closed; }
+
+			protected override void Dispose(bool disposing)
+			{
+				closed.TrySetResult(true);
+				base.Dispose(disposing);
+			}
 
 			public override bool CanTimeout { get { return true; } }
 			public override int ReadTimeout { get; set; }
