@@ -61,7 +61,7 @@ namespace GameServer
 			return results;
 		}
 
-		/// <summary>A drawn monster into the inventory, told to the game as an insert.</summary>
+		/// <summary>A new monster (drawn, mixed or in a lucky bag) into the inventory, told to the game as an insert.</summary>
 		Monster GiveMonster(Call c, Monster monster)
 		{
 			Priced(monster);

@@ -114,11 +114,13 @@ namespace GameServer
 			};
 		}
 
+		static string MissionRewardKey(short grade, int point) { return grade + "-" + point; }
+
 		/// <summary>A grade's rewards, each marked when the account has taken it.</summary>
 		List<DailyMissionReward> GradeRewards(Account account, short grade)
 		{
 			List<DailyMissionReward> rewards = Copy(data.dailyMissions.rewards.FindAll(r => r.missionGrade == grade));
-			rewards.ForEach(r => r.reward = account.missionRewardsTaken.Contains(grade + "-" + r.requiredPoint));
+			rewards.ForEach(r => r.reward = account.missionRewardsTaken.Contains(MissionRewardKey(grade, r.requiredPoint)));
 			return rewards;
 		}
 
@@ -140,7 +142,7 @@ namespace GameServer
 		DailyMissionRewardResult TakeMissionReward(Account account, int point)
 		{
 			DailyMissionReward reward = data.dailyMissions.rewards.Find(r => r.missionGrade == account.missionGrade && r.requiredPoint == point);
-			if (reward == null || point > account.missionPoint || !account.missionRewardsTaken.Add(account.missionGrade + "-" + point))
+			if (reward == null || point > account.missionPoint || !account.missionRewardsTaken.Add(MissionRewardKey(account.missionGrade, point)))
 				throw new ApiError(4604, "COULDNT_REWARD");
 			AddMoney(account.player, MoneyType.NEP, reward.amount);
 			return MissionRewards(account, account.missionGrade);

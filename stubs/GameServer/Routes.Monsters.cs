@@ -118,12 +118,7 @@ namespace GameServer
 			if (made == null)
 				throw new ApiError(4307, "NO_HIGHER_RARITY");
 			Remove(c, mixed);
-			made = Priced(Copy(made));
-			made.playerMonsterNum = nextMonsterNum++;
-			made.newCollected = true;
-			c.Player.inventory.monsters.Add(made);
-			c.Modify.insertMonsters = new List<Monster> { made };
-			return made;
+			return GiveMonster(c, Copy(made));
 		}
 	}
 }
