@@ -41,16 +41,21 @@ public class ShopTests : GameTest
 		Assert.Equal(10, server.world.PlayerOf("poor").nep);
 	}
 
+	/// <summary>Signs in on the build for the store whose purchases come back with a receipt and opens its NEP packs; the NEP held before.</summary>
+	int OpenStorePacks(string name)
+	{
+		SignIn(name, name);
+		Constant.packageName += ".google";
+		int nep = server.world.PlayerOf(name).nep;
+		Do("call CommonHeader.OnClickNep");
+		Until(() => Host.Program.Find("Product0") != null, "the packs");
+		return nep;
+	}
+
 	[Fact]
 	public void AStorePurchaseAddsNothingUnpaidAndThePacksNepPaid()
 	{
-		SignIn("spender", "spender");
-		// The build for the store whose purchases come back with a receipt.
-		Constant.packageName += ".google";
-		int nep = server.world.PlayerOf("spender").nep;
-		Do("call CommonHeader.OnClickNep");
-		Until(() => Host.Program.Find("Product0") != null, "the packs");
-
+		int nep = OpenStorePacks("spender");
 		Do("tap Product0");
 		PlayerLoop.RunSeconds(3);
 		Assert.Equal(nep, server.world.PlayerOf("spender").nep);
@@ -66,12 +71,7 @@ public class ShopTests : GameTest
 	[Fact]
 	public void AReceiptNoStoreGaveForAPaidPurchaseIsRefused()
 	{
-		SignIn("forger", "forger");
-		Constant.packageName += ".google";
-		int nep = server.world.PlayerOf("forger").nep;
-		Do("call CommonHeader.OnClickNep");
-		Until(() => Host.Program.Find("Product0") != null, "the packs");
-
+		int nep = OpenStorePacks("forger");
 		Do("tap Product0", "call IAPobject.GOOGLE_OnComplete {\"productId\":\"nep_60\"}|||forged");
 		Until(() => Label("CommonPopup/messageLabel") == "IAP_PURCHASE_CANCEL", "the refusal");
 		Assert.Equal(nep, server.world.PlayerOf("forger").nep);
