@@ -49,6 +49,7 @@ public class AutoType : MonoBehaviour
         {
             // OnEnable runs before Start, so inited is still false on the first enable. Later
             // re-enables restart typing from an empty label.
+            skip = false;
             this.Start();
         }
     }
