@@ -52,6 +52,14 @@ public class BuffIconManager : MonoBehaviour {
             }
         }
 
+        for (int i = 0; i < buffIcon.Count; i++)
+        {
+            if (buffIcon[i].activeSelf == false)
+            {
+                newIconIndex = i;
+            }
+        }
+
         // If all pool icons are active, this reuses the icon at the last stored index.
         buffIcon[newIconIndex].GetComponent<BuffIcon>().Init(skill);
         buffIcon[newIconIndex].GetComponent<BuffIcon>().StartDuration();
