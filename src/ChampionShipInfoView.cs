@@ -51,6 +51,10 @@ public class ChampionShipInfoView : MonoBehaviour
 			target.SetActive (false);
 		}
 
+		if (player.playerRallyHistory == null) {
+			return;
+		}
+
 		switch (player.playerRallyHistory.rallyKind) {
 		case RallyKind.HUNTING:
             titleLabel.text = Localization.Localize("MONSTER_HUNT");
