@@ -110,6 +110,11 @@ public class ChampionShipPanel : PanelBase
             myRank.reviveCount = player.reviveCount;
             myRank.point = player.playerRallyHistory.nowPoint;
             
+            for (int c = rankGrid.transform.childCount - 1; c >= 0; c--)
+            {
+                NGUITools.Destroy(rankGrid.transform.GetChild(c).gameObject);
+            }
+
 			for (int i = 0; i < rank.Count; i++)
             {
 				for (int j = 0; j < rank[i].Count; j++)
@@ -166,7 +171,11 @@ public class ChampionShipPanel : PanelBase
             {
                 // Clicks stay disabled until onInformationFriend turns them back on.
                 SceneManager.Instance.EnableClick(false, 0.0f);
-                SceneManager.Instance.Popup("LoadingPopup").ShowProgress<FriendSearch>(ApiRequestFactory.FriendInfo(bar.ranking.playerNum), onInformationFriend, onApiError);
+                SceneManager.Instance.Popup("LoadingPopup").ShowProgress<FriendSearch>(ApiRequestFactory.FriendInfo(bar.ranking.playerNum), onInformationFriend, delegate(int code, string msg)
+                {
+                    SceneManager.Instance.EnableClick(true, 0.0f);
+                    return onApiError(code, msg);
+                });
             }
         }
     }
