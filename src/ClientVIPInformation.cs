@@ -158,8 +158,10 @@ public class ClientVIPInformation
 				));	
 				
 				// Runs after the request coroutine finishes; if the request failed, vipGiftInfo
-				// can still be null here and this line throws.
-				Constant.clientVIPInformation.playerVipLevel = Constant.clientVIPInformation.vipGiftInfo.vipLevel;
+				// can still be null here and playerVipLevel keeps its old value.
+				if( Constant.clientVIPInformation.vipGiftInfo != null ) {
+					Constant.clientVIPInformation.playerVipLevel = Constant.clientVIPInformation.vipGiftInfo.vipLevel;
+				}
 			
 			}
 		
