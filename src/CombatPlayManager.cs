@@ -612,7 +612,7 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	/// recolour the label.
 	/// </summary>
 	public void CreateMonsterDamageLabel(int val, bool isCritical, bool raidChangeScale = false){
-		GameObject damageInfo = NGUITools.AddChild(monsterMoveManager.gameObject, (GameObject)Instantiate(Resources.Load("Ingame/Prefab/DamageLabel")));
+		GameObject damageInfo = NGUITools.AddChild(monsterMoveManager.gameObject, (GameObject)Resources.Load("Ingame/Prefab/DamageLabel"));
 		damageInfo.SendMessage("SetLabelText" , "-"+val.ToString());
 		if(raidChangeScale){
 			damageInfo.transform.localScale = new Vector3(0.05f, 0.05f, 1f);
