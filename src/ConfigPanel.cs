@@ -630,8 +630,8 @@ public class ConfigPanel : PanelBase
     {
         global::SceneManager.Instance.EnableClick(false);
         global::SceneManager.Instance.LoadingIndicator(true);
-        // Nothing happens without a logged-in player, and in that case clicks stay disabled and
-        // the loading indicator stays on.
+        // Nothing is requested without a logged-in player, and in that case clicks and the
+        // loading indicator are restored.
         if (Zenrilin.Support.Constant.naverPlayer != null)
         {
             StartCoroutine(
@@ -642,6 +642,11 @@ public class ConfigPanel : PanelBase
                         global::SceneManager.Instance.LoadingIndicator(false);
                         return false;
                     }));
+        }
+        else
+        {
+            global::SceneManager.Instance.EnableClick(true);
+            global::SceneManager.Instance.LoadingIndicator(false);
         }
     }
 
