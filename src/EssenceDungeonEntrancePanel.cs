@@ -100,10 +100,12 @@ public class EssenceDungeonEntrancePanel : PanelBase
 		// stays 0 if the player is absent, and 0 makes UpdateMyRank fall back to the overall rank.
 		if(result != null && essenceDungeonRecord != null) {
 			int myRank = 0;
+			if(player == null) {
+				player = SessionUtil.FindPlayer();
+			}
 			for(int i = 0; i < result.Count; ++i) {
 				result [i].rank = i + 1;
-				// Uses the player field set by InitializeRanking, so the overall ranking must have
-				// loaded first.
+				// Uses the player field, read here when InitializeRanking has not set it yet.
 				if(result [i].playerNum == player.playerNum) {
 					myRank = i + 1;
 				}
