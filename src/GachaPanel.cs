@@ -390,7 +390,7 @@ public class GachaPanel : PanelBase {
         SceneManager.PopupChargeMoney(product.priceMoneyType, null, null);
         return;
       }
-      else if(product.priceMoneyType == MoneyType.NEP) {
+      else if(product.priceMoneyType == MoneyType.NEP || product.priceMoneyType == MoneyType.GATCHAR_POINT || product.priceMoneyType == MoneyType.TUNE) {
         SceneManager.Popup("CommonPopup").Show(
             CommonPopup.ButtonType.OK_CANCEL,
             string.Format(Localization.Localize("CONFIRM_GACHA"), product.name, product.price),
