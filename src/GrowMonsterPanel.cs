@@ -646,7 +646,7 @@ public class GrowMonsterPanel : PanelBase
                 string maxGrow = Localization.Localize("GROW_MAX_BAND");
                 foreach (Monster m in SceneManager.Inventory.monsters)
                 {
-                     if (!m.growable)
+                     if (!m.growable && !tags.ContainsKey(m.playerMonsterNum))
                      {
                          tags.Add(m.playerMonsterNum, maxGrow);
                      }
@@ -836,7 +836,7 @@ public class GrowMonsterPanel : PanelBase
             // about one second at any frame rate. A difference of 300 at 60 fps moves 5 per frame.
             float step  = xpAnimationSpeed * Time.deltaTime;
 
-            prevSacrificeXp += Mathf.FloorToInt(step);
+            prevSacrificeXp += (sacrificeXp > prevSacrificeXp ? 1 : -1) * Mathf.Max(1, Mathf.FloorToInt(Mathf.Abs(step)));
 
             // Snaps to the target once it is within two frames' steps, so the rounded-down steps
             // cannot overshoot or keep creeping.
