@@ -296,6 +296,7 @@ public class IAPobject : MonoBehaviour
     private bool onApiError(int code, string msg) {
         Debug.Log("onApiError");
         SceneManager.Instance.LoadingIndicator(false);
+        OnLoginCancel(null);
         return true;
     }
 
