@@ -605,23 +605,28 @@ public partial class IngameManager : CombatPlayManager
             switch (playerDailyMission.combatDailyMissionType.value)
             {
                 case CombatDailyMissionType.ATTACK_PAD:
-                    return ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetOffencePadClearCount()).Send<object>(null, null, null);
+                    yield return StartCoroutine(ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetOffencePadClearCount()).Send<object>(null, null, null));
+                    break;
                 
                 case CombatDailyMissionType.DEFENCE_PAD:
-                    return ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetDefencePadClearCount()).Send<object>(null, null, null);
+                    yield return StartCoroutine(ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetDefencePadClearCount()).Send<object>(null, null, null));
+                    break;
 
                 case CombatDailyMissionType.MAX_COMBO_COUNT:
-                    return ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetMaxComboCount()).Send<object>(null, null, null);
+                    yield return StartCoroutine(ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetMaxComboCount()).Send<object>(null, null, null));
+                    break;
 
                 case CombatDailyMissionType.MULTI_TOUCH_PAD:
-                    return ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetMultiTouchPadClearCount()).Send<object>(null, null, null);
+                    yield return StartCoroutine(ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetMultiTouchPadClearCount()).Send<object>(null, null, null));
+                    break;
 
                 case CombatDailyMissionType.SLICE_PAD:
-                    return ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetSlicePadClearCount()).Send<object>(null, null, null);
+                    yield return StartCoroutine(ApiRequestFactory.DailyMissionCounting(playerDailyMission.missionId, (short)combatResult.GetSlicePadClearCount()).Send<object>(null, null, null));
+                    break;
             }
 
         }
-        return null;
+        yield break;
         
     }
 
