@@ -494,14 +494,14 @@ public partial class IngameManager
         {
             // The VIP gift type is written into stageResult before the retry API coroutine below
             // is given it.
-            if (Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree.retryCount > 0)
+            if (Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree != null && Constant.clientVIPInformation.vipFree.freeHoleRetry > 0)
             {
                 stageResult.vip = (int)VIP_GIFT_TYPE.VIP_GIFT_TOWER_RETRY;
             }
         }
         else
         {
-            if (Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree.retryCount > 0)
+            if (Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree != null && Constant.clientVIPInformation.vipFree.retryCount > 0)
             {
                 stageResult.vip = (int)VIP_GIFT_TYPE.VIP_GIFT_FREE_RETRY;
             }
