@@ -230,20 +230,23 @@ public class InventoryData : MonoBehaviour
     
 
     /// <summary>
-    /// Failure, or no SceneManager, calls nothing. The handler added to onCloseSmartAdviceEvent is
-    /// never removed, so each successful extension adds another listener.
+    /// Failure, or no SceneManager, calls nothing. The handler added to onCloseSmartAdviceEvent
+    /// removes itself once it runs or once the callback runs right away.
     /// </summary>
     private void OnExtendInventory(bool success, Action<bool> onSuccess)
     {
         if (success && SceneManager.Instance != null)
         {
-            SceneManager.Instance.onCloseSmartAdviceEvent += (Zenrilin.Model.SmartAdvice.SmartAdvice advice)
-                => { Debug.Log("sas"); if (onSuccess != null) onSuccess(success); };
+            Action<Zenrilin.Model.SmartAdvice.SmartAdvice> onClose = null;
+            onClose = (Zenrilin.Model.SmartAdvice.SmartAdvice advice)
+                => { SceneManager.Instance.onCloseSmartAdviceEvent -= onClose; Debug.Log("sas"); if (onSuccess != null) onSuccess(success); };
+            SceneManager.Instance.onCloseSmartAdviceEvent += onClose;
 
             // If no smart advice shows for this checkpoint, the callback runs now. Otherwise it
             // waits for the advice to close.
             if (!SceneManager.Instance.SmartAdviceOnAny(Zenrilin.Model.SmartAdvice.CheckPoint.COMPLETE_EXPAND_SLOT))
             {
+                SceneManager.Instance.onCloseSmartAdviceEvent -= onClose;
                 Debug.Log("no sas");
                 if (onSuccess != null)
                     onSuccess(success);
