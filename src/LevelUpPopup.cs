@@ -57,10 +57,10 @@ public class LevelUpPopup : MonoBehaviour
         this.hpLabel.text = string.Format("{0}[ffffff] ▶ [b4f287]{1}", oldPlayer.baseHp, newPlayer.baseHp);
         this.costLabel.gameObject.SetActive(costDiff > 0);
         this.costTitle.SetActive(costDiff > 0);
-        this.costLabel.text = string.Empty;
+        this.costLabel.text = string.Format("{0}[ffffff] ▶ [b4f287]{1}", oldPlayer.maxDeckCost, newPlayer.maxDeckCost);
         this.friendLabel.gameObject.SetActive(friendDiff > 0);
         this.friendTitle.SetActive(friendDiff > 0);
-        this.friendLabel.text = string.Empty;
+        this.friendLabel.text = string.Format("{0}[ffffff] ▶ [b4f287]{1}", oldPlayer.maxFriend, newPlayer.maxFriend);
         this.levelLabel.text = newPlayer.level.ToString();
         // The progress rate is a percentage, so 45 fills the slider to 0.45.
         this.levelProgress.sliderValue = newPlayer.levelupProgressRate / 100f;
