@@ -61,7 +61,7 @@ public class LoadingPanel : PanelBase {
 	
 	public override void Show(params object[] param)
 	{
-		// Assigned but never read; a string param does not change nextSceneName.
+		// Set from a string param; when present it becomes nextSceneName.
 		string nextScene = null;
 		InitializeTip();
 		
@@ -79,7 +79,9 @@ public class LoadingPanel : PanelBase {
 		
 		// stageStartParam and towerInTheSkyInformation are fields and are not cleared here, so a
 		// value from an earlier Show still applies when param is empty.
-		if( stageStartParam != null ) {
+		if( !string.IsNullOrEmpty(nextScene) ) {
+			nextSceneName = nextScene;
+		} else if( stageStartParam != null ) {
 			switch (stageStartParam.dungeonType) {
 				case StageStartParam.DungeonType.ESSENCE :
 				case StageStartParam.DungeonType.ESSENCE_PRACTICE :
