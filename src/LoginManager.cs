@@ -274,8 +274,8 @@ public class LoginManager : MonoBehaviour
 			}
 
 			Player player = SessionUtil.FindPlayer ();
-			// player is used here before the null check below.
-			manager.iapObject.QQLevelup (player.level);
+			// player is used here only when present.
+			if (player != null) manager.iapObject.QQLevelup (player.level);
 
 			string nextScene = "main";
 
