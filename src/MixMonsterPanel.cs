@@ -146,9 +146,8 @@ public class MixMonsterPanel : PanelBase
     {
         animation = false;
         blockCollider.enabled = false;
-        // The animation stops here, and the button is re-enabled from the result monster's mixable
-        // flag.
-        MixButton.isEnabled = monster.mixable;
+        // The animation stops here, and the button state follows the current slots.
+        Refresh();
         yield return null;
         SceneManager.RemoveHistory();
         SceneManager.ShowPanel("MonsterInfoPanel", monster,
@@ -393,6 +392,7 @@ public class MixMonsterPanel : PanelBase
             initialSelect = true;
             selectedSlot = CardSlots[0];
             OnCardSelect(selectedMonster);
+            initialSelect = false;
         }
 
         Refresh();

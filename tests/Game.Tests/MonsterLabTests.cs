@@ -70,5 +70,8 @@ public class MonsterLabTests : GameTest
 		Monster made = SceneManager.Instance.Inventory.monsters.Last();
 		Assert.Equal("Thorn", made.monsterName);
 		Assert.Equal(MonsterRarity.R2, made.rarity);
+		// Its slots are empty, so the mix stays off.
+		PlayerLoop.RunFrames(2);
+		Assert.False(((MixMonsterPanel)SceneManager.Instance.GetPanel("mix")).MixButton.isEnabled);
 	}
 }
