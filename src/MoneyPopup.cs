@@ -192,9 +192,11 @@ public class MoneyPopup : CommonPopup {
 				// 100 the rate is 1.5 * 0.6 = 0.9.
 				var sparkRate = 1.5f * (1.0f - (float)p.essence / (float)p.maxEssence);
 				SceneManager.Instance.HeaderPanel.AnimateLastChange(sparkRate);
-				// header is only created when CommonHeaderPrefab is set, so this throws without
+				// header is only created when CommonHeaderPrefab is set, so it is skipped without
 				// one.
-				header.AnimateLastChange(sparkRate);
+				if(header != null) {
+					header.AnimateLastChange(sparkRate);
+				}
 				Hide();
 				SceneManager.Instance.ShowMessage("POPUP_COMPLETE_ESSENCE");
 			}, null);
@@ -210,7 +212,9 @@ public class MoneyPopup : CommonPopup {
 				p = SessionUtil.FindPlayer();
 				var sparkRate = 1.5f * (1.0f - (float)p.tune / (float)p.maxTune);
 				SceneManager.Instance.HeaderPanel.AnimateLastChange(sparkRate);
-				header.AnimateLastChange(sparkRate);
+				if(header != null) {
+					header.AnimateLastChange(sparkRate);
+				}
 				Hide();
 				SceneManager.Instance.ShowMessage("POPUP_COMPLETE_TUNE");
 			}, null);
