@@ -262,16 +262,18 @@ public static class MonsterCardCacheManager
 
             if (!File.Exists(tempPath))
             {
+                downloadQueue.Remove(cache);
             }
             else
             {
                 FileInfo fileInfo = new FileInfo(tempPath);
 
-                // Files of 90 KB or less are rejected but stay in the queue, so the same card is
-                // fetched again on the next StartDownload.
+                // Files of 90 KB or less are rejected and dropped from the queue, so the next card
+                // is fetched on the next StartDownload.
                 if (fileInfo.Length <= 90 * 1024)
                 {
                     Debug.Log("Wrong File");  //trash file!  
+                    downloadQueue.Remove(cache);
                 }
                 else
                 {

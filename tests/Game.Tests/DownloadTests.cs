@@ -47,8 +47,13 @@ public class DownloadTests : GameTest
 		PlayerLoop.RunSeconds(1);
 		Assert.False(cached);
 		Assert.False(MonsterCardCacheManager.IsCached(151, MonsterCardCache.CardType.NORMAL));
+		// The refused card leaves the queue: it is not fetched again.
+		File.Delete(fetched);
+		for (int i = 0; i < 200; i++) { System.Threading.Thread.Sleep(5); PlayerLoop.Step(); }
+		Assert.False(File.Exists(fetched));
 
 		File.Delete(card);
+		MonsterCardCacheManager.DownloadMonsterCard(151, MonsterCardCache.CardType.NORMAL, n => cached = true);
 		Until(() => { System.Threading.Thread.Sleep(5); return Label("CommonPopup/messageLabel") == "CARD_DOWNLOAD_PROBLEM"; }, "the notice");
 		Assert.False(MonsterCardCacheManager.IsCached(151, MonsterCardCache.CardType.NORMAL));
 	}
