@@ -594,7 +594,7 @@ public class MonsterItem : MonoBehaviour
 	{
 		if (this.monster != null)
 		{
-			if (monster.combatSkill != null)
+			if (monster.combatSkill != null || monster.workerSkill != null)
 			{
 				if (this.PressSkillAction != null)
 				{
