@@ -21,8 +21,8 @@ public class RaidDamageSumPanel : MonoBehaviour
 
         
 
-        // Adds a line only once, so more than four entries beyond the existing capacity won't fit.
-        if (info.raidHistories.Count > records.Count * 4)
+        // Adds lines until every entry fits.
+        while (info.raidHistories.Count > records.Count * 4)
         {
             records.Add(NGUITools.AddChild(grid.gameObject, recordLinePrefab).GetComponent<RaidDamageRecordLine>());
         }
@@ -35,7 +35,7 @@ public class RaidDamageSumPanel : MonoBehaviour
         {
             if (info.raidHistories[i].raidStatus == RaidStatus.EXPIRED || info.raidHistories[i].raidStatus == RaidStatus.END)
             {
-                records[Mathf.FloorToInt(i/4)].SetDamage(i, info.raidHistories[i].raidDamage);
+                records[Mathf.FloorToInt(index/4)].SetDamage(index, info.raidHistories[i].raidDamage);
                 damage += info.raidHistories[i].raidDamage;
                 index++;
             }
