@@ -224,12 +224,15 @@ public class RaidReadyManager : PanelBase
 
 		if (raidInfo != null)
 		{
-			// These follow-up calls read raidRunningStatus.statusNum, so they need
+			// The history and friend bonus calls read raidRunningStatus.statusNum, so they need
 			// raidRunningStatus to be set.
 			if (raidInfo.raidRunningStatus != null || raidInfo.raidMonster != null || raidInfo.raidRank != null)
 			{
-				yield return StartCoroutine("CallRaidHistoryListApi");
-				yield return StartCoroutine("CallRaidFriendBonusApi");
+				if (raidInfo.raidRunningStatus != null)
+				{
+					yield return StartCoroutine("CallRaidHistoryListApi");
+					yield return StartCoroutine("CallRaidFriendBonusApi");
+				}
 				yield return StartCoroutine("CallRaidRewardInfoApi");
 			}
 
