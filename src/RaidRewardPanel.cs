@@ -122,6 +122,7 @@ public class RaidRewardPanel : PanelBase
         minDamageLabel.text = "Min "+raidInfo.raidMonster.minDamage.ToString("N0");
 
         NoRewardTitle.SetActive(false);
+        rewardPossible = true;
         //나의 순위
         if (raidInfo.raidRank.rank > 100)
         {
@@ -275,7 +276,7 @@ public class RaidRewardPanel : PanelBase
         }
 
         //HP구간 하이라이트 동작
-        if (hpBar.sliderValue == 0)
+        if (hpBar.sliderValue <= 0.1f)
         {
             verticalHighLight[0].SetActive(true);
             verticalHighLightIndex = 0;
