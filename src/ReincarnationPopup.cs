@@ -150,11 +150,18 @@ public class ReincarnationPopup : MonoBehaviour {
 	}
 	
 	IEnumerator CallReincarnationApi(){
-		return Zenrilin.Support.ApiRequestFactory.Reincarnation().Send<object>((r) => {
+		yield return StartCoroutine(Zenrilin.Support.ApiRequestFactory.Reincarnation().Send<object>((r) => {
 			if(r is bool){
 				reincarnationConfirm = (bool)r;
 			}
-		});
+		}));
+		if(!reincarnationConfirm){
+			finishObject.SetActive(false);
+			MusicManager.Instance.gameObject.SetActive(true);
+			nextButton.isEnabled = checkBox.isChecked;
+			beforeButton.isEnabled = true;
+			backButton.isEnabled = true;
+		}
 	}
 	
 	void ReLoadMain(){

@@ -53,9 +53,15 @@ public class HomeTests : GameTest
 		SignIn("reborn", "Reborn");
 		var held = server.world.PlayerOf("reborn");
 		held.level = 49;
-		SceneManager.Instance.StartCoroutine(Zenrilin.Support.ApiRequestFactory.Reincarnation().Send<object>(null));
+		Do("call MainPanel.OnClickReincarnation");
+		for (int i = 0; i < 4; i++)
+			Do("call ReincarnationPopup.OnClickNext");
+		Do("call ReincarnationPopup.OnCheck true", "call ReincarnationPopup.OnClickNext");
 		Until(() => Label("CommonPopup/messageLabel") == "NOT_ENOUGH_LEVEL", "the refusal below level 50");
 		Do("call CommonPopup.OnClickOk");
+		// The refusal gives the popup's buttons back.
+		Until(() => Active<ReincarnationPopup>().backButton.isEnabled, "the popup's buttons");
+		Do("call ReincarnationPopup.OnClickBack");
 
 		held.level = 50;
 		int nep = held.nep;
