@@ -111,7 +111,7 @@ public class RewardContinue : MonoBehaviour {
 
         // Gacha point rewards that would go over the cap ask first; cancelling leaves the reward
         // uncollected.
-        if (reward.todayReward.MoneyType == MoneyType.GATCHAR_POINT) {
+        if (reward.todayReward != null && reward.todayReward.MoneyType == MoneyType.GATCHAR_POINT) {
             Player player = Zenrilin.Util.SessionUtil.FindPlayer();
             
 			if(player.HasFullMoney(Zenrilin.Model.MoneyType.GATCHAR_POINT)) {
@@ -195,6 +195,7 @@ public class RewardContinue : MonoBehaviour {
 			userConfirmed = true;
 		}
 		else {
+            userRewardTaking = false;
             SceneManager.ShowAlert("SERVER_ERROR");
         }
 	}
