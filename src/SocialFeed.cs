@@ -240,9 +240,13 @@ public class SocialFeed : MonoBehaviour
         if (feedQueue != null)
         {
             int lastkey = LastFeedKey;
+            foreach (ZeusModel.Feeds queued in feedQueue) {
+                if (queued.feedListNum > lastkey)
+                    lastkey = queued.feedListNum;
+            }
 
-            // Drops entries already shown and sorts the rest ascending so they queue in server
-            // order.
+            // Drops entries already shown or queued and sorts the rest ascending so they queue in
+            // server order.
             result.RemoveAll(f => f.feedListNum <= lastkey);
             result.Sort((a, b) => a.feedListNum < b.feedListNum ? -1 : a.feedListNum == b.feedListNum ? 0 : 1);
 
