@@ -94,6 +94,7 @@ public class SocialFeedItem : MonoBehaviour
 
 		foreach (var tween in GetComponentsInChildren<TweenAlpha>(true))
 		{
+			tween.onFinished = null;
             tween.from = !instant ? 0 : (tween.tweenGroup == 1) ? 0.6f : 1f;
 			tween.to = (tween.tweenGroup == 1) ? 0.6f : 1f;
             tween.duration = duration;
