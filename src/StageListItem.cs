@@ -154,7 +154,7 @@ public class StageListItem : MonoBehaviour
             }
             if (eventTag) eventTag.SetActive(stage.dailyEvent);
             // When both band and event tag show, the tag moves so they do not overlap.
-            if (championshipBand.activeSelf && eventTag.activeSelf) eventTag.transform.localPosition = new Vector3(-105f, 333f, 0);
+            if (championshipBand.activeSelf && eventTag && eventTag.activeSelf) eventTag.transform.localPosition = new Vector3(-105f, 333f, 0);
         }
         else if (monsterCard != null)
         {
