@@ -61,6 +61,8 @@ public class TermsConditionsPanel : PanelBase
         if (this.parameter != "just")
         {
             this.SceneManager.HeaderPanel.BackAction = (() => this.SceneManager.ShowPanel("Panel2_SelectMethod", new object[0]));
+            this.checkbox1.gameObject.SetActive(true);
+            this.checkbox2.gameObject.SetActive(true);
         }
         else
         {
