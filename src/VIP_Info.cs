@@ -50,11 +50,11 @@ public class VIP_Info : MonoBehaviour {
             Constant.clientVIPInformation.vipGiftInfo.vipGift.Count > 0)
         {
             var info = Constant.clientVIPInformation.vipGiftInfo;
-            // Sorts ascending by vipLevel, in place on shared data, and never returns 0 for equal
+            // Sorts ascending by vipLevel, in place on shared data, and returns 0 for equal
             // levels.
             info.vipGift.Sort(delegate (VipGift x, VipGift y)
             {
-                return x.vipLevel > y.vipLevel ? 1 : -1;
+                return x.vipLevel > y.vipLevel ? 1 : (x.vipLevel < y.vipLevel ? -1 : 0);
             });
 
             foreach (VipGift gift in info.vipGift)
