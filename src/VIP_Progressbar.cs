@@ -147,8 +147,8 @@ public class VIP_Progressbar : MonoBehaviour
 		// Check Player Level Change
 		Player newPlayer = SessionUtil.FindPlayer();
 		
-		// oldPlayer is captured in Start, so a player level-up is found only against the state
-		// when the bar opened.
+		// oldPlayer is captured in Start and refreshed after each level-up, so a player level-up
+		// is found against the last known state.
 		if(oldPlayer.level != newPlayer.level) {
 			Debug.Log("LevelUp");
 			LevelUpPopup popup = NGUITools.AddChild(transform.parent.gameObject, levelUpPopupPrefab).GetComponent<LevelUpPopup>();
@@ -157,6 +157,7 @@ public class VIP_Progressbar : MonoBehaviour
 			
 			// Show level up
 			yield return StartCoroutine(popup.ShowLevelUp(oldPlayer, newPlayer));
+			oldPlayer = newPlayer;
 		}
 		else {
 			Debug.Log("NoLevelUp");
