@@ -77,9 +77,9 @@ namespace Zenrilin.Ingame
                 {
                     // If the duration has a fractional part, the leftover is passed to the skill
                     // before the end message.
-                    if (skill.IsGemBonusLastTic() && maxTime - Mathf.CeilToInt(maxTime) > 0.1f)
+                    if (skill.IsGemBonusLastTic() && maxTime - Mathf.FloorToInt(maxTime) > 0.1f)
                     {
-                        skill.DurationActivateLastTic(maxTime - Mathf.CeilToInt(maxTime));
+                        skill.DurationActivateLastTic(maxTime - Mathf.FloorToInt(maxTime));
                     }
                     target.SendMessage(endFunctionName, skill.slotNum);
                 }
