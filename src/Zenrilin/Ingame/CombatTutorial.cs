@@ -378,6 +378,7 @@ namespace Zenrilin.Ingame
 						ShowEnemyHp ();
 						stepTotalDamage = 0;
 					} else {
+						clearPadCount = 0;
 						StartCoroutine ("Step2PadsRegenerate", 3);
 					} 	
 				}
