@@ -38,7 +38,6 @@ namespace Zenrilin.Ingame
                 this.attackPower = raidRunningStatus.monsterAp;
             }
 
-            this.attackPower = UnityEngine.Mathf.RoundToInt((float)enemy.attackPower);
             this.criticalRate = (float)enemy.criticalAttackRate;
             this.criticalFactor = (float)enemy.criticalAttackFactor;
             this.isUnique = enemy.unique;
