@@ -91,6 +91,7 @@ namespace Zenrilin.Model
     {
         // 몬스터 정렬 설정.
         private static CultureInfo chineseCultureInfo = new CultureInfo("zh-CN");
+        private static readonly MonsterStat emptyStat = new MonsterStat();
         /// <summary>
         /// For each primary sort field, lists the tie-break fields in order. Compare applies them
         /// left to right and stops at the first difference.
@@ -225,13 +226,13 @@ namespace Zenrilin.Model
                         result = string.Compare(m1.monsterName, m2.monsterName, false, chineseCultureInfo);
                         break;
                     case MonsterField.ATTACK_POWER:
-                        result = -m1.monsterStat.attackPower.CompareTo(m2.monsterStat.attackPower);
+                        result = -(m1.monsterStat ?? emptyStat).attackPower.CompareTo((m2.monsterStat ?? emptyStat).attackPower);
                         break;
                     case MonsterField.DILIGENCY:
-                        result = -m1.monsterStat.diligency.CompareTo(m2.monsterStat.diligency);
+                        result = -(m1.monsterStat ?? emptyStat).diligency.CompareTo((m2.monsterStat ?? emptyStat).diligency);
                         break;
                     case MonsterField.HP:
-                        result = -m1.monsterStat.hp.CompareTo(m2.monsterStat.hp);
+                        result = -(m1.monsterStat ?? emptyStat).hp.CompareTo((m2.monsterStat ?? emptyStat).hp);
                         break;
                     case MonsterField.CREATE_DTM:
                         result = -m1.createDtm.CompareTo(m2.createDtm);
