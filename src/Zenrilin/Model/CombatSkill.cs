@@ -387,13 +387,13 @@ namespace Zenrilin.Model
 				if(dotDamageDuration > 0) {
 					// For example, a duration of 3 with a gemValue of 1 becomes 4.0.
 					dotDamageDuration = Math.Round(dotDamageDuration + gem.gemValue,1,MidpointRounding.AwayFromZero);                        /* 지속 공격 지속 시간 */
-					if(dotDamageDuration+gem.gemValue > coolTime) {
+					if(dotDamageDuration > coolTime) {
 						coolTime = dotDamageDuration;                                                                   /* 스킬 쿨타임보다 좋다면 스킬 쿨타임을 바꿔준다. */
 					}
 				}
 				if(buffEffectDuration > 0) {
 					buffEffectDuration = Math.Round(buffEffectDuration + gem.gemValue,1,MidpointRounding.AwayFromZero);                      /* 버프 효과 지속 시간 */
-					if(buffEffectDuration+gem.gemValue > coolTime) {
+					if(buffEffectDuration > coolTime) {
 						coolTime = buffEffectDuration;
 					}
 				}
