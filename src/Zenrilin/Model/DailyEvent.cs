@@ -72,6 +72,9 @@ namespace Zenrilin.Model
 		public bool inEventScene {
 			get {
 				string[] scenes = eventScene;
+				if (scenes == null) {
+					return false;
+				}
 				foreach(var str in scenes) {
 					// Compares against the name of the currently loaded Unity scene.
 					if (Application.loadedLevelName == str) {
