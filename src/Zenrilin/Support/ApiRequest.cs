@@ -398,7 +398,7 @@ namespace Zenrilin.Support
 					}
 				} else if( okAction != null ) {
 					okAction( binaryData );
-				} else if( response.code == 9003 ){
+				} else if( response != null && response.code == 9003 ){
 					
 					SceneManager.Instance.Popup("LoadingPopup").Hide();
 					Zenrilin.Model.ApiResponse<ServerMaintainStatus> res = JsonParser.Parse<Zenrilin.Model.ApiResponse<ServerMaintainStatus>>(Encoding.UTF8.GetString(request.response.Bytes));
