@@ -51,7 +51,7 @@ namespace Zenrilin.Util {
                 AssetBundle bundle;
                 // If the key is already present, the newly downloaded bundle is not stored and the
                 // earlier one stays in use.
-                if (!AssetBundles.TryGetValue (bundleKey, out bundle)) {
+                if (string.IsNullOrEmpty (www.error) && www.assetBundle != null && !AssetBundles.TryGetValue (bundleKey, out bundle)) {
                     AssetBundles.Add (bundleKey, www.assetBundle);
                 }
             } catch (Exception e) {
@@ -70,7 +70,7 @@ namespace Zenrilin.Util {
             }
 
             AssetBundle bundle;
-            if (!AssetBundles.TryGetValue (bundleKey, out bundle)) {
+            if (string.IsNullOrEmpty (www.error) && www.assetBundle != null && !AssetBundles.TryGetValue (bundleKey, out bundle)) {
                 AssetBundles.Add (bundleKey, www.assetBundle);
             }
             // This lookup passes the already suffixed key and the running platform, so on Android
