@@ -105,9 +105,8 @@ namespace Zenrilin.Util {
         public static long DateTimeToJavaTimeStamp (DateTime date) {
             //Unix timestamp는 1970년 1월 1일 부터 시작
             DateTime dateTime = new System.DateTime (1970, 1, 1, 0, 0, 0, 0);
-            // The date is subtracted as given with no conversion to UTC, so a local-time value
-            // yields an offset result.
-            TimeSpan diff = date - dateTime;
+            // A local-time date is converted to UTC before subtracting; other dates are taken as UTC.
+            TimeSpan diff = (date.Kind == DateTimeKind.Local ? date.ToUniversalTime () : date) - dateTime;
             // The cast binds before the multiply, so sub-second parts are dropped: 1.9 seconds
             // gives 1000.
             return (long) diff.TotalSeconds * 1000;
