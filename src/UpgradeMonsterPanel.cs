@@ -263,12 +263,12 @@ public class UpgradeMonsterPanel : PanelBase
 			Refresh();
 	
 			// The sale panel appears only in premium mode with an active member premium benefit.
-			saleInformationObject.SetActive(premium && Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree.premiumGrow > 0);
+			saleInformationObject.SetActive(premium && Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree != null && Constant.clientVIPInformation.vipFree.premiumGrow > 0);
 			if(premium && Constant.clientVIPInformation != null)
 			{
 				vipBenefitCounter.gameObject.SetActive(true);
 				vipBenefitCounter.SetVipBenefit(VIP_GIFT_TYPE.VIP_GIFT_UPGRADE_DISCOUNT,Constant.clientVIPInformation , PremiumCost);
-				if(Constant.clientVIPInformation.vipFree.premiumGrow > 0)
+				if(Constant.clientVIPInformation.vipFree != null && Constant.clientVIPInformation.vipFree.premiumGrow > 0)
 					salePriceLabel.text = PremiumCost.ToString();
 			}
 			else
@@ -294,7 +294,7 @@ public class UpgradeMonsterPanel : PanelBase
 	int PremiumCost
 	{ get {
 			var original  =  OriginalPremiumCost;
-			if (Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree.premiumGrow > 0)
+			if (Constant.clientVIPInformation != null && Constant.clientVIPInformation.vipFree != null && Constant.clientVIPInformation.vipFree.premiumGrow > 0)
 			{
 				// The member benefit halves the premium price, truncating toward zero. For
 				// example, 1,235 becomes 617.
