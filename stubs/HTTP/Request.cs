@@ -1,4 +1,4 @@
-// Stand-in for the rest of the outside HTTP library whose Headers is src/HTTP/Headers.cs.cs:
+// Stand-in for the rest of the outside HTTP library whose Headers is src/HTTP/Headers.cs:
 // HTTP.Request and HTTP.Response, written from their callers (src/Zenrilin/Support/ApiRequest.cs).
 // Real HTTP/1.1 over System.Net; Send runs on a worker so that a coroutine can poll isDone.
 using System;
