@@ -187,7 +187,6 @@ public class MoneyPopup : CommonPopup {
 			ApiRequestFactory.ChargeEssence(product.productNum), 
 			delegate {
 				var p = SessionUtil.FindPlayer();
-				p = SessionUtil.FindPlayer();
 				// The less full the currency is after charging, the bigger the animation: at 40 of
 				// 100 the rate is 1.5 * 0.6 = 0.9.
 				var sparkRate = 1.5f * (1.0f - (float)p.essence / (float)p.maxEssence);
@@ -209,7 +208,6 @@ public class MoneyPopup : CommonPopup {
 			ApiRequestFactory.ChargeTune(product.productNum), 
 			delegate {
 				var p = SessionUtil.FindPlayer();
-				p = SessionUtil.FindPlayer();
 				var sparkRate = 1.5f * (1.0f - (float)p.tune / (float)p.maxTune);
 				SceneManager.Instance.HeaderPanel.AnimateLastChange(sparkRate);
 				if(header != null) {

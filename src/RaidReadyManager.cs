@@ -403,8 +403,6 @@ public class RaidReadyManager : PanelBase
 	{
 		return ApiRequestFactory.RaidRankList(raidInfo.raidRunningStatus.statusNum).Send<RaidRankRewardInfo>(r =>
 		{
-			raidInfo.raidRankReward = new RaidRankRewardInfo();
-			// The object created on the line above is replaced right away by the server result.
 			raidInfo.raidRankReward = r;
 		});
 	}

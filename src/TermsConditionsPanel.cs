@@ -33,7 +33,7 @@ public class TermsConditionsPanel : PanelBase
         // Rewinding every tweener on the paper makes its entry animation play again each time the
         // panel is re-enabled.
         UITweener[] components = this.paper.GetComponents<UITweener>();
-        for (int i = 0; i < (int)components.Length; i++)
+        for (int i = 0; i < components.Length; i++)
         {
             components[i].Reset();
         }
