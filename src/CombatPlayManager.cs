@@ -114,9 +114,9 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	protected double ticInterval;//iceball등의 스킬 몇초간 지속등등을 감소하는 시간이다.
 	protected double phaseInterval;
 	protected float startTime = 1f;//DESTROY 상태로 가기 전에 Time.timeScale를 내리기 전에 잠시 시간을 두고 내려가서 느낌을 더 준다.
-	protected float resumeWaitTime = 2.8f;
+	protected float resumeWaitTime = RESUME_WAIT_TIME;
 	protected int resumeWaitCount = 3;
-	protected float failWaitTime = 3f;//Fail후 Delay 시간이다.
+	protected float failWaitTime = FAIL_WAIT_TIME;//Fail후 Delay 시간이다.
 	/// <summary>
 	/// ProcessPassiveActiveTimer accumulates frame time here and applies regen once the value
 	/// passes 1 second.

@@ -985,7 +985,7 @@ public class EssenceDungeonManager : CombatPlayManager
             gameObject.GetComponent<AudioSource>().Stop();
         }
 		//정산 delay
-		failWaitTime = 3.0f;
+		failWaitTime = FAIL_WAIT_TIME;
 		stageStatus = StageStatus.FAIL_WAIT;
     }
 

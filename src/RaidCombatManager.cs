@@ -1214,7 +1214,7 @@ public class RaidCombatManager : CombatPlayManager
 			this.gameObject.GetComponent<AudioSource>().Stop();
 		}
 
-		failWaitTime = 3;
+		failWaitTime = FAIL_WAIT_TIME;
 		this.stageStatus = StageStatus.FAIL_WAIT;
 	}
 
