@@ -169,7 +169,7 @@ public class ChampionShipPanel : PanelBase
             ChampionShipRankBar bar = rankBtn.GetComponent<ChampionShipRankBar>();
             if (bar != null && bar.ranking != null && bar.ranking.playerNum > 0 && bar.ranking.playerNum != player.playerNum)
             {
-                // Clicks stay disabled until onInformationFriend turns them back on.
+                // Clicks stay disabled until onInformationFriend or the error handler turns them back on.
                 SceneManager.Instance.EnableClick(false, 0.0f);
                 SceneManager.Instance.Popup("LoadingPopup").ShowProgress<FriendSearch>(ApiRequestFactory.FriendInfo(bar.ranking.playerNum), onInformationFriend, delegate(int code, string msg)
                 {
