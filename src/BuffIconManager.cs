@@ -52,6 +52,7 @@ public class BuffIconManager : MonoBehaviour {
             }
         }
 
+        // Picks the highest inactive index. The loop keeps the last match it finds.
         for (int i = 0; i < buffIcon.Count; i++)
         {
             if (buffIcon[i].activeSelf == false)
@@ -67,16 +68,6 @@ public class BuffIconManager : MonoBehaviour {
 
         gameObject.GetComponent<SortedGrid>().Reposition();
 
-
-        // Stores the highest inactive index for the next buff. The loop keeps the last match it
-        // finds.
-        for (int i = 0; i < buffIcon.Count; i++)
-        {
-            if (buffIcon[i].activeSelf == false)
-            {
-                newIconIndex = i;
-            }
-        }
 
         
     }
