@@ -56,7 +56,7 @@ namespace Host
 				if (tutorial)
 					stand.world.data.player.tutorialStatus = Zenrilin.Model.TutorialStatus.NONE;
 				try { stand.Start(); }
-				catch (System.Net.HttpListenerException e)
+				catch (System.Net.Sockets.SocketException e)
 				{
 					// Starts side by side each take a port of their own.
 					Console.WriteLine("can't listen on " + stand.Url + ": " + e.Message + " (give another --port)");

@@ -23,6 +23,10 @@ namespace Host
 			if (dataDir != null)
 				PlayerLoop.dataPath = dataDir;
 			Constant.ApiHost = serverHost;
+			// The stand-in's own certificate, which the phone trusts (the API comes over https).
+			string certificate = GameServer.Front.CertificateFile(serverHost);
+			if (System.IO.File.Exists(certificate))
+				PlayerLoop.trustedCertificate = System.Security.Cryptography.X509Certificates.X509Certificate2.CreateFromPem(System.IO.File.ReadAllText(certificate));
 			// The image, card, resource and report hosts the code names are answered here too.
 			foreach (string named in new[] { "203.0.113.18", "cards.example", "resources.example", "reports.example" })
 			{

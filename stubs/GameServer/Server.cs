@@ -1,5 +1,5 @@
-// Stand-in for the game's server, not the server itself: an HttpListener on 127.0.0.1 that
-// answers the paths of src/Zenrilin/Support/ApiRequestFactory.cs that the jobs call, with the
+// Stand-in for the game's server, not the server itself: an HttpListener on 127.0.0.1, behind the
+// Front that takes https and http on the one port, that answers the paths of src/Zenrilin/Support/ApiRequestFactory.cs that the jobs call, with the
 // envelope ApiRequest.Send parses (code, msg, result, modifyData) and, on 200, the Player header.
 // The answers are the client's own model classes (Game.csproj) written as JSON; the state they
 // come from is World's: one in-memory player and inventory, started from data.json. Files for
@@ -83,6 +83,7 @@ namespace GameServer
 		public Func<double> clock;
 		HttpListener listener;
 		Thread thread;
+		public readonly Front front;
 
 		public Server(int port, string dataFile = null)
 		{
@@ -91,18 +92,20 @@ namespace GameServer
 			DateTime started = DateTime.UtcNow;
 			clock = () => (DateTime.UtcNow - started).TotalSeconds;
 			world = new World(this, dataFile ?? Path.Combine(AppContext.BaseDirectory, "data.json"));
+			front = new Front(port);
 		}
 
 		/// <summary>host:port as the client's server list and settings name it.</summary>
 		public string Host { get { return "127.0.0.1:" + port; } }
 
-		public string Url { get { return "http://" + Host + "/"; } }
+		public string Url { get { return "https://" + Host + "/"; } }
 
 		public void Start()
 		{
 			world.WriteFiles(filesDir);
+			front.Start();
 			listener = new HttpListener();
-			listener.Prefixes.Add(Url);
+			listener.Prefixes.Add(front.listenerPrefix);
 			listener.Start();
 			thread = new Thread(Loop) { IsBackground = true, Name = "GameServer" };
 			thread.Start();
@@ -113,6 +116,7 @@ namespace GameServer
 			if (listener != null)
 				listener.Close();
 			listener = null;
+			front.Stop();
 		}
 
 		void Loop()

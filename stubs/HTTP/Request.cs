@@ -13,7 +13,7 @@ namespace HTTP
 	{
 		public static readonly byte[] EOL = { (byte)'\r', (byte)'\n' };
 
-		static readonly HttpClient client = new HttpClient { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = UnityEngine.PlayerLoop.Trusts }) { Timeout = System.Threading.Timeout.InfiniteTimeSpan };
 
 		public string method;
 		public Uri uri;

@@ -144,6 +144,17 @@ namespace UnityEngine
 			return redirects.TryGetValue(uri.Host, out to) ? "http://" + to + uri.PathAndQuery : url;
 		}
 
+		/// <summary>
+		/// The certificate of the server stand-in, which the phone trusts beside the usual roots, as
+		/// a test device trusts its test server's; the HTTP stand-in asks Trusts of each server's.
+		/// </summary>
+		public static System.Security.Cryptography.X509Certificates.X509Certificate2 trustedCertificate;
+
+		public static bool Trusts(System.Net.Http.HttpRequestMessage message, System.Security.Cryptography.X509Certificates.X509Certificate2 certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors errors)
+		{
+			return errors == System.Net.Security.SslPolicyErrors.None || (certificate != null && trustedCertificate != null && certificate.Thumbprint == trustedCertificate.Thumbprint);
+		}
+
 		static readonly List<System.Threading.Tasks.Task> io = new List<System.Threading.Tasks.Task>();
 
 		/// <summary>

@@ -13,6 +13,7 @@ using Zenrilin.Util;
 public class ShellTests : EngineTest
 {
 	HttpListener listener;
+	GameServer.Front front;
 	string host;
 
 	public ShellTests()
@@ -30,6 +31,7 @@ public class ShellTests : EngineTest
 	public override void Dispose()
 	{
 		if (listener != null) listener.Close();
+		if (front != null) front.Stop();
 		GameTest.ResetSession();
 		base.Dispose();
 	}
@@ -46,9 +48,14 @@ public class ShellTests : EngineTest
 	/// <summary>A server answering the path with this envelope (any other with an empty 200), and a Player header.</summary>
 	void Answer(string path, string envelope)
 	{
-		host = "127.0.0.1:" + FreePort();
+		int port = FreePort();
+		host = "127.0.0.1:" + port;
+		// The API comes over https: the stand-in's front takes it with a certificate that the phone trusts.
+		front = new GameServer.Front(port);
+		front.Start();
+		PlayerLoop.trustedCertificate = front.certificate;
 		listener = new HttpListener();
-		listener.Prefixes.Add("http://" + host + "/");
+		listener.Prefixes.Add(front.listenerPrefix);
 		listener.Start();
 		new Thread(() =>
 		{
@@ -98,6 +105,8 @@ public class ShellTests : EngineTest
 		Assert.Equal("terms", term.useTermContent);
 		Assert.Equal("Bo", SessionUtil.FindPlayer().nickname);
 		Assert.Equal(42, SessionUtil.FindPlayer().nep);
+		// The session id and the game's data travel over TLS.
+		Assert.StartsWith("https://" + host + "/api/term", ApiRequestFactory.GetTerm().RequestUrl);
 	}
 
 	[Fact]

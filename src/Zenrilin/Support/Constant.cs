@@ -60,7 +60,7 @@ namespace Zenrilin.Support
 
 		public static string Protocol() 
 		{ 
-			return "http://"; 
+			return "https://"; 
 		}
 
 
