@@ -30,10 +30,12 @@ public class AchievementPopup : MonoBehaviour
     private int paneCount;
 
     /// <summary>
-    /// During the tutorial, popups start paused and only proceed after Unpause.
+    /// Listens for player data changes while enabled. During the tutorial, popups start paused and
+    /// only proceed after Unpause.
     /// </summary>
     void OnEnable()
     {
+        SessionUtil.RegisterPlayerDataChangeAction(OnPlayerDataChanged);
         Player player = SessionUtil.FindPlayer();
         if (player != null && player.tutorialStatus != TutorialStatus.COMPLETE)
         {
@@ -230,12 +232,11 @@ public class AchievementPopup : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts in WAITING and listens for player data changes from the moment the object wakes.
+    /// Starts in WAITING.
     /// </summary>
     void Awake()
     {
         this.workStatus = status.WAITING;
-        SessionUtil.RegisterPlayerDataChangeAction(OnPlayerDataChanged);
     }
 
     void OnDisable()

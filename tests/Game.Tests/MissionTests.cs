@@ -84,7 +84,11 @@ public class MissionTests : GameTest
 		SignIn("hunter", "hunter");
 		int points = server.world.PlayerOf("hunter").gatcharPoint;
 		OpenFirstStage();
-		PlayToTheEnd(Go());
+		IngameManager fight = Go();
+		// A popup turned off and on again still hears the player's changes.
+		SceneManager.Instance.AchievementPopup.gameObject.SetActive(false);
+		SceneManager.Instance.AchievementPopup.gameObject.SetActive(true);
+		PlayToTheEnd(fight);
 		// The stage's three captures reach the Hunter's first tier; the clear and the rally's score reach the others.
 		Until(() => Object.FindObjectsOfType<AchievementPopupPane>().Any(p => p.UnConfirmAchievement != null && p.UnConfirmAchievement.name == "Hunter"), "the Hunter's notice");
 		Until(() => server.world.lastBodies.ContainsKey("/api/achievement/confirm"), "the notice confirmed");
