@@ -1,6 +1,7 @@
 // Stand-in for the game's server, not the server itself: an HttpListener on 127.0.0.1, behind the
-// Front that takes https and http on the one port, that answers the paths of src/Zenrilin/Support/ApiRequestFactory.cs that the jobs call, with the
-// envelope ApiRequest.Send parses (code, msg, result, modifyData) and, on 200, the Player header.
+// Front that takes https and http on the one port, that answers the paths of
+// src/Zenrilin/Support/ApiRequestFactory.cs that the jobs call, with the envelope ApiRequest.Send
+// parses (code, msg, result, modifyData) and, on 200, the Player header.
 // The answers are the client's own model classes (Game.csproj) written as JSON; the state they
 // come from is World's: one in-memory player and inventory, started from data.json. Files for
 // the download jobs are served by name from a folder filled at start.
